@@ -1,0 +1,11 @@
+namespace Application.Dtos
+{
+    public class BusinessTypeDto
+    {
+        public int BusinessTypeId { get; set; }
+        /// <summary>
+        /// Optional name; only the integer id is always present.
+        /// </summary>
+        public string? BusinessTypeName { get; set; }
+    }
+}

@@ -1,0 +1,44 @@
+using System.Threading;
+using System.Threading.Tasks;
+using Application.Commands;
+using Application.Interfaces;
+using Application.Queries;
+using Application.Wrappers;
+using AutoMapper;
+using MediatR;
+using System;
+using Application.Dtos;
+using Domain.Exceptions;
+
+namespace Application.Handlers.QueryHandlers
+{
+  /// <summary>
+  /// Query handler that looks up payer details by payer identifier.
+  /// </summary>
+  public class GetPayerIdDetailsHandler : IHandlerWrapper<GetPayerIdDetailsQuery, PayerInfoDto>
+    {
+        private readonly IEntityManager _entityManager;
+        private readonly IMapper _mapper;
+        public GetPayerIdDetailsHandler(IEntityManager entityManager, IMapper mapper)
+        {
+            _entityManager = entityManager;
+            _mapper = mapper;
+        }
+
+        public async Task<Response<PayerInfoDto>> Handle(GetPayerIdDetailsQuery request, CancellationToken cancellationToken)
+        {
+            
+            var  verifyPayerId = await _entityManager.GetPayerIdDetailsAsync(request.PayerId);
+
+            // A null result means no payer matched; the response then carries null data and a
+            // failed flag.
+            if (verifyPayerId is null)
+                return new Response<PayerInfoDto>(verifyPayerId, false, $"Payer Details Not Found For : {request.PayerId}");
+
+            // The message names the requested identifier in both outcomes, so callers can tell
+            // which lookup it was.
+            return new Response<PayerInfoDto>(verifyPayerId, true, $"Payer Details Found For : {request.PayerId}");
+          
+        }
+    }
+}

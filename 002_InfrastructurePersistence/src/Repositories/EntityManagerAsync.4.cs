@@ -1,0 +1,771 @@
+using Application;
+using Application.Dtos;
+using Application.Dtos.InternalPayersDto;
+using Application.Dtos.RevenuePayment;
+using Application.Dtos.TaxAgent;
+using Application.Dtos.TaxIdDto;
+using Application.Dtos.TaxIdDto.Tcc;
+using Application.Enums;
+using Application.Exceptions;
+using Application.Interfaces;
+using Application.Queries;
+using Application.Validators.TaxPayerRegistration.Login;
+using AutoMapper;
+using Dapper;
+using DevExtreme.AspNet.Data;
+using Domain.Entities;
+using Infrastructure.Persistence.Contexts;
+using Infrastructure.Shared.DapperHelper;
+using Infrastructure.Shared.Extensions;
+using Infrastructure.Shared.Helpers;
+using Infrastructure.Shared.Interfaces;
+using Infrastructure.Shared.Services;
+using Microsoft.EntityFrameworkCore;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Infrastructure.Persistence.Repositories
+{
+    public partial class EntityManagerAsync : IEntityManager
+    {
+        /// <summary>
+        /// Ignores request and returns every business type. Like the other lookups here, an empty
+        /// table gives Succeeded false with an empty list rather than null Data.
+        /// </summary>
+        public async Task<Response<List<BusinessTypeDto>>> GetBusinessTypeListsAsync(GetBusinessTypeListsQuery request, CancellationToken cancellationToken)
+        {
+            List<BusinessTypeDto> tempvars = new();
+            Response<List<BusinessTypeDto>> temporaryVariable = new();
+            List<BusinessType> businesstypeList = await _context.BusinessTypes.ToListAsync(cancellationToken).ConfigureAwait(false);
+            if (!businesstypeList.Any())
+            {
+                temporaryVariable.Succeeded = false;
+                temporaryVariable.Message = "Record not found.";
+                temporaryVariable.Data = tempvars;
+                return temporaryVariable;
+            }
+            // Mapping runs only when rows exist, so the not-found path never touches the mapper.
+            tempvars = _mapper.Map<List<BusinessTypeDto>>(businesstypeList);
+            temporaryVariable.Succeeded = true;
+            temporaryVariable.Message = "Record found.";
+            temporaryVariable.Data = tempvars;
+            return temporaryVariable;
+        }
+        public async Task<Response<List<BusinessOwnshipDto>>> GetBusinessOwnerShipListsAsync(CancellationToken cancellationToken)
+        {
+            List<BusinessOwnshipDto> tempvars = new();
+            Response<List<BusinessOwnshipDto>> temporaryVariable = new();
+            List<BusinessOwnship> businessOwnshipList = await _context.BusinessOwnships.ToListAsync(cancellationToken).ConfigureAwait(false);
+            if (!businessOwnshipList.Any())
+            {
+                temporaryVariable.Succeeded = false;
+                temporaryVariable.Message = "Record not found.";
+                temporaryVariable.Data = tempvars;
+                return temporaryVariable;
+            }
+            tempvars = _mapper.Map<List<BusinessOwnshipDto>>(businessOwnshipList);
+            temporaryVariable.Succeeded = true;
+            temporaryVariable.Message = "Record found.";
+            temporaryVariable.Data = tempvars;
+            return temporaryVariable;
+        }
+        /// <summary>
+        /// Filters by the configured merchant code rather than by a parameter. Every row is stamped
+        /// with the configured MerchantId, and the list is sorted by office name after projection.
+        /// </summary>
+        public async Task<Response<List<RevenueOfficeDto>>> GetRevenueOfficeAsync(CancellationToken cancellationToken)
+        {
+            Response<List<RevenueOfficeDto>> record = new();
+            List<RevenueOfficeDto> revenueOffices = await _context.RevenueOffices
+                .Where(x => x.MerchantCode == _appSettings.MerchantCode)
+              .Select(g => new RevenueOfficeDto
+              {
+                  MerchantId = _appSettings.MerchantId,
+                  RevenueOfficeAddress = g.RevenueOfficeAddress,
+                  RevenueOfficeCode = Convert.ToString(g.RevenueOfficeCode),
+                  RevenueOfficeEmailAddress = g.RevenueOfficeEmailAddress,
+                  RevenueOfficeId = g.RevenueOfficeId,
+                  RevenueOfficeName = g.RevenueOfficeName,
+                  RevenueOfficeTelephone = g.RevenueOfficeTelephone
+              })
+              .OrderBy(x => x.RevenueOfficeName).ToListAsync(cancellationToken);
+            if (!revenueOffices.Any())
+            {
+                record.Succeeded = false;
+                record.Message = "Record not found.";
+                record.Data = revenueOffices;
+                return record;
+            }
+            record.Succeeded = true;
+            record.Message = "Record found.";
+            record.Data = revenueOffices;
+            return record;
+        }
+        /// <summary>
+        /// Returns the Gender entities themselves, with no DTO mapping.
+        /// </summary>
+        public async Task<Response<List<Gender>>> GetGenderListAsync(CancellationToken cancellationToken)
+        {
+            Response<List<Gender>> record = new();
+            List<Gender> genders = await _context.Genders.ToListAsync(cancellationToken).ConfigureAwait(false);
+            if (!genders.Any())
+            {
+                record.Succeeded = false;
+                record.Message = "Record not found.";
+                record.Data = genders;
+                return record;
+            }
+            record.Succeeded = true;
+            record.Message = "Record found.";
+            record.Data = genders;
+            return record;
+        }
+        public async Task<Response<List<MaritalStatus>>> GetMaritalStatusListAsync(CancellationToken cancellationToken)
+        {
+            Response<List<MaritalStatus>> record = new();
+            // Returns the MaritalStatus entities themselves, with no DTO mapping.
+            List<MaritalStatus> maritalStatus = await _context.MaritalStatuses.ToListAsync(cancellationToken).ConfigureAwait(false);
+            if (!maritalStatus.Any())
+            {
+                record.Succeeded = false;
+                record.Message = "Record not found.";
+                record.Data = maritalStatus;
+                return record;
+            }
+            record.Succeeded = true;
+            record.Message = "Record found.";
+            record.Data = maritalStatus;
+            return record;
+        }
+
+        /// <summary>
+        /// Runs FetchTaxAgentUTINList and lets the DevExtreme load options shape the result from
+        /// the returned reader.
+        /// </summary>
+        public async Task<Response<List<TaxAgents>>> GetTaxAgentsByMerchnatLoadOptionsCodeAsync(string merchantCode, DataSourceLoadOptions loadOptions, CancellationToken cancellationToken)
+        {
+            Response<List<TaxAgents>> record = new();
+            DataSourceLoadResult queryResult = await _context.Database.GetDbConnection()
+                       .QueryMultipleAsync("FetchTaxAgentUTINList", new
+                       {
+                           merchantCode = merchantCode
+                       }, commandType: CommandType.StoredProcedure)
+                       .ToDataSourceLoadResultAsync(loadOptions);
+
+            // Null data and a zero count both give Succeeded false with a fresh empty list.
+            if (queryResult.data.IsNull() || queryResult.data.Count == 0)
+            {
+                record.Succeeded = false;
+                record.Message = "Record not found.";
+                record.Data = new List<TaxAgents>();
+                return record;
+            }
+
+            record.Succeeded = true;
+            record.Message = "Record found.";
+            record.Data = queryResult.data;
+            return record;
+        }
+        public async Task<Response<List<TaxAgents>>> FetchTaxAgentsByMerchantCodeOldAsync(string merchantCode, CancellationToken cancellationToken)
+        {
+            Response<List<TaxAgents>> record = new();
+            // Runs the procedure, then copies each row into a new TaxAgents in memory. The copy
+            // lists every field explicitly, so a property added to TaxAgents keeps its default
+            // unless it is also added here.
+            List<TaxAgents> source = await (from t in await _context.Database.GetDbConnection()
+                       .QueryAsync<TaxAgents>("FetchTaxAgentUTINList", new
+                       {
+                           merchantCode = merchantCode
+                       }, commandType: CommandType.StoredProcedure)
+                                            select new TaxAgents
+                                            {
+                                                UTIN = t.UTIN,
+                                                UIN = t.UIN,
+                                                Name = t.Name,
+                                                Email = t.Email,
+                                                ContactName = t.ContactName,
+                                                TypeOfCustomer = t.TypeOfCustomer,
+                                                MetaData = t.MetaData,
+                                                PhoneNumber = t.PhoneNumber,
+                                                TIN = t.TIN,
+                                                RevenueOfficeID = t.RevenueOfficeID,
+                                                RevenueOfficeName = t.RevenueOfficeName,
+                                                AgencyMerchantCode = t.AgencyMerchantCode,
+                                                LgaId = t.LgaId,
+                                                LgaName = t.LgaName,
+                                                StateId = t.StateId,
+                                                StateName = t.StateName,
+                                                DateCreated = t.DateCreated,
+                                                FENROTORTin = t.FENROTORTin,
+                                                DateLastPaid = t.DateLastPaid,
+                                                BusinessTypeID = t.BusinessTypeID,
+                                                BusinessOwnshipID = t.BusinessOwnshipID,
+                                                BusinessType = t.BusinessType,
+                                                BusinessOwnship = t.BusinessOwnship
+                                            }).ToListAsync();
+            if (!source.Any())
+            {
+                record.Succeeded = false;
+                record.Message = "Record not found.";
+                record.Data = source;
+                return record;
+            }
+            record.Succeeded = true;
+            record.Message = "Record found.";
+            record.Data = source;
+            return record;
+        }
+        /// <summary>
+        /// The join on TaxAgentTypes is an inner join by merchant code. Payers whose
+        /// AgencyMerchantCode has no agent type row are dropped, and a merchant code with several
+        /// agent type rows repeats each payer once per row. All other joins are left joins, so
+        /// their names come back null when the lookup row is missing.
+        /// </summary>
+        public async Task<Response<IQueryable<TaxAgentQueryResultDto>>> GetTaxAgentQueryResultsOptimizedAsync(string merchantCode, CancellationToken cancellationToken)
+        {
+            Response<IQueryable<TaxAgentQueryResultDto>> record = new();
+
+            var query = await (from payer in _context.TaxPayers
+                               join taxAgentType in _context.TaxAgentTypes on payer.AgencyMerchantCode equals taxAgentType.MerchantCode
+                               join gender in _context.Genders on payer.GenderId equals gender.GenderId into genderGroup
+                               from gender in genderGroup.DefaultIfEmpty()
+                               join businessType in _context.BusinessTypes on payer.BusinessTypeId equals businessType.BusinessTypeId into businessTypeGroup
+                               from businessType in businessTypeGroup.DefaultIfEmpty()
+                               join businessOwnship in _context.BusinessOwnships on payer.BusinessOwnshipId equals businessOwnship.BusinessOwnshipId into businessOwnshipGroup
+                               from businessOwnship in businessOwnshipGroup.DefaultIfEmpty()
+                               join revenueOffice in _context.RevenueOffices on payer.RevenueOfficeId equals revenueOffice.RevenueOfficeId into revenueOfficeGroup
+                               from revenueOffice in revenueOfficeGroup.DefaultIfEmpty()
+                               join state in _context.States on payer.StateId equals state.StateId into stateGroup
+                               from state in stateGroup.DefaultIfEmpty()
+                               join lga in _context.Lgas on payer.LgaId equals lga.LgaId into lgaGroup
+                               from lga in lgaGroup.DefaultIfEmpty()
+                               join assessmentMethod in _context.AssessmentMethods on payer.AssessmentMethodId equals assessmentMethod.AssessmentMethodId into assessmentMethodGroup
+                               from assessmentMethod in assessmentMethodGroup.DefaultIfEmpty()
+                               where payer.AgencyMerchantCode == merchantCode
+                               select new TaxAgentQueryResultDto
+                               {
+                                   UTIN = payer.Utin,
+                                   UIN = payer.UIN,
+                                   Name = payer.OrganisationName,
+                                   Email = payer.Email,
+                                   ContactName = payer.ContactName,
+                                   TypeOfCustomer = taxAgentType.TaxAgentTypeName,
+                                   MetaData = payer.MetaData,
+                                   PhoneNumber = payer.PhoneNumber1,
+                                   TIN = payer.TaxAgentTin,
+                                   RevenueOfficeID = payer.RevenueOfficeId,
+                                   AgencyMerchantCode = payer.AgencyMerchantCode,
+                                   DateCreated = payer.DateCreated,
+                                   GenderId = payer.GenderId,
+                                   GenderName = gender.GenderName,
+                                   BusinessTypeID = payer.BusinessTypeId,
+                                   BusinessTypeName = businessType.BusinessType1,
+                                   BusinessOwnshipID = payer.BusinessOwnshipId,
+                                   BusinessOwnshipName = businessOwnship.BusinessOwnershipName,
+                                   RevenueOfficeName = revenueOffice.RevenueOfficeName,
+                                   LgaId = payer.LgaId,
+                                   LgaName = lga.LgaName,
+                                   StateId = payer.StateId,
+                                   StateName = state.StateName,
+                                   Nin = payer.Nin,
+                                   DOB = payer.Dob,
+                                   AssessmentMethodId = payer.AssessmentMethodId,
+                                   AssessmentMethodName = assessmentMethod.AssessmentMethodName,
+                               }).ToListAsync(cancellationToken);
+
+            // The rows are already materialised, so AsQueryable only wraps the list. Any further
+            // operators the caller applies run in memory, not in SQL. Data is an empty queryable,
+            // never null, when nothing matches.
+            if (!query.Any())
+            {
+                record.Succeeded = false;
+                record.Message = "Record not found.";
+                record.Data = query.AsQueryable();
+                return record;
+            }
+
+            record.Succeeded = true;
+            record.Message = "Record found.";
+            record.Data = query.AsQueryable();
+            return record;
+        }
+
+        /// <summary>
+        /// Builds the adhoc payers as a deferred query. The inner join on Lgas drops adhoc
+        /// registrations whose LgaId has no Lga row. RegTypeCode "AD" and PayerType "Adhoc" mark
+        /// the origin, and revenue office, creation date and reference number are always null.
+        /// </summary>
+        private IQueryable<PayerDto> FetchAdhocPayers(string merchantCode)
+        {
+            // Nothing executes inside this block. Database errors surface when the caller
+            // enumerates the returned query, outside this catch.
+            try
+            {
+                return from ah in _context.AdhocRegs
+                       join lga in _context.Lgas on ah.LgaId equals lga.LgaId
+                       where ah.MerchantCode == merchantCode
+                       select new PayerDto
+                       {
+                           PayerName = ah.PayerName,
+                           PayerUtin = ah.STIN,
+                           Address = ah.Address,
+                           Email = ah.Email,
+                           FENROTORTin = ah.JTBTIN,
+                           TelephoneNumber = ah.PhoneNumber,
+                           MerchantCode = ah.MerchantCode,
+                           StateId = ah.StateId,
+                           TownID = null,
+                           LgaId = ah.LgaId,
+                           LgaName = lga.LgaName,
+                           PayerType = "Adhoc",
+                           IsPramary = false,
+                           IsParent = false,
+                           StaffNumber = null,
+                           CACNumber = ah.RegistrationNumber,
+                           RegTypeCode = "AD",
+                           RevenueOfficeID = null,
+                           RevenueOfficeName = null,
+                           DateCreated = null,
+                           TaxAgentReferenceNumber = null,
+                           BusinessTypeID = ah.BusinessTypeId,
+                           BusinessOwnshipId = ah.BusinessOwnshipID,
+                           ContactName = ah.ContactName,
+
+                       };
+            }
+            catch (Exception ex)
+            {
+                Infrastructure.Shared.Helpers.ExceptionExtensions.Output(ex);
+                // On an exception while building the query, callers get an empty sequence rather
+                // than null.
+                return Enumerable.Empty<PayerDto>().AsQueryable();
+            }
+        }
+
+        /// <summary>
+        /// Returns tax agents for a merchant as an unexecuted query wrapped in a Response.
+        /// </summary>
+        public Response<IQueryable<PayerDto>> FetchTaxAgentsByMerchantCode(string? merchantCode)
+        {
+            Response<IQueryable<PayerDto>> result = new();
+            // A null merchantCode falls back to the configured merchant.
+            merchantCode = merchantCode ?? _appSettings.MerchantCode;
+            IQueryable<PayerDto> payers = FetchTaxAgents(merchantCode);
+            // Any() runs the query to set Succeeded. Data is the same unexecuted IQueryable, so
+            // the caller's enumeration runs it again and can see different rows.
+            result.Succeeded = payers.Any();
+            result.Message = result.Succeeded == true ? "Record found." : "Record not found.";
+            result.Data = payers;
+            return result;
+        }
+        public async Task<Response<List<TaxAgents>>> GetTaxAgentsByMerchantAndAgencyCodeAsync(string merchantCode, string agencyCode)
+        {
+            Response<List<TaxAgents>> record = new();
+            // The procedure returns every agent for merchantCode, and the agencyCode filter runs
+            // in memory afterwards. That comparison is ordinal and case-sensitive. A null
+            // agencyCode matches only rows whose AgencyMerchantCode is null.
+            List<TaxAgents> source = await (from t in await _context.Database.GetDbConnection()
+                       .QueryAsync<TaxAgents>("FetchTaxAgentUTINList", new
+                       {
+                           merchantCode = merchantCode
+                       }, commandType: CommandType.StoredProcedure)
+                                            where t.AgencyMerchantCode == agencyCode
+                                            select new TaxAgents
+                                            {
+                                                UTIN = t.UTIN,
+                                                UIN = t.UIN,
+                                                Name = t.Name,
+                                                Email = t.Email,
+                                                ContactName = t.ContactName,
+                                                TypeOfCustomer = t.TypeOfCustomer,
+                                                MetaData = t.MetaData,
+                                                PhoneNumber = t.PhoneNumber,
+                                                TIN = t.TIN,
+                                                RevenueOfficeID = t.RevenueOfficeID,
+                                                RevenueOfficeName = t.RevenueOfficeName,
+                                                AgencyMerchantCode = t.AgencyMerchantCode,
+                                                LgaId = t.LgaId,
+                                                LgaName = t.LgaName,
+                                                StateId = t.StateId,
+                                                StateName = t.StateName,
+                                                DateCreated = t.DateCreated,
+                                                FENROTORTin = t.FENROTORTin,
+                                                DateLastPaid = t.DateLastPaid,
+                                                BusinessTypeID = t.BusinessTypeID,
+                                                BusinessOwnshipID = t.BusinessOwnshipID,
+                                                BusinessType = t.BusinessType,
+                                                BusinessOwnship = t.BusinessOwnship
+                                            }).ToListAsync();
+            if (!source.Any())
+            {
+                record.Succeeded = false;
+                record.Message = "Record not found.";
+                record.Data = source;
+                return record;
+            }
+            record.Succeeded = true;
+            record.Message = "Record found.";
+            record.Data = source;
+            return record;
+        }
+        public async Task<Response<List<TaxPayers>>> GetTaxPayersByMerchantCodeAsync(string merchantCode, bool? filterHighNetWorthIndividuals = false)
+        {
+            Response<List<TaxPayers>> record = new();
+            // Selects organisations only, tagged "CO". The query stays deferred until one of the
+            // two branches below runs it.
+            var query = from t in _context.TaxPayerOrganisations
+                        where t.MerchantCode == merchantCode
+                        select new TaxPayers
+                        {
+                            MerchantCode = t.MerchantCode,
+                            PayerName = t.OrganisationName,
+                            PayerUTIN = t.Utin,
+                            RevenueOfficeName = t.RevenueOfficeName,
+                            RevenueOfficeId = t.RevenueOfficeId,
+                            CreatedDate = t.CreatedDate,
+                            Email = t.Email,
+                            FENROTORTin = t.FenrotorTin,
+                            TelephoneNo = t.TelephoneNo,
+                            StateId = t.StateId,
+                            TownId = t.TownId,
+                            LgaId = t.LgaId,
+                            RegistrationNumber = t.CACRegistrationNo,
+                            RegistrationTypeCode = "CO"
+                        };
+
+            // Null and false both take the organisation-only path. Only true adds high net worth
+            // individuals.
+            if (filterHighNetWorthIndividuals != null && (filterHighNetWorthIndividuals ?? false) == true)
+            {
+                // PayerName joins the parts with single spaces and skips a null middle name: "A B
+                // C" with a middle name, "A C" without one. An empty-string middle name is not
+                // null, so it leaves two spaces between first and last name.
+                var highNetWorthIndividualsPayers = from t in _context.HighNetWorthIndividuals
+                                                    where t.MerchantCode == merchantCode
+                                                    select new TaxPayers
+                                                    {
+                                                        MerchantCode = t.MerchantCode,
+                                                        PayerName = t.FirstName + " " + (t.MiddleName != null ? t.MiddleName + " " : "") + t.LastName,
+                                                        FirstName = t.FirstName,
+                                                        MiddleName = t.MiddleName,
+                                                        LastName = t.LastName,
+                                                        PayerUTIN = t.Utin,
+                                                        RevenueOfficeName = t.RevenueOfficeName,
+                                                        RevenueOfficeId = t.RevenueOfficeId,
+                                                        CreatedDate = t.CreatedDate,
+                                                        Email = t.Email,
+                                                        FENROTORTin = t.FenrotorTin,
+                                                        TelephoneNo = t.TelephoneNo,
+                                                        StateId = t.StateId,
+                                                        TownId = t.TownId,
+                                                        LgaId = t.LgaId,
+                                                        IdentityNo = t.IndentityNo,
+                                                        GenderId = t.GenderId,
+                                                        OccupationId = t.OccupationId,
+                                                        MaritalStatusId = t.MaritalStatusId,
+                                                        Title = t.Title,
+                                                        RegistrationTypeCode = "PA"
+                                                    };
+
+                // Concat keeps duplicates and is run as one query. RegistrationTypeCode "PA" or
+                // "CO" tells individuals and organisations apart.
+                List<TaxPayers> filteredIndividualPayers = await (highNetWorthIndividualsPayers.Concat(query)).ToListAsync();
+                if (!filteredIndividualPayers.Any())
+                {
+                    record.Succeeded = false;
+                    record.Message = "Record not found.";
+                    record.Data = filteredIndividualPayers;
+                    return record;
+                }
+                record.Succeeded = true;
+                record.Message = "Record found.";
+                record.Data = filteredIndividualPayers;
+                return record;
+            }
+
+            List<TaxPayers> payers = await query.ToListAsync();
+            if (!payers.Any())
+            {
+                record.Succeeded = false;
+                record.Message = "Record not found.";
+                record.Data = payers;
+                return record;
+            }
+            record.Succeeded = true;
+            record.Message = "Record found.";
+            record.Data = payers;
+            return record;
+        }
+        /// <summary>
+        /// An empty revenueOffices list means no office filter, and every agent of the merchant is
+        /// returned. A null list throws at Any().
+        /// </summary>
+        public async Task<Response<List<TaxAgentViewModel>>> GetAgentListAsync(string merchantCode, List<long> revenueOffices)
+        {
+            Response<List<TaxAgentViewModel>> record = new();
+            if (revenueOffices.Any())
+            {
+                // Contains over the in-memory id list becomes an SQL IN over the given office ids.
+                List<TaxAgentViewModel> ta = await _context.TaxAgents
+                                       .Where(t => t.MerchantCode == merchantCode && revenueOffices.Contains((long)t.RevenueOfficeId))
+                                       .Select(t =>
+                                       new TaxAgentViewModel
+                                       {
+                                           MerchantCode = t.MerchantCode,
+                                           RevenueOfficeName = t.RevenueOfficeName,
+                                           RevenueOfficeId = (long)t.RevenueOfficeId,
+                                       }).ToListAsync();
+                if (!ta.Any())
+                {
+                    record.Succeeded = false;
+                    record.Message = "Record not found.";
+                    record.Data = ta;
+                    return record;
+                }
+                record.Succeeded = true;
+                record.Message = "Record found.";
+                record.Data = ta;
+                return record;
+            }
+            else
+            {
+                List<TaxAgentViewModel> ta = await _context.TaxAgents
+                                       .Where(t => t.MerchantCode == merchantCode)
+                                       .Select(t =>
+                                       new TaxAgentViewModel
+                                       {
+                                           MerchantCode = t.MerchantCode,
+                                           RevenueOfficeName = t.RevenueOfficeName,
+                                           RevenueOfficeId = (long)t.RevenueOfficeId,
+                                       }).ToListAsync();
+                // In this branch Succeeded follows Any(), giving the same outcome as the explicit
+                // checks in the filtered branch.
+                record.Succeeded = ta.Any();
+                record.Message = (record.Succeeded == true) ? "Record found." : "Record not found.";
+                record.Data = ta;
+                return record;
+            }
+        }
+        /// <summary>
+        /// Looks up registration details for many agents in one procedure call, then pairs each
+        /// request with its matching rows. The order of the requests is kept in the result.
+        /// </summary>
+        public List<RegResponse<FetchAgent>> FetchMultipleAgentInformation(List<Fetchinfo> request)
+        {
+            List<RegResponse<FetchAgent>> response = new();
+            List<FetchAgent> agents = new();
+            DataSet results = new();
+            DateTime? regDate = default;
+            int? defaultIntValue = default;
+
+            DataTable tableVariable = CollectionHelper.ConvertToDataTable(request);
+            using (IDbConnection connection = _dapper.GetDbconnection(_appSettings.DefaultConnection))
+            {
+                // Only the connection string is taken from the Dapper connection. A separate
+                // SqlClient connection runs the command, and both are disposed when their using
+                // blocks end.
+                using (var sqlCon = new Microsoft.Data.SqlClient.SqlConnection(connection.ConnectionString))
+                {
+                    sqlCon.Open();
+                    using (Microsoft.Data.SqlClient.SqlCommand cmd = new("fetchInfoUtin", sqlCon))
+                    {
+                        cmd.CommandType = CommandType.StoredProcedure;
+                        // SQL Server binds table-valued parameter columns by position. The column
+                        // order CollectionHelper produces from Fetchinfo must therefore match the
+                        // procedure's table type column for column.
+                        cmd.Parameters.Add(new Microsoft.Data.SqlClient.SqlParameter("@UtinTable", SqlDbType.Structured) { Value = tableVariable });
+                        cmd.Parameters.Add(new Microsoft.Data.SqlClient.SqlParameter("@type", SqlDbType.VarChar) { Value = "AG" });
+                        // Zero removes the command timeout, so a slow procedure blocks this thread
+                        // until it finishes.
+                        cmd.CommandTimeout = 0;
+                        using (Microsoft.Data.SqlClient.SqlDataAdapter da = new(cmd))
+                        {
+                            da.Fill(results);
+                        }
+                    }
+                }
+
+                // Agent rows are read from the second result set only; the first is never used. If
+                // there are fewer than two tables, or the second is empty, agents stays empty and
+                // every request comes back with Source "->None".
+                if (results.Tables.Count > 1 && results.Tables[1].Rows.Count > 0)
+                {
+                    // Blank RegistrationDate and blank numeric ID columns become null. DateCreated
+                    // has no blank check, so an empty or unparsable value throws and ends the
+                    // whole batch. Convert.ToDateTime and Convert.ToInt32 parse strings with the
+                    // current culture. For example, "15" becomes 15, "" becomes null, and "abc"
+                    // throws FormatException. CPEmail is read from the same Email column as Email.
+                    agents = results.Tables[1].AsEnumerable().Select(row => new FetchAgent
+                    {
+                        TaxAgentReferenceNumber = row["TaxAgentReferenceNumber"].ObjectToString(),
+                        OrganizationName = row["OrganizationName"].ObjectToString(),
+                        TaxAgentTIN = row["TaxAgentTIN"].ObjectToString(),
+                        RegistrationNumber = row["RegistrationNumber"].ObjectToString(),
+                        RegistrationDate = string.IsNullOrWhiteSpace(row["RegistrationDate"].ObjectToString()) ? (DateTime?)null : Convert.ToDateTime(row["RegistrationDate"].ObjectToString()),
+                        MerchantCode = row["MerchantCode"].ObjectToString(),
+                        LandLine = row["LandLine"].ObjectToString(),
+                        MobileLine = row["MobileLine"].ObjectToString(),
+                        Email = row["Email"].ObjectToString(),
+                        Datecreated = Convert.ToDateTime(row["DateCreated"].ObjectToString()),
+                        BusinessOwnshipID = string.IsNullOrWhiteSpace(row["BusinessOwnshipID"].ObjectToString()) ? defaultIntValue : Convert.ToInt32(row["BusinessOwnshipID"].ObjectToString()),
+                        BusinessOwnshipName = row["BusinessOwnshipName"].ObjectToString(),
+                        BusinessTypeName = row["BusinessTypeName"].ObjectToString(),
+                        BusinessTypeID = string.IsNullOrWhiteSpace(row["BusinessTypeID"].ToString()) ? defaultIntValue : Convert.ToInt32(row["BusinessTypeID"].ObjectToString()),
+                        BusinessClassId = row["BusinessClassId"].ObjectToString(),
+                        BusinessClassName = row["BusinessClassName"].ObjectToString(),
+                        Name = row["Name"].ObjectToString(),
+                        Designation = row["Designation"].ObjectToString(),
+                        CPEmail = row["Email"].ObjectToString(),
+                        Phone = row["Phone"].ObjectToString(),
+                        AltPhone = row["AltPhone"].ObjectToString(),
+                        Address1 = row["Address1"].ObjectToString(),
+                        Address2 = row["Address2"].ObjectToString(),
+                        City = row["City"].ObjectToString(),
+                        LgaID = string.IsNullOrWhiteSpace(row["LgaID"].ObjectToString()) ? defaultIntValue : Convert.ToInt32(row["LgaID"].ObjectToString()),
+                        LgaName = row["LgaName"].ObjectToString(),
+                        StateName = row["StateName"].ObjectToString(),
+                        StateCode = row["StateCode"].ObjectToString(),
+                        CountryName = row["CountryName"].ObjectToString(),
+                        Capital = row["Capital"].ObjectToString(),
+                        CountryCode = row["CountryCode"].ObjectToString(),
+                        ChannelCode = row["ChannelCode"].ObjectToString(),
+                        StatusCode = row["StatusCode"].ObjectToString(),
+                        StatusMessage = row["StatusMessage"].ObjectToString(),
+                        ChannelName = row["ChannelName"].ObjectToString(),
+                        BranchName = row["BranchName"].ObjectToString(),
+                        RevenueOfficeID = string.IsNullOrWhiteSpace(row["RevenueOfficeID"].ObjectToString()) ? defaultIntValue : Convert.ToInt32(row["RevenueOfficeID"].ObjectToString()),
+                        RevenueOfficeName = row["RevenueOfficeName"].ObjectToString(),
+                    }).ToList();
+                }
+            }
+            // Left outer join of requests to agents. Every request yields at least one response,
+            // and a request that matches several agent rows yields one response per match.
+            // Merchant codes are compared case-insensitively, so "ABC" meets "abc", but the
+            // request UTIN must equal the agent's TaxAgentTIN exactly. A null MerchantCode on
+            // either side throws in ToLowerInvariant. An unmatched request gets an empty
+            // FetchAgent and Source "->None".
+            return request.GroupJoin(
+                              agents,
+                              req => new { MerchantCode = req.MerchantCode.ToLowerInvariant(), UTIN = req.UTIN },
+                              agent => new { MerchantCode = agent.MerchantCode.ToLowerInvariant(), UTIN = agent.TaxAgentTIN },
+                              (req, agentGroup) => new { req, agentGroup }
+                          )
+                          .SelectMany(
+                              a => a.agentGroup.DefaultIfEmpty(),
+                              (a, agent) => new RegResponse<FetchAgent>
+                              {
+                                  MerchantCode = a.req.MerchantCode,
+                                  Utin = a.req.UTIN,
+                                  RevenueOfficeID = a.req.RevenueOfficeID,
+                                  RevenueOfficeName = a.req.RevenueOfficeName,
+                                  UIN = a.req.UIN,
+                                  MetaData = a.req.MetaData,
+                                  CustomerTypeName = a.req.CustomerTypeName,
+                                  CustomerTypeID = a.req.CustomerTypeID,
+                                  Data = agent ?? new FetchAgent(),
+                                  Source = agent == null ? "->None" : "->API"
+                              })?.ToList();
+        }
+
+        /// <summary>
+        /// Loads registration details for one agent. The data set is filled synchronously, and only
+        /// the row mapping runs on the thread pool.
+        /// </summary>
+        public async Task<List<RegResponse<RegistrationPullResponseAgent>>> FetchAgentInformationAsync(Fetchinfo request)
+        {
+            DataSet results = new();
+            DateTime? regDate = default;
+            int? defaultIntValue = default;
+            using (IDbConnection connection = _dapper.GetDbconnection(_appSettings.DefaultConnection))
+            {
+                using (var sqlCon = new Microsoft.Data.SqlClient.SqlConnection(connection.ConnectionString))
+                {
+                    sqlCon.Open();
+                    using (Microsoft.Data.SqlClient.SqlCommand cmd = new("FetchInfoUtinAgent", sqlCon))
+                    {
+                        cmd.CommandType = CommandType.StoredProcedure;
+                        cmd.Parameters.Add(new Microsoft.Data.SqlClient.SqlParameter("@uti", SqlDbType.VarChar) { Value = request.UTIN });
+                        cmd.Parameters.Add(new Microsoft.Data.SqlClient.SqlParameter("@merchantCode", SqlDbType.VarChar) { Value = request.MerchantCode });
+                        // No timeout: the call waits for the procedure however long it runs.
+                        cmd.CommandTimeout = 0;
+                        using (Microsoft.Data.SqlClient.SqlDataAdapter da = new(cmd))
+                        {
+                            da.Fill(results);
+                        }
+                    }
+                }
+            }
+            return await Task.Run(async () =>
+           {
+               List<RegResponse<RegistrationPullResponseAgent>> responses = new();
+               // Each row of the second result set becomes one response carrying the request's
+               // identity fields and Source "->API". When there are no rows the list is empty;
+               // unlike the batch lookup, no "->None" entry is produced.
+               if (results.Tables.Count > 1 && results.Tables[1].Rows.Count > 0)
+               {
+                   // Same column rules as the batch lookup. DateCreated must be a parsable date,
+                   // and blank ID columns become null.
+                   responses = results.Tables[1].AsEnumerable().Select(row => new RegResponse<RegistrationPullResponseAgent>
+                   {
+                       MerchantCode = request.MerchantCode,
+                       Utin = request.UTIN,
+                       RevenueOfficeID = request.RevenueOfficeID,
+                       RevenueOfficeName = request.RevenueOfficeName,
+                       UIN = request.UIN,
+                       MetaData = request.MetaData,
+                       CustomerTypeName = request.CustomerTypeName,
+                       CustomerTypeID = request.CustomerTypeID,
+                       Source = "->API",
+                       Data = new RegistrationPullResponseAgent
+                       {
+                           TaxAgentReferenceNumber = row["TaxAgentReferenceNumber"].ObjectToString(),
+                           OrganizationName = row["OrganizationName"].ObjectToString(),
+                           TaxAgentTIN = row["TaxAgentTIN"].ObjectToString(),
+                           RegistrationNumber = row["RegistrationNumber"].ObjectToString(),
+                           RegistrationDate = string.IsNullOrWhiteSpace(row["RegistrationDate"].ObjectToString()) ? (DateTime?)null : Convert.ToDateTime(row["RegistrationDate"].ObjectToString()),
+                           MerchantCode = row["MerchantCode"].ObjectToString(),
+                           LandLine = row["LandLine"].ObjectToString(),
+                           MobileLine = row["MobileLine"].ObjectToString(),
+                           Email = row["Email"].ObjectToString(),
+                           Datecreated = Convert.ToDateTime(row["DateCreated"].ObjectToString()),
+                           BusinessOwnshipID = string.IsNullOrWhiteSpace(row["BusinessOwnshipID"].ObjectToString()) ? defaultIntValue : Convert.ToInt32(row["BusinessOwnshipID"].ObjectToString()),
+                           BusinessOwnshipName = row["BusinessOwnshipName"].ObjectToString(),
+                           BusinessTypeName = row["BusinessTypeName"].ObjectToString(),
+                           BusinessTypeID = string.IsNullOrWhiteSpace(row["BusinessTypeID"].ToString()) ? defaultIntValue : Convert.ToInt32(row["BusinessTypeID"].ObjectToString()),
+                           BusinessClassId = row["BusinessClassId"].ObjectToString(),
+                           BusinessClassName = row["BusinessClassName"].ObjectToString(),
+                           Name = row["Name"].ObjectToString(),
+                           Designation = row["Designation"].ObjectToString(),
+                           CPEmail = row["Email"].ObjectToString(),
+                           Phone = row["Phone"].ObjectToString(),
+                           AltPhone = row["AltPhone"].ObjectToString(),
+                           Address1 = row["Address1"].ObjectToString(),
+                           Address2 = row["Address2"].ObjectToString(),
+                           City = row["City"].ObjectToString(),
+                           LgaID = string.IsNullOrWhiteSpace(row["LgaID"].ObjectToString()) ? defaultIntValue : Convert.ToInt32(row["LgaID"].ObjectToString()),
+                           LgaName = row["LgaName"].ObjectToString(),
+                           StateName = row["StateName"].ObjectToString(),
+                           StateCode = row["StateCode"].ObjectToString(),
+                           CountryName = row["CountryName"].ObjectToString(),
+                           Capital = row["Capital"].ObjectToString(),
+                           CountryCode = row["CountryCode"].ObjectToString(),
+                           ChannelCode = row["ChannelCode"].ObjectToString(),
+                           StatusCode = row["StatusCode"].ObjectToString(),
+                           StatusMessage = row["StatusMessage"].ObjectToString(),
+                           ChannelName = row["ChannelName"].ObjectToString(),
+                           BranchName = row["BranchName"].ObjectToString(),
+                           RevenueOfficeID = string.IsNullOrWhiteSpace(row["RevenueOfficeID"].ObjectToString()) ? defaultIntValue : Convert.ToInt32(row["RevenueOfficeID"].ObjectToString()),
+                           RevenueOfficeName = row["RevenueOfficeName"].ObjectToString(),
+                       }
+                   }).ToList();
+               }
+               return responses;
+           });
+        }
+    }
+}
