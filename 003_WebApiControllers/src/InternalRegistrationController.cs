@@ -1,6 +1,6 @@
 using Application;
 using Application.Dtos;
-using Application.Dtos.InternalPayersDto;
+using static Application.Dtos.InternalPayersDto;
 using Application.Interfaces;
 using DevExtreme.AspNet.Data;
 using Infrastructure.Shared.Helpers;

@@ -28,5 +28,6 @@ namespace Application.Dtos
         public string? UnFlaggedRequestApprovedBy { get; set; }
         public DateTime? UnFlaggedRequestApprovedDate { get; set; }
         public bool? IsUnFlaggedApproved { get; set; }
+        public string TaxpayerId { get; set; }
     }
 }

@@ -1,4 +1,3 @@
-using Application.Common.Extentions.FileExtentions;
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json;
 using System;
@@ -23,6 +22,7 @@ namespace Application.Dtos
         {
             public string Utin { get; set; }
             public string MerchantCode { get; set; }
+            public string PayerIdentity { get; set; }
         }
 
         /// <summary>
@@ -43,6 +43,39 @@ namespace Application.Dtos
             public bool IsSuccessful => StatusCode == "00";
 
             public RegistrationInfoObject ResponseObject { get; set; }
+            public string TaxPayerReferenceNumber { get; set; }
+            public string TaxAgentReferenceNumber { get; set; }
+            public string PayerUtin { get; set; }
+            public string CourtesyTitle { get; set; }
+            public string Surname { get; set; }
+            public string FirstName { get; set; }
+            public string OtherName { get; set; }
+            public DateTime DateofBirth { get; set; }
+            public int? GenderId { get; set; }
+            public string GenderType { get; set; }
+            public int? MaritalStatusId { get; set; }
+            public string MaritalStatusType { get; set; }
+            public string Occupation { get; set; }
+            public string Email { get; set; }
+            public string PhoneNo { get; set; }
+            public string PhoneNo2 { get; set; }
+            public DateTime DateCreated { get; set; }
+            public string Address1 { get; set; }
+            public string Address2 { get; set; }
+            public string City { get; set; }
+            public int? LgaID { get; set; }
+            public string LgaName { get; set; }
+            public int? StateID { get; set; }
+            public string StateName { get; set; }
+            public string StateCode { get; set; }
+            public string CountryCode { get; set; }
+            public string CountryName { get; set; }
+            public string Capital { get; set; }
+            public string ChannelCode { get; set; }
+            public string ChannelName { get; set; }
+            public int? RevenueOfficeID { get; set; }
+            public string RevenueOfficeName { get; set; }
+            public IEnumerable<object> TaxPayerStreams { get; set; }
         }
 
         public class RegistrationInfoObject
@@ -124,6 +157,23 @@ namespace Application.Dtos
             public long BusinessClassId { get; set; }
             public string LgaName { get; set; }
             public long LgaId { get; set; }
+            public string UIN { get; set; }
+            public string TIN { get; set; }
+            public string FENROTORTin { get; set; }
+            public string ContactName { get; set; }
+            public string Email { get; set; }
+            public string TypeOfCustomer { get; set; }
+            public string MetaData { get; set; }
+            public string AgencyMerchantCode { get; set; }
+            public int? RevenueOfficeID { get; set; }
+            public string RevenueOfficeName { get; set; }
+            public long StateId { get; set; }
+            public string StateName { get; set; }
+            public int? BusinessTypeID { get; set; }
+            public int? BusinessOwnshipID { get; set; }
+            public string BusinessOwnship { get; set; }
+            public DateTime? DateCreated { get; set; }
+            public DateTime? DateLastPaid { get; set; }
         }
 
 
@@ -143,6 +193,21 @@ namespace Application.Dtos
             public string Address { get; set; }
             public string Phone { get; set; }
             public string Email { get; set; }
+            public string TaxpayerId { get; set; }
+            public string MerchantCode { get; set; }
+            public string FENROTORTin { get; set; }
+            public string RegistrationNumber { get; set; }
+            public string RegistrationTypeCode { get; set; }
+            public string IdentityNo { get; set; }
+            public int? GenderId { get; set; }
+            public int? MaritalStatusId { get; set; }
+            public int? OccupationId { get; set; }
+            public int? StateId { get; set; }
+            public int? LgaId { get; set; }
+            public int? TownId { get; set; }
+            public int? RevenueOfficeId { get; set; }
+            public string RevenueOfficeName { get; set; }
+            public DateTime? CreatedDate { get; set; }
         }
         /// <summary>
         /// RevenueOffices is not initialised and stays null until assigned.
@@ -195,6 +260,9 @@ namespace Application.Dtos
 
             [JsonPropertyName("TaxAgentUtin")]
             public string TaxAgentUtin { get; set; }
+            public string MerchantCode { get; set; }
+            public long RevenueOfficeId { get; set; }
+            public string RevenueOfficeName { get; set; }
         }
 
         /// <summary>
@@ -205,6 +273,12 @@ namespace Application.Dtos
         {
             public string UTIN { get; set; }
             public string MerchantCode { get; set; }
+            public string UIN { get; set; }
+            public string MetaData { get; set; }
+            public int? CustomerTypeID { get; set; }
+            public string CustomerTypeName { get; set; }
+            public int? RevenueOfficeID { get; set; }
+            public string RevenueOfficeName { get; set; }
         }
         /// <summary>
         /// The Utin key is fixed for Newtonsoft.Json only. This is the same shape as PayerUtinDto.
@@ -231,6 +305,26 @@ namespace Application.Dtos
             /// </summary>
             public object ReferenceNumber { get; set; }
             public T ResponseObject { get; set; }
+            public string UIN { get; set; }
+            public string MetaData { get; set; }
+            public int? CustomerTypeID { get; set; }
+            public string CustomerTypeName { get; set; }
+            public int? RevenueOfficeID { get; set; }
+            public string RevenueOfficeName { get; set; }
+            public string Source { get; set; }
+            public bool Succeeded { get; set; }
+            public T Data { get; set; }
+            public string BankName { get; set; }
+            public string BankAccount { get; set; }
+            public string BankName1 { get; set; }
+            public string BankAccount1 { get; set; }
+            public string BankName2 { get; set; }
+            public string BankAccount2 { get; set; }
+            public string BankName3 { get; set; }
+            public string BankAccount3 { get; set; }
+            public string TransactionInfo { get; set; }
+            public string LoanInfo { get; set; }
+            public NewData newData { get; set; }
         }
 
         /// <summary>
@@ -492,6 +586,58 @@ namespace Application.Dtos
             public string ChannelName { get; set; }
 
             public string RevenueOfficeName { get; set; }
+            public string StatusCode { get; set; }
+            public string StatusMessage { get; set; }
+            public string ReferenceNumber { get; set; }
+            public string UniqueTransId { get; set; }
+            public string ClassificationId { get; set; }
+            public string TaxpayerType { get; set; }
+            public string TinNumber { get; set; }
+            public string BranchCode { get; set; }
+            public string TaxOfficeCode { get; set; }
+            public string ResidentTownshipCode { get; set; }
+            public int? SubTownshipId { get; set; }
+            public int? TaxpayerRevenueOfficeId { get; set; }
+            public int? HeadOfficeRevenueOfficeId { get; set; }
+            public string ParentTinNumber { get; set; }
+            public string ParentTaxpayerType { get; set; }
+            public string TaxpayerName_EN { get; set; }
+            public string TaxpayerName_MM { get; set; }
+            public DateTime? BusinessStartDate { get; set; }
+            public DateTime? BusinessEndDate { get; set; }
+            public string BirthRegistrationCardNumber { get; set; }
+            public string EmployerName_EN { get; set; }
+            public string EmployerName_MM { get; set; }
+            public string NormalizedEmployerName_EN { get; set; }
+            public string EmployerEmailAddress { get; set; }
+            public string EmployerOfficeContactPhone { get; set; }
+            public string EmployerContactPerson { get; set; }
+            public string OwnerName_EN { get; set; }
+            public string OwnerName_MM { get; set; }
+            public string NormalizedOwnerName_EN { get; set; }
+            public string OwnerEmailAddress { get; set; }
+            public string OwnerPhoneNumber { get; set; }
+            public string OwnerResidentPhoneNumber { get; set; }
+            public string OwnerOfficeContactPerson { get; set; }
+            public string OwnerOfficeContactPhoneNumber { get; set; }
+            public string EmployeeName_MM { get; set; }
+            public string EmployeeFatherName_MM { get; set; }
+            public string EmployeeNormalizedName_EN { get; set; }
+            public string EmployeeNationalRegistrationCardNumber { get; set; }
+            public DateTime? EmployeeBirthdate { get; set; }
+            public string EmployeeEmailAddress { get; set; }
+            public string EmployeePhNumber { get; set; }
+            public string EmployeePosition { get; set; }
+            public int? PositionId { get; set; }
+            public string EmployeeECIStatus { get; set; }
+            public string EmployeeBankName { get; set; }
+            public string EmployeeBankAccount { get; set; }
+            public string EmployeeBankName1 { get; set; }
+            public string EmployeeBankAccount1 { get; set; }
+            public string EmployeeBankName2 { get; set; }
+            public string EmployeeBankAccount2 { get; set; }
+            public string EmployeeBankName3 { get; set; }
+            public string EmployeeBankAccount3 { get; set; }
         }
         /// <summary>
         /// Lower-case property names are written verbatim as JSON keys unless a naming policy is
@@ -586,5 +732,20 @@ namespace Application.Dtos
         }
 
 
+        /// <summary>
+        /// Transaction details attached to a registration lookup response.
+        /// </summary>
+        public class NewData
+        {
+            public string Lsd { get; set; }
+            public string UniqueTransId { get; set; }
+            public string SelectionId { get; set; }
+            public string StepNo { get; set; }
+            public string Section { get; set; }
+            public string SmapId { get; set; }
+            public string TransactionDate { get; set; }
+            public string RegDate { get; set; }
+            public string TaxAgentType { get; set; }
+        }
     }
 }

@@ -1,6 +1,7 @@
 using Application.Interfaces;
 using Domain.Common;
 using Domain.Entities;
+using Domain.Entities.Assessment;
 using Domain.Entities.TaxAgents;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.ChangeTracking;
@@ -17,6 +18,8 @@ namespace Infrastructure.Persistence.Contexts
     {
         private readonly IDateTimeService _dateTime;
         private IDbContextTransaction? _currentTransaction;
+        private bool _auditEnabled = true;
+        private readonly HashSet<string> _issuedTaxPayerPks = new HashSet<string>();
 
         public ApplicationDbContext(DbContextOptions<ApplicationDbContext> options, IDateTimeService dateTime) : base(options)
         {
@@ -63,6 +66,20 @@ namespace Infrastructure.Persistence.Contexts
         public DbSet<BusinessTypeClass> BusinessTypeClass { get; set; }
         public DbSet<OtpCode> OtpCodes { get; set; }
         public DbSet<DelistedEmployeeRecord> DelistedEmployeeRecords { get; set; }
+        public DbSet<TaxPayerOrganisation> TaxPayerOrganisations { get; set; }
+        public DbSet<HighNetWorthIndividual> HighNetWorthIndividuals { get; set; }
+        public DbSet<AgentContact> AgentContacts { get; set; }
+        public DbSet<TaxAgentRegistrationRequest> TaxAgentRegistrationRequests { get; set; }
+        public DbSet<TaxAgentMergerEntity> TaxpayerMergers { get; set; }
+        public DbSet<PaymentAccount> PaymentAccounts { get; set; }
+        public DbSet<DemandNoticeDetail> DemandNoticeDetails { get; set; }
+        public DbSet<Assessment> Assessments { get; set; }
+        public DbSet<CustomerMandate> CustomerMandates { get; set; }
+        public DbSet<TaxAgentType> TaxAgentTypes { get; set; }
+        public DbSet<AssessmentMethod> AssessmentMethods { get; set; }
+        public DbSet<Domain.Entities.File> FilesRepository { get; set; }
+        public DbSet<DocumentReupload> DocumentReuploads { get; set; }
+        public DbSet<Director> Director { get; set; }
 
 
 
@@ -85,6 +102,10 @@ namespace Infrastructure.Persistence.Contexts
         }
         private void OnBeforeSaveChanges(string? userId)
         {
+            // DisableAudit switches the whole hook off: no stamping and no Audit rows until
+            // EnableAudit.
+            if (!_auditEnabled)
+                return;
 
             // Changes are detected first so that entry states reflect property edits made since
             // the last save.
@@ -195,6 +216,25 @@ namespace Infrastructure.Persistence.Contexts
                 o.TownID,
                 o.LgaId
             });
+
+            // Taxpayer keys are issued on the client when a row is added, so the key can be used
+            // for the address and telephone rows before the save.
+            builder.Entity<Taxpayer>().Property(o => o.TaxPayerReferenceNumber)
+                .HasValueGenerator<TaxPayerPkValueGenerator>();
+
+            // Contact persons belong to a tax agent through the agent's reference number, so that
+            // number is an alternate key and is issued on the client when an agent is added
+            // without one.
+            builder.Entity<TaxAgent>().HasMany(o => o.ContactPersons).WithOne()
+                .HasForeignKey(o => o.TaxAgentReferenceNumber)
+                .HasPrincipalKey(o => o.TaxAgentReferenceNumber);
+            builder.Entity<TaxAgent>().Property(o => o.TaxAgentReferenceNumber)
+                .HasValueGenerator<TaxAgentReferenceNumberValueGenerator>();
+
+            builder.Entity<TaxAgentMergerEntity>().HasNoKey();
+
+            // Read through Set<TransactionOtp>() only, so it is added to the model here.
+            builder.Entity<TransactionOtp>();
             base.OnModelCreating(builder);
 
         }
@@ -260,6 +300,58 @@ namespace Infrastructure.Persistence.Contexts
         {
             var strategy = Database.CreateExecutionStrategy();
             await strategy.ExecuteAsync(func);
+        }
+
+        /// <summary>
+        /// Returns a new Taxpayer key (32 lowercase hex characters) that no stored Taxpayer row
+        /// uses and that this context has not issued before.
+        /// </summary>
+        public string GetTaxPayerPk()
+        {
+            string key;
+            do
+            {
+                key = Guid.NewGuid().ToString("N");
+            }
+            while (_issuedTaxPayerPks.Contains(key) || Taxpayers.AsNoTracking().Any(o => o.TaxPayerReferenceNumber == key));
+
+            _issuedTaxPayerPks.Add(key);
+            return key;
+        }
+
+        /// <summary>
+        /// Returns a new file key (32 lowercase hex characters) that no stored or pending File row
+        /// uses as FileId or as a file-name prefix.
+        /// </summary>
+        public string GetPkv3()
+        {
+            string key;
+            do
+            {
+                key = Guid.NewGuid().ToString("N");
+            }
+            while (FilesRepository.Local.Any(o => o.FileId == key || (o.FileName != null && o.FileName.StartsWith(key)))
+                || FilesRepository.AsNoTracking().Any(o => o.FileId == key || o.FileName.StartsWith(key)));
+
+            return key;
+        }
+
+        /// <summary>
+        /// Switches the audit hook of SaveChangesAsync off for this context until EnableAudit.
+        /// </summary>
+        public Task DisableAudit()
+        {
+            _auditEnabled = false;
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Switches the audit hook of SaveChangesAsync back on.
+        /// </summary>
+        public Task EnableAudit()
+        {
+            _auditEnabled = true;
+            return Task.CompletedTask;
         }
     }
 }

@@ -13,22 +13,15 @@ using Application.Dtos;
 using Application.Queries;
 using System.Threading;
 using Application.Commands;
-using Domain.Settings;
 using Microsoft.Extensions.DependencyInjection;
-using Infrastructure.Shared.Services.Implementation;
 using Domain.Entities.TaxAgents;
 using Domain.Entities.Assessment;
 using System.Xml.Serialization;
 using System.Xml.Schema;
 using Infrastructure.Persistence.Contexts;
 using Microsoft.EntityFrameworkCore;
-using Domain.Entities.Collecion;
-using Infrastructure.Shared.Services.NIDSystem;
 using Application.Models;
-using Domain.Entities.Taxpayers;
 using Domain.Entities;
-using Domain.Entities.Common;
-using Domain.Entities.PayerPeriodicSchedule;
 using Infrastructure.Shared.ApiNegotiator;
 using Newtonsoft.Json;
 
@@ -452,7 +445,7 @@ namespace Infrastructure.Persistence.Repositories
             {
                 // The high-net-worth path keeps only compliant identifiers that the remote service
                 // also lists.
-                compliantIdentifierList = demandNoticeCompliant.Intersect(highNetworthPayerList.Select(x => x.Utin)).ToList();
+                compliantIdentifierList = demandNoticeCompliant.Intersect(highNetworthPayerList.Select(x => x.TaxPayerUtin)).ToList();
             }
             else if (request.PayerType[0] is "A" or "B" or "C" or "5")
             {
@@ -465,7 +458,7 @@ namespace Infrastructure.Persistence.Repositories
             {
                 // Payer types other than A, B, C and 5 are limited to high-net-worth UTINs in the
                 // same way as type 12.
-                compliantIdentifierList = demandNoticeCompliant.Intersect(highNetworthPayerList.Select(x => x.Utin)).ToList();
+                compliantIdentifierList = demandNoticeCompliant.Intersect(highNetworthPayerList.Select(x => x.TaxPayerUtin)).ToList();
             }
 
             var createdByParameters = new DynamicParameters();
@@ -785,7 +778,7 @@ namespace Infrastructure.Persistence.Repositories
             if (isHighNetWorth)
             {
 
-                nonRemittedMainReturn = mainReturnReceived.Where(t => !highNetworthPayerList.Any(x => x.Utin == t.AgentUtin)).Select(s => new TaxPayerDetails
+                nonRemittedMainReturn = mainReturnReceived.Where(t => !highNetworthPayerList.Any(x => x.TaxPayerUtin == t.AgentUtin)).Select(s => new TaxPayerDetails
                 {
                     PayerUtin = s.AgentUtin,
                     PayerName = s.PayerName ?? "",
@@ -840,7 +833,7 @@ namespace Infrastructure.Persistence.Repositories
             // Assessments with no agent UTIN are skipped. So are UTINs that appear in the
             // high-net-worth list.
             nonRemittedMainReturn = mainReturnReceived
-                .Where(t => t.AgentUtin is not null && !highNetworthPayerList.Any(x => x.Utin == t.AgentUtin)).Select(x => new TaxPayerDetails
+                .Where(t => t.AgentUtin is not null && !highNetworthPayerList.Any(x => x.TaxPayerUtin == t.AgentUtin)).Select(x => new TaxPayerDetails
                 {
                     PayerUtin = x.AgentUtin,
                     PayerName = x.PayerName ?? "",

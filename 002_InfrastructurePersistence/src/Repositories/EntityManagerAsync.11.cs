@@ -6,9 +6,6 @@ using Dapper;
 using Microsoft.EntityFrameworkCore;
 using Application.Interfaces;
 using Application.Models;
-using Application.Dtos.Tax;
-using Application.TaxPayers.Queries;
-using Application.TaxAgents.Queries;
 using Application.Dtos;
 using System.Threading;
 using Application;
@@ -17,17 +14,12 @@ using System.Dynamic;
 using System.Data;
 using System.Text;
 using Application.Commands;
-using Application.Interfaces.Events;
 using Application.Dtos.TaxPayer;
 using Domain.Entities;
 using Domain.Entities.TaxAgents;
 using Application.Dtos.TaxAgent;
-using Application.Services.Queries;
-using Infrastructure.Persistence.Context;
 using Newtonsoft.Json;
-using Application.Dtos.DemandNotice;
-using Application.Dtos.InternalPayersDto;
-using Domain.Entities.AssetDetails;
+using static Application.Dtos.InternalPayersDto;
 using Infrastructure.Shared.Helpers;
 using System.Runtime.InteropServices;
 
@@ -70,7 +62,7 @@ namespace Infrastructure.Persistence.Repositories
 
                     };
 
-                    await _context.Taxpayer.AddAsync(newTaxPayer);
+                    await _context.Taxpayers.AddAsync(newTaxPayer);
                     await _context.SaveChangesAsync();
 
 
@@ -82,12 +74,12 @@ namespace Infrastructure.Persistence.Repositories
                         StateId = existData.StateId,
                         LgaId = existData.LgaId,
                         Address1 = existData.Address1,
-                        RevenueOfficeId = existData.RevenueOfficeId ?? null
+                        RevenueOfficeID = existData.RevenueOfficeId ?? null
 
 
                     };
 
-                    await _context.Address.AddAsync(newTaxPayerAddress);
+                    await _context.Addresss.AddAsync(newTaxPayerAddress);
 
                     var entitysvd = await _context.SaveChangesAsync();
 
@@ -140,7 +132,7 @@ namespace Infrastructure.Persistence.Repositories
 
                 };
 
-                await _context.Taxpayer.AddAsync(newTaxPayer);
+                await _context.Taxpayers.AddAsync(newTaxPayer);
                 await _context.SaveChangesAsync();
 
 
@@ -152,12 +144,12 @@ namespace Infrastructure.Persistence.Repositories
                     StateId = 1,
                     LgaId = 1,
                     Address1 = proceedIfInvalid.Data.Address1,
-                    RevenueOfficeId = null
+                    RevenueOfficeID = null
 
 
                 };
 
-                await _context.Address.AddAsync(newTaxPayerAddress);
+                await _context.Addresss.AddAsync(newTaxPayerAddress);
 
                 var entitysvd = await _context.SaveChangesAsync();
 
@@ -196,7 +188,7 @@ namespace Infrastructure.Persistence.Repositories
 
                 if (result != null)
                 {
-                    var generatedUtin = await _context.Taxpayer.Where(x => x.PayerUtin.Equals(result.His_Utin)).Select(x => x.PayerUtin).FirstOrDefaultAsync();
+                    var generatedUtin = await _context.Taxpayers.Where(x => x.PayerUtin.Equals(result.His_Utin)).Select(x => x.PayerUtin).FirstOrDefaultAsync();
 
                     if (generatedUtin != null)
                     {
@@ -416,7 +408,7 @@ namespace Infrastructure.Persistence.Repositories
 
                 if (result != null)
                 {
-                    var generatedUtin = await _context.Taxpayer.Where(x => x.PayerUtin.Equals(result.His_Utin)).Select(x => x.PayerUtin).FirstOrDefaultAsync();
+                    var generatedUtin = await _context.Taxpayers.Where(x => x.PayerUtin.Equals(result.His_Utin)).Select(x => x.PayerUtin).FirstOrDefaultAsync();
 
                     if (generatedUtin != null)
                     {
@@ -571,12 +563,12 @@ namespace Infrastructure.Persistence.Repositories
                 StringBuilder sbErrorString = new StringBuilder();
 
                 // Verify supplied state exist in current country being managed
-                var getState = _context.State.AsEnumerable().Where(x => x.StateId == existData.StateId).DefaultIfEmpty().FirstOrDefault();
+                var getState = _context.States.AsEnumerable().Where(x => x.StateId == existData.StateId).DefaultIfEmpty().FirstOrDefault();
                 if (getState == null || getState.StateId <= 0)
                     sbErrorString.Append("\n no state found in database");
 
                 //Verify supplied state Local Government against LGA in database
-                var getLga = _context.Lga.AsEnumerable().Where(x => x.LgaId == existData.LgaId && x.StateId == existData.StateId).DefaultIfEmpty().FirstOrDefault();
+                var getLga = _context.Lgas.AsEnumerable().Where(x => x.LgaId == existData.LgaId && x.StateId == existData.StateId).DefaultIfEmpty().FirstOrDefault();
 
                 if (getLga == null || getLga.LgaId <= 0)
                     sbErrorString.Append("\n no local government found in database neither it belongs to the selected state");
@@ -588,7 +580,7 @@ namespace Infrastructure.Persistence.Repositories
                     address.LgaId = getLga.LgaId;
 
                     //Verify if supplied CountryID is in Country Database
-                    var singleCountan = _context.Country.AsEnumerable().Where(x => x.CountryId == existData.CountryId).DefaultIfEmpty().FirstOrDefault();
+                    var singleCountan = _context.Countries.AsEnumerable().Where(x => x.CountryId == existData.CountryId).DefaultIfEmpty().FirstOrDefault();
                     if (singleCountan == null || singleCountan.CountryId <= 0)
                         sbErrorString.Append("\n Invalid Country Supplied -> " + existData.CountryId);
                     else
@@ -596,11 +588,11 @@ namespace Infrastructure.Persistence.Repositories
 
 
                     //Verify if RevenueOfficeID is in RevenueOffice Database
-                    var revenueOffice = _context.RevenueOffice.AsEnumerable().Where(x => x.RevenueOfficeId == existData.RevenueOfficeId).DefaultIfEmpty().FirstOrDefault();
+                    var revenueOffice = _context.RevenueOffices.AsEnumerable().Where(x => x.RevenueOfficeId == existData.RevenueOfficeId).DefaultIfEmpty().FirstOrDefault();
                     if (revenueOffice == null || revenueOffice.RevenueOfficeId <= 0)
                         sbErrorString.Append("\n Invalid revenue Office Supplied -> " + existData.RevenueOfficeId);
                     else
-                        address.RevenueOfficeId = revenueOffice.RevenueOfficeId;
+                        address.RevenueOfficeID = revenueOffice.RevenueOfficeId;
                 }
 
                 if(sbErrorString.Length > 2)
@@ -635,7 +627,7 @@ namespace Infrastructure.Persistence.Repositories
 
                 if (resCode != null && resCode.NewClassCode > 0)
                 {
-                    Domain.Entities.BusinessType currentTaxpayerType = _context.BusinessType.AsEnumerable().Where(x => x.BusinessTypeId ==  resCode.NewClassCode).DefaultIfEmpty().FirstOrDefault();
+                    Domain.Entities.BusinessType currentTaxpayerType = _context.BusinessTypes.AsEnumerable().Where(x => x.BusinessTypeId ==  resCode.NewClassCode).DefaultIfEmpty().FirstOrDefault();
 
                     if (currentTaxpayerType == null || currentTaxpayerType.BusinessTypeId <= 0)
                         return await Response<CreateTaxPayerIndividualCommand>.FailAsync(resCode.ErrMsg ?? "Invalid reclassification");
@@ -713,7 +705,7 @@ namespace Infrastructure.Persistence.Repositories
 
                     var param = currTaxAgent;
 
-                    _context.TaxAgent.Add(param);
+                    _context.TaxAgents.Add(param);
 
                     await _context.SaveChangesAsync();
 
@@ -723,7 +715,7 @@ namespace Infrastructure.Persistence.Repositories
                         address.TaxAgentId = param.TaxAgentId;
                         address.Address1 = existData.Address1;
 
-                        _context.Address.Add(address);
+                        _context.Addresss.Add(address);
                     }
 
                     TaxPayerTemp taxPayerTemp = _context.TaxpayerTemp.Where(p => p.TaxpayertempId.Equals(existData.TaxpayertempId)).FirstOrDefault();
@@ -789,18 +781,18 @@ namespace Infrastructure.Persistence.Repositories
 
         public async Task<Response<int>> UpdateIndividualPayer(PayerUpdateCommand request, CancellationToken cancellationToken)
         {
-            var param = await _context.TaxAgent.Where(x => x.FinalUtin.Equals(request.UTIN)).FirstOrDefaultAsync();
+            var param = await _context.TaxAgents.Where(x => x.FinalUtin.Equals(request.UTIN)).FirstOrDefaultAsync();
 
 
-            if (param.Title != request.Title || param.Surname != request.Surname || param.Othername != request.Othername
-                || param.LandLine != request.Phone)
+            if (param.Title != request.CourtesyTitle || param.Surname != request.Surname || param.Othername != request.OtherName
+                || param.LandLine != request.PhoneNumber)
             {
-                param.Title = request.Title;
+                param.Title = request.CourtesyTitle;
                 param.Surname = request.Surname;
-                param.Othername = request.Othername;
-                param.MobileLine = request.Phone;
+                param.Othername = request.OtherName;
+                param.MobileLine = request.PhoneNumber;
 
-                _context.TaxAgent.Update(param);
+                _context.TaxAgents.Update(param);
                 var sdssa = await _context.SaveChangesAsync();
                 int valid = sdssa;
 
@@ -821,26 +813,26 @@ namespace Infrastructure.Persistence.Repositories
 
         public async Task<Response<int>> UpdateAgent(AgentUpdateCommand request, CancellationToken cancellationToken)
         {
-            var param = await _context.TaxAgent.Where(x => x.TaxAgentTin == request.TaxAgentTIN).SingleOrDefaultAsync();
+            var param = await _context.TaxAgents.Where(x => x.TaxAgentTin == request.TIN).SingleOrDefaultAsync();
 
-            var param1 = await _context.Address.Where(x => x.PayerUtin == request.FinalUTIN && x.RevenueOfficeId != null).FirstOrDefaultAsync();
+            var param1 = await _context.Addresss.Where(x => x.PayerUtin == request.FinalUTIN && x.RevenueOfficeID != null).FirstOrDefaultAsync();
 
-            var param2 = await _context.Address.Where(x => x.PayerUtin == request.FinalUTIN && x.LgaId != null).FirstOrDefaultAsync();
+            var param2 = await _context.Addresss.Where(x => x.PayerUtin == request.FinalUTIN && x.LgaId != null).FirstOrDefaultAsync();
 
-            if (param.OrganizationName != request.OrganizationName || param.LandLine != request.LandLine || param.Email != request.Email ||
-                param.Director1 != request.Director1 || param.Director2 != request.Director2 || param1.RevenueOfficeId != request.RevenueOfficeID)
+            if (param.OrganizationName != request.OrganizationName || param.LandLine != request.LandLine || param.Email != request.AgentEmail ||
+                param.Director1 != request.Director1 || param.Director2 != request.Director2 || param1.RevenueOfficeID != request.RevenueOfficeID)
             {
                 param.OrganizationName = request.OrganizationName;
                 param.LandLine = request.LandLine;
-                param.Email = request.Email;
+                param.Email = request.AgentEmail;
                 param.Director1 = request.Director1;
                 param.Director2 = request.Director2;
-                param1.RevenueOfficeId = request.RevenueOfficeID;
+                param1.RevenueOfficeID = request.RevenueOfficeID;
                 param2.LgaId = request.LgaId;
 
-                _context.TaxAgent.Update(param);
-                _context.Address.Update(param1);
-                _context.Address.Update(param2);
+                _context.TaxAgents.Update(param);
+                _context.Addresss.Update(param1);
+                _context.Addresss.Update(param2);
                 var sdssa = await _context.SaveChangesAsync();
 
                 int valid = sdssa;
@@ -864,7 +856,7 @@ namespace Infrastructure.Persistence.Repositories
         {
 
 
-            var taxpayers = await _context.TaxAgent.Where(x => x.TaxAgentStatusCode == 5)
+            var taxpayers = await _context.TaxAgents.Where(x => x.TaxAgentStatusCode == 5)
 
 
                                 .Select(x => new Application.Dtos.TaxAgent.TaxAgentQueryResultDto()
@@ -905,7 +897,7 @@ namespace Infrastructure.Persistence.Repositories
 
 
 
-            var agencyMappings = await _context.BusinessType
+            var agencyMappings = await _context.BusinessTypes
                                     .Include(bt => bt.BusinessClass)
                                     .ThenInclude(bc => bc.Agency)
                                     .ThenInclude(a => a.AgencyType)
@@ -932,7 +924,7 @@ namespace Infrastructure.Persistence.Repositories
         public async Task<IReadOnlyList<Application.Dtos.TaxAgent.TaxAgentQueryResultDto>> GetAllQueryActivatedPayerFromRiss(string merchantCode)
         {
 
-            var agencyMappings = await _context.BusinessType
+            var agencyMappings = await _context.BusinessTypes
                                     .Select(bt => new
                                     {
                                         BusinessTypeId = (int?)bt.BusinessTypeId,
@@ -941,18 +933,18 @@ namespace Infrastructure.Persistence.Repositories
                                     })
                                     .ToDictionaryAsync(bt => bt.BusinessTypeId);
 
-            var query = _context.TaxAgent.AsNoTracking()
-       .Join(_context.Address, ta => ta.FinalUtin, addr => addr.PayerUtin, (ta, addr) => new { ta, addr })
-       .Join(_context.ContactPerson, taAddr => taAddr.ta.TaxAgentTin, cp => cp.TaxAgentTin, (taAddr, cp) => new { taAddr.ta, taAddr.addr, cp })
-       .Join(_context.BusinessType, taCp => taCp.ta.BusinessTypeId, bt => (int?)bt.BusinessTypeId, (taCp, bt) => new { taCp.ta, taCp.addr, taCp.cp, bt })
+            var query = _context.TaxAgents.AsNoTracking()
+       .Join(_context.Addresss, ta => ta.FinalUtin, addr => addr.PayerUtin, (ta, addr) => new { ta, addr })
+       .Join(_context.ContactPersons, taAddr => taAddr.ta.TaxAgentTin, cp => cp.TaxAgentTin, (taAddr, cp) => new { taAddr.ta, taAddr.addr, cp })
+       .Join(_context.BusinessTypes, taCp => taCp.ta.BusinessTypeId, bt => (int?)bt.BusinessTypeId, (taCp, bt) => new { taCp.ta, taCp.addr, taCp.cp, bt })
        .Join(_context.RegistrationType, taCpBt => taCpBt.ta.RegistrationNumber == "3" ? "3" : "1", rt => rt.RegTypeCode, (taCpBt, rt) => new { taCpBt.ta, taCpBt.addr, taCpBt.cp, taCpBt.bt, rt })
-       .Join(_context.Lga, taCpBtRt => taCpBtRt.addr.LgaId, lga => lga.LgaId, (taCpBtRt, lga) => new { taCpBtRt.ta, taCpBtRt.addr, taCpBtRt.cp, taCpBtRt.bt, taCpBtRt.rt, lga })
-       .Join(_context.State, taCpBtRtLga => taCpBtRtLga.addr.StateId, state => state.StateId, (taCpBtRtLga, state) => new { taCpBtRtLga.ta, taCpBtRtLga.addr, taCpBtRtLga.cp, taCpBtRtLga.bt, taCpBtRtLga.rt, taCpBtRtLga.lga, state })
-       .Join(_context.Country, taCpBtRtLgaState => taCpBtRtLgaState.state.CountryId, country => (int?)country.CountryId, (taCpBtRtLgaState, country) => new { taCpBtRtLgaState.ta, taCpBtRtLgaState.addr, taCpBtRtLgaState.cp, taCpBtRtLgaState.bt, taCpBtRtLgaState.rt, taCpBtRtLgaState.lga, taCpBtRtLgaState.state, country })
-       .Join(_context.BusinessType, taCpBtRtLgaStateCountry => taCpBtRtLgaStateCountry.ta.BusinessTypeId, bt2 => (int?)bt2.BusinessTypeId, (taCpBtRtLgaStateCountry, bt2) => new { taCpBtRtLgaStateCountry.ta, taCpBtRtLgaStateCountry.addr, taCpBtRtLgaStateCountry.cp, taCpBtRtLgaStateCountry.bt, taCpBtRtLgaStateCountry.rt, taCpBtRtLgaStateCountry.lga, taCpBtRtLgaStateCountry.state, taCpBtRtLgaStateCountry.country, bt2 })
-       .Join(_context.RevenueOffice, taCpBtRtLgaStateCountryBt => taCpBtRtLgaStateCountryBt.addr.RevenueOfficeId, ro => (int?)ro.RevenueOfficeId, (taCpBtRtLgaStateCountryBt, ro) => new { taCpBtRtLgaStateCountryBt.ta, taCpBtRtLgaStateCountryBt.addr, taCpBtRtLgaStateCountryBt.cp, taCpBtRtLgaStateCountryBt.bt, taCpBtRtLgaStateCountryBt.rt, taCpBtRtLgaStateCountryBt.lga, taCpBtRtLgaStateCountryBt.state, taCpBtRtLgaStateCountryBt.country, taCpBtRtLgaStateCountryBt.bt2, ro })
-       .Join(_context.BusinessOwnship, taCpBtRtLgaStateCountryBtRo => taCpBtRtLgaStateCountryBtRo.ta.BusinessOwnshipId, bo => bo.BusinessOwnshipId, (taCpBtRtLgaStateCountryBtRo, bo) => new { taCpBtRtLgaStateCountryBtRo.ta, taCpBtRtLgaStateCountryBtRo.addr, taCpBtRtLgaStateCountryBtRo.cp, taCpBtRtLgaStateCountryBtRo.bt, taCpBtRtLgaStateCountryBtRo.rt, taCpBtRtLgaStateCountryBtRo.lga, taCpBtRtLgaStateCountryBtRo.state, taCpBtRtLgaStateCountryBtRo.country, taCpBtRtLgaStateCountryBtRo.bt2, taCpBtRtLgaStateCountryBtRo.ro, bo })
-       .Join(_context.RegistrationChannel, taCpBtRtLgaStateCountryBtRoBo => taCpBtRtLgaStateCountryBtRoBo.ta.ChannelCode, ch => ch.ChannelCode, (taCpBtRtLgaStateCountryBtRoBo, ch) => new { taCpBtRtLgaStateCountryBtRoBo.ta, taCpBtRtLgaStateCountryBtRoBo.addr, taCpBtRtLgaStateCountryBtRoBo.cp, taCpBtRtLgaStateCountryBtRoBo.bt, taCpBtRtLgaStateCountryBtRoBo.rt, taCpBtRtLgaStateCountryBtRoBo.lga, taCpBtRtLgaStateCountryBtRoBo.state, taCpBtRtLgaStateCountryBtRoBo.country, taCpBtRtLgaStateCountryBtRoBo.bt2, taCpBtRtLgaStateCountryBtRoBo.ro, taCpBtRtLgaStateCountryBtRoBo.bo, ch });
+       .Join(_context.Lgas, taCpBtRt => taCpBtRt.addr.LgaId, lga => lga.LgaId, (taCpBtRt, lga) => new { taCpBtRt.ta, taCpBtRt.addr, taCpBtRt.cp, taCpBtRt.bt, taCpBtRt.rt, lga })
+       .Join(_context.States, taCpBtRtLga => taCpBtRtLga.addr.StateId, state => state.StateId, (taCpBtRtLga, state) => new { taCpBtRtLga.ta, taCpBtRtLga.addr, taCpBtRtLga.cp, taCpBtRtLga.bt, taCpBtRtLga.rt, taCpBtRtLga.lga, state })
+       .Join(_context.Countries, taCpBtRtLgaState => taCpBtRtLgaState.state.CountryId, country => (int?)country.CountryId, (taCpBtRtLgaState, country) => new { taCpBtRtLgaState.ta, taCpBtRtLgaState.addr, taCpBtRtLgaState.cp, taCpBtRtLgaState.bt, taCpBtRtLgaState.rt, taCpBtRtLgaState.lga, taCpBtRtLgaState.state, country })
+       .Join(_context.BusinessTypes, taCpBtRtLgaStateCountry => taCpBtRtLgaStateCountry.ta.BusinessTypeId, bt2 => (int?)bt2.BusinessTypeId, (taCpBtRtLgaStateCountry, bt2) => new { taCpBtRtLgaStateCountry.ta, taCpBtRtLgaStateCountry.addr, taCpBtRtLgaStateCountry.cp, taCpBtRtLgaStateCountry.bt, taCpBtRtLgaStateCountry.rt, taCpBtRtLgaStateCountry.lga, taCpBtRtLgaStateCountry.state, taCpBtRtLgaStateCountry.country, bt2 })
+       .Join(_context.RevenueOffices, taCpBtRtLgaStateCountryBt => taCpBtRtLgaStateCountryBt.addr.RevenueOfficeID, ro => (int?)ro.RevenueOfficeId, (taCpBtRtLgaStateCountryBt, ro) => new { taCpBtRtLgaStateCountryBt.ta, taCpBtRtLgaStateCountryBt.addr, taCpBtRtLgaStateCountryBt.cp, taCpBtRtLgaStateCountryBt.bt, taCpBtRtLgaStateCountryBt.rt, taCpBtRtLgaStateCountryBt.lga, taCpBtRtLgaStateCountryBt.state, taCpBtRtLgaStateCountryBt.country, taCpBtRtLgaStateCountryBt.bt2, ro })
+       .Join(_context.BusinessOwnships, taCpBtRtLgaStateCountryBtRo => taCpBtRtLgaStateCountryBtRo.ta.BusinessOwnshipId, bo => bo.BusinessOwnshipID, (taCpBtRtLgaStateCountryBtRo, bo) => new { taCpBtRtLgaStateCountryBtRo.ta, taCpBtRtLgaStateCountryBtRo.addr, taCpBtRtLgaStateCountryBtRo.cp, taCpBtRtLgaStateCountryBtRo.bt, taCpBtRtLgaStateCountryBtRo.rt, taCpBtRtLgaStateCountryBtRo.lga, taCpBtRtLgaStateCountryBtRo.state, taCpBtRtLgaStateCountryBtRo.country, taCpBtRtLgaStateCountryBtRo.bt2, taCpBtRtLgaStateCountryBtRo.ro, bo })
+       .Join(_context.Channel, taCpBtRtLgaStateCountryBtRoBo => taCpBtRtLgaStateCountryBtRoBo.ta.ChannelCode, ch => ch.ChannelCode, (taCpBtRtLgaStateCountryBtRoBo, ch) => new { taCpBtRtLgaStateCountryBtRoBo.ta, taCpBtRtLgaStateCountryBtRoBo.addr, taCpBtRtLgaStateCountryBtRoBo.cp, taCpBtRtLgaStateCountryBtRoBo.bt, taCpBtRtLgaStateCountryBtRoBo.rt, taCpBtRtLgaStateCountryBtRoBo.lga, taCpBtRtLgaStateCountryBtRoBo.state, taCpBtRtLgaStateCountryBtRoBo.country, taCpBtRtLgaStateCountryBtRoBo.bt2, taCpBtRtLgaStateCountryBtRoBo.ro, taCpBtRtLgaStateCountryBtRoBo.bo, ch });
 
             // Execute the query and then apply LINQ where filter
             var queryResult = await query.ToListAsync(); // Execute query to get all results
@@ -1027,15 +1019,15 @@ namespace Infrastructure.Persistence.Repositories
         public async Task<IReadOnlyList<Application.Dtos.TaxPayer.TaxPayerQueryResultDto>> GetAllQueryActivatedCompanyPayerFromRiss(string merchantCode)
         {
 
-            var query = _context.Taxpayer
-                .Join(_context.Address, tp => tp.PayerUtin, a => a.PayerUtin, (tp, a) => new { tp, a })
+            var query = _context.Taxpayers
+                .Join(_context.Addresss, tp => tp.PayerUtin, a => a.PayerUtin, (tp, a) => new { tp, a })
                 .Join(_context.Director, tpa => tpa.tp.PayerUtin, d => d.PayerUtin, (tpa, d) => new { tpa.tp, tpa.a, d })
-                .Join(_context.Country, tpad => tpad.a.CountryId == null ? 1 : tpad.a.CountryId, c => c.CountryId, (tpad, c) => new { tpad.tp, tpad.a, tpad.d, c })
-                .Join(_context.State, tpadc => tpadc.a.StateId == null ? 1 : tpadc.a.StateId, s => s.StateId, (tpadc, s) => new { tpadc.tp, tpadc.a, tpadc.d, tpadc.c, s })
-                .Join(_context.Lga, tpadcs => tpadcs.a.LgaId == null ? 1 : tpadcs.a.LgaId, l => l.LgaId, (tpadcs, l) => new { tpadcs.tp, tpadcs.a, tpadcs.d, tpadcs.c, tpadcs.s, l })
-                .Join(_context.RegistrationChannel, tpadcsl => tpadcsl.tp.ChannelCode, rc => rc.ChannelCode, (tpadcsl, rc) => new { tpadcsl.tp, tpadcsl.a, tpadcsl.d, tpadcsl.c, tpadcsl.s, tpadcsl.l, rc })
-                .Join(_context.RevenueOffice, tpadcsl => tpadcsl.a.RevenueOfficeId == null ? 1 : tpadcsl.a.RevenueOfficeId, r => r.RevenueOfficeId, (tpadcsl, r) => new { tpadcsl.tp, tpadcsl.a, tpadcsl.d, tpadcsl.c, tpadcsl.s, tpadcsl.l, tpadcsl.rc, r })
-                .Join(_context.BusinessType, tpadcsl => tpadcsl.tp.BusinessTypeid == null ? 1 : tpadcsl.tp.BusinessTypeid, b => b.BusinessTypeId, (tpadcsl, b) => new { tpadcsl.tp, tpadcsl.a, tpadcsl.d, tpadcsl.c, tpadcsl.s, tpadcsl.l, tpadcsl.rc, tpadcsl.r, b })
+                .Join(_context.Countries, tpad => tpad.a.CountryId == null ? 1 : tpad.a.CountryId, c => c.CountryId, (tpad, c) => new { tpad.tp, tpad.a, tpad.d, c })
+                .Join(_context.States, tpadc => tpadc.a.StateId == null ? 1 : tpadc.a.StateId, s => s.StateId, (tpadc, s) => new { tpadc.tp, tpadc.a, tpadc.d, tpadc.c, s })
+                .Join(_context.Lgas, tpadcs => tpadcs.a.LgaId == null ? 1 : tpadcs.a.LgaId, l => l.LgaId, (tpadcs, l) => new { tpadcs.tp, tpadcs.a, tpadcs.d, tpadcs.c, tpadcs.s, l })
+                .Join(_context.Channel, tpadcsl => tpadcsl.tp.ChannelCode, rc => rc.ChannelCode, (tpadcsl, rc) => new { tpadcsl.tp, tpadcsl.a, tpadcsl.d, tpadcsl.c, tpadcsl.s, tpadcsl.l, rc })
+                .Join(_context.RevenueOffices, tpadcsl => tpadcsl.a.RevenueOfficeID == null ? 1 : tpadcsl.a.RevenueOfficeID, r => r.RevenueOfficeId, (tpadcsl, r) => new { tpadcsl.tp, tpadcsl.a, tpadcsl.d, tpadcsl.c, tpadcsl.s, tpadcsl.l, tpadcsl.rc, r })
+                .Join(_context.BusinessTypes, tpadcsl => tpadcsl.tp.BusinessTypeId == null ? 1 : tpadcsl.tp.BusinessTypeId, b => b.BusinessTypeId, (tpadcsl, b) => new { tpadcsl.tp, tpadcsl.a, tpadcsl.d, tpadcsl.c, tpadcsl.s, tpadcsl.l, tpadcsl.rc, tpadcsl.r, b })
                 .Join(_context.RegistrationType, tpadcsl => tpadcsl.tp.RegistrationNumber == "3" ? "3" : "1", rt => rt.RegTypeCode, (tpadcsl, rt) => new { tpadcsl.tp, tpadcsl.a, tpadcsl.d, tpadcsl.c, tpadcsl.s, tpadcsl.l, tpadcsl.rc, tpadcsl.r, tpadcsl.b, rt });
 
             // Execute the query and then apply LINQ where filter
@@ -1167,15 +1159,15 @@ namespace Infrastructure.Persistence.Repositories
             string tomorrow = Convert.ToDateTime(request.Tomorrow).AddDays(1).ToString("MM/dd/yyyy");
 
             var singleRecord = await _context.TaxpayerTemp
-                                        .Where(x => x.Createdon >= Convert.ToDateTime(yesterday)
-                                                    && x.Createdon < Convert.ToDateTime(tomorrow))
+                                        .Where(x => x.CreatedOn >= Convert.ToDateTime(yesterday)
+                                                    && x.CreatedOn < Convert.ToDateTime(tomorrow))
                                         .Select(x => new RegistrationPullResponsePayes()
                                         {
                                             TaxProfileReferenceNo = x.His_Utin + "&" + x.TaxpayerNo,
                                             UTIN = x.His_Utin,
                                             TaxpayerTIN = x.TaxpayerNo,
                                             LocationAddress = x.Address1,
-                                            DateCreated = x.Createdon,
+                                            DateCreated = x.CreatedOn,
                                             PayerName = x.TaxpayerName,
                                             TaxPayerTypeCode = x.TaxpayerTypeCode,
                                             PaymentGroup = x.PayerGroupCode,
@@ -1210,7 +1202,7 @@ namespace Infrastructure.Persistence.Repositories
         public async Task<List<Application.Models.TaxAgentDetails>> GetMerchantActiveAgentsForTodayAsync(string yesterday, string tomorrow)
         {
 
-            var regPayersForToday = await _context.TaxAgent.Where(x => x.Datecreated >= Convert.ToDateTime(yesterday)
+            var regPayersForToday = await _context.TaxAgents.Where(x => x.Datecreated >= Convert.ToDateTime(yesterday)
                                                     && x.Datecreated < Convert.ToDateTime(tomorrow))
                                                     .Select(x => new TaxAgentDetails
                                                     {
@@ -1239,7 +1231,7 @@ namespace Infrastructure.Persistence.Repositories
         public async Task<List<Application.Models.TaxPayerDetails>> GetMerchantActiveTaxPayersForTodayAsync(string yesterday, string tomorrow)
         {
 
-            var regPayersForToday = await _context.Taxpayer.Where(x => x.DateCreated >= Convert.ToDateTime(yesterday)
+            var regPayersForToday = await _context.Taxpayers.Where(x => x.DateCreated >= Convert.ToDateTime(yesterday)
                                                     && x.DateCreated < Convert.ToDateTime(tomorrow))
                                                     .Select(x => new TaxPayerDetails
                                                     {

@@ -1,5 +1,5 @@
 using Application;
-using Application.Dtos.InternalPayersDto;
+using static Application.Dtos.InternalPayersDto;
 using Application.Interfaces;
 using Dapper;
 using Infrastructure.Shared.Helpers;
@@ -53,7 +53,7 @@ namespace Infrastructure.Persistence.Repositories
                         TaxOfficeCode = string.IsNullOrEmpty(a.TaxOfficeCode) || a.TaxOfficeCode == "null" ? null :a.TaxOfficeCode,
                         ResidentTownshipCode = string.IsNullOrEmpty(a.ResidentTownshipCode) || a.ResidentTownshipCode == "null" ?null: a.ResidentTownshipCode,
                         SubTownshipId = a.SubTownshipId == 0 ? null : a.SubTownshipId,
-                        RevenueOfficeId = a.RevenueOfficeId == 0 ? null : a.RevenueOfficeId,
+                        RevenueOfficeID = a.RevenueOfficeID == 0 ? null : a.RevenueOfficeID,
                     }).ToList();
 
                     if (selectResult.Count != 0)

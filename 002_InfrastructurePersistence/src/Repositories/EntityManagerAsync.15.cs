@@ -13,7 +13,6 @@ using System.Data;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Application.Dtos.Transactions;
 
 namespace Infrastructure.Persistence.Repositories
 {

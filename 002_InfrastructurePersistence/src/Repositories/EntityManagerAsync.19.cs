@@ -1,25 +1,16 @@
 using Application;
 using Application.Dtos;
 using Application.Dtos.TaxAgent;
-using Application.Dtos.TinRegDtos;
 using Application.Interfaces;
-using Application.Utilities;
 using DevExtreme.AspNet.Data;
 using Domain.Entities;
 using Infrastructure.Persistence.Contexts;
 using Microsoft.EntityFrameworkCore;
 using System.Dynamic;
-using Application.Dtos.PayersDto;
 using Infrastructure.Shared.DapperHelper;
 using Dapper;
 using Application.Commands;
-using Infrastructure.Persistence.RequestExtractions;
-using Application.Features.Utilities.Queries;
-using Application.Dtos.InternalPayersDto;
-using static Application.Dtos.TinRegDtos.TinRegistrationResponseDatum;
-using static Application.Dtos.TinRegDtos.RegistrationResponseDatum;
-using Application.Features.Utilities.Commands;
-using Application.Configurations;
+using static Application.Dtos.InternalPayersDto;
 using Microsoft.Extensions.Options;
 using System.Net.Http.Json;
 
@@ -46,7 +37,7 @@ namespace Infrastructure.Persistence.Repositories
             var searchPayer = new List<SearchPayerResponseDto>();
             // The empty list created above is replaced by the lookup result, which is returned
             // unchanged.
-            searchPayer = await GetPayerDetailsWithAgentAsync(request.FenrotorTin!,
+            searchPayer = await GetPayerDetailsWithAgentAsync(request.FENROTOR!,
                                                                     request.AgentCode!);
             return searchPayer;
         }

@@ -469,7 +469,7 @@ namespace Infrastructure.Persistence.Repositories
             {
                 //Check if utin already exist on the tax payer?
                 var pendingTaxPayer = await _context.TaxpayerTemp.
-            Where(x => x.Email.Trim() == request.ContactEmail.Trim()).FirstOrDefaultAsync(cancellationToken);
+            Where(x => x.EmailAddress.Trim() == request.ContactEmail.Trim()).FirstOrDefaultAsync(cancellationToken);
                 if (pendingTaxPayer is null)
                 {
                     bc.Message = "Record not found for provided email address " + request.ContactEmail + ".";
@@ -489,7 +489,7 @@ namespace Infrastructure.Persistence.Repositories
                             EmployeeCreatedReturnDto validateIndResponseResult;
 
                             var tinValidationResponse =
-                                 await UpdateTinAgainstIndividualPayer(pendingTaxPayer.Email, request.PayerUtin);
+                                 await UpdateTinAgainstIndividualPayer(pendingTaxPayer.EmailAddress, request.PayerUtin);
 
 
                             if (!tinValidationResponse.Succeeded)
@@ -554,14 +554,14 @@ namespace Infrastructure.Persistence.Repositories
                                 var addressResult = new Address()
                                 {
                                     TaxPayerReferenceNumber = taxPayer.TaxPayerReferenceNumber,
-                                    Address1 = SessionNullChecker.ObjectToString(pendingTaxPayer.ResidenceAddress),
-                                    Email = SessionNullChecker.ObjectToString(pendingTaxPayer.Email),
-                                    LgaId = pendingTaxPayer.StateOfResidence,
+                                    Address1 = SessionNullChecker.ObjectToString(pendingTaxPayer.Address1),
+                                    Email = SessionNullChecker.ObjectToString(pendingTaxPayer.EmailAddress),
+                                    LgaId = pendingTaxPayer.LgaId,
                                     StreetId = 0,
                                     TownID = pendingTaxPayer.CityOfResidence,
                                     CountryId = pendingTaxPayer.CountryOfBirth,
-                                    Phone = pendingTaxPayer.Phone,
-                                    PostalAddress = pendingTaxPayer.ResidenceAddress,
+                                    Phone = pendingTaxPayer.MobileNo,
+                                    PostalAddress = pendingTaxPayer.Address1,
                                     RevenueOfficeID = 1
                                 };
 
@@ -582,7 +582,7 @@ namespace Infrastructure.Persistence.Repositories
                                     var telephone = new Telephone()
                                     {
                                         TaxPayerReferenceNumber = taxPayer.TaxPayerReferenceNumber,
-                                        PhoneNo1 = pendingTaxPayer.Phone,
+                                        PhoneNo1 = pendingTaxPayer.MobileNo,
                                         PhoneNo2 = pendingTaxPayer.OtherPhoneNo,
                                         IsPrimary = "Y"
                                     };
@@ -595,7 +595,7 @@ namespace Infrastructure.Persistence.Repositories
                                     var telephone = new Telephone()
                                     {
                                         TaxPayerReferenceNumber = taxPayer.TaxPayerReferenceNumber,
-                                        PhoneNo1 = pendingTaxPayer.Phone,
+                                        PhoneNo1 = pendingTaxPayer.MobileNo,
                                         IsPrimary = "Y"
                                     };
                                     _context.Telephones.Add(telephone);
@@ -637,7 +637,7 @@ namespace Infrastructure.Persistence.Repositories
                 try
                 {
                     var pendingTaxPayer = await _context.TaxpayerTemp.
-                    Where(x => x.Email.Equals(request.ContactEmail)).FirstOrDefaultAsync();
+                    Where(x => x.EmailAddress.Equals(request.ContactEmail)).FirstOrDefaultAsync();
 
                     if (pendingTaxPayer is null)
                     {
@@ -681,7 +681,7 @@ namespace Infrastructure.Persistence.Repositories
             {
                 //Check if utin already exist on the tax payer?
                 var pendingTaxPayer = await _context.TaxpayerTemp.
-            Where(x => x.Email.Trim() == request.ContactEmail.Trim()).FirstOrDefaultAsync(cancellationToken);
+            Where(x => x.EmailAddress.Trim() == request.ContactEmail.Trim()).FirstOrDefaultAsync(cancellationToken);
                 if (pendingTaxPayer is null)
                 {
                     bc.Message = "Record not found for provided email address " + request.ContactEmail + ".";
@@ -725,14 +725,14 @@ namespace Infrastructure.Persistence.Repositories
                                 var addressResult = new Address()
                                 {
                                     TaxPayerReferenceNumber = taxPayer.TaxPayerReferenceNumber,
-                                    Address1 = SessionNullChecker.ObjectToString(pendingTaxPayer.ResidenceAddress),
-                                    Email = SessionNullChecker.ObjectToString(pendingTaxPayer.Email),
-                                    LgaId = pendingTaxPayer.StateOfResidence,
+                                    Address1 = SessionNullChecker.ObjectToString(pendingTaxPayer.Address1),
+                                    Email = SessionNullChecker.ObjectToString(pendingTaxPayer.EmailAddress),
+                                    LgaId = pendingTaxPayer.LgaId,
                                     TownID = pendingTaxPayer.CityOfResidence,
                                     CountryId = pendingTaxPayer.CountryOfBirth,
                                     StreetId = 0,
-                                    Phone = pendingTaxPayer.Phone,
-                                    PostalAddress = pendingTaxPayer.ResidenceAddress,
+                                    Phone = pendingTaxPayer.MobileNo,
+                                    PostalAddress = pendingTaxPayer.Address1,
                                     RevenueOfficeID = 1
                                 };
 
@@ -753,7 +753,7 @@ namespace Infrastructure.Persistence.Repositories
                                     var telephone = new Telephone()
                                     {
                                         TaxPayerReferenceNumber = taxPayer.TaxPayerReferenceNumber,
-                                        PhoneNo1 = pendingTaxPayer.Phone,
+                                        PhoneNo1 = pendingTaxPayer.MobileNo,
                                         PhoneNo2 = pendingTaxPayer.OtherPhoneNo,
                                         IsPrimary = "Y"
                                     };
@@ -767,7 +767,7 @@ namespace Infrastructure.Persistence.Repositories
                                     var telephone = new Telephone()
                                     {
                                         TaxPayerReferenceNumber = taxPayer.TaxPayerReferenceNumber,
-                                        PhoneNo1 = pendingTaxPayer.Phone,
+                                        PhoneNo1 = pendingTaxPayer.MobileNo,
                                         IsPrimary = "Y"
                                     };
                                     _context.Telephones.Add(telephone);
@@ -809,7 +809,7 @@ namespace Infrastructure.Persistence.Repositories
                 try
                 {
                     var pendingTaxPayer = await _context.TaxpayerTemp.
-                    Where(x => x.Email.Equals(request.ContactEmail)).FirstOrDefaultAsync();
+                    Where(x => x.EmailAddress.Equals(request.ContactEmail)).FirstOrDefaultAsync();
 
                     if (pendingTaxPayer is null)
                     {
@@ -854,8 +854,8 @@ namespace Infrastructure.Persistence.Repositories
 
                     foreach (var address in addressResults)
                     {
-                        address.Phone = pendingTaxPayer.Phone;
-                        address.PostalAddress = pendingTaxPayer.ResidenceAddress;
+                        address.Phone = pendingTaxPayer.MobileNo;
+                        address.PostalAddress = pendingTaxPayer.Address1;
                         address.RevenueOfficeID = 1;
                     }
 
@@ -872,7 +872,7 @@ namespace Infrastructure.Persistence.Repositories
                             var telephone = new Telephone
                             {
                                 TaxPayerReferenceNumber = request.PayerUtin.Trim(),
-                                PhoneNo1 = pendingTaxPayer.Phone,
+                                PhoneNo1 = pendingTaxPayer.MobileNo,
                                 PhoneNo2 = pendingTaxPayer.OtherPhoneNo,
                                 IsPrimary = "Y"
                             };
@@ -886,7 +886,7 @@ namespace Infrastructure.Persistence.Repositories
                             var telephone = new Telephone
                             {
                                 TaxPayerReferenceNumber = request.PayerUtin.Trim(),
-                                PhoneNo1 = pendingTaxPayer.Phone,
+                                PhoneNo1 = pendingTaxPayer.MobileNo,
 
                                 IsPrimary = "Y"
                             };

@@ -381,7 +381,7 @@ public partial class EntityManagerAsync : IEntityManager
                     _appSettings.SelfServiceFrontendBaseUrl,
                     taxPayer.PayerUtin);
 
-                string message = File.ReadAllText(templatePath)
+                string message = System.IO.File.ReadAllText(templatePath)
                     .Replace("{{firstName}}", string.IsNullOrEmpty(taxPayer.FirstName) || string.IsNullOrWhiteSpace(taxPayer.FirstName) ? taxPayer.Surname : taxPayer.FirstName)
                     .Replace("{{organization_name}}", agentOrganization)
                     .Replace("{{logo_url}}", _appSettings.StateLogoUrl)

@@ -1,24 +1,18 @@
 using Application;
 using Application.Dtos;
-using Application.Dtos.InternalPayersDto;
-using Application.Dtos.RevenuePayment;
+using static Application.Dtos.InternalPayersDto;
 using Application.Dtos.TaxAgent;
-using Application.Dtos.TaxIdDto;
-using Application.Dtos.TaxIdDto.Tcc;
 using Application.Enums;
 using Application.Exceptions;
 using Application.Interfaces;
 using Application.Queries;
-using Application.Validators.TaxPayerRegistration.Login;
 using AutoMapper;
 using Dapper;
 using DevExtreme.AspNet.Data;
 using Domain.Entities;
 using Infrastructure.Persistence.Contexts;
 using Infrastructure.Shared.DapperHelper;
-using Infrastructure.Shared.Extensions;
 using Infrastructure.Shared.Helpers;
-using Infrastructure.Shared.Interfaces;
 using Infrastructure.Shared.Services;
 using Microsoft.EntityFrameworkCore;
 using Newtonsoft.Json;
@@ -184,14 +178,14 @@ namespace Infrastructure.Persistence.Repositories
                        }, commandType: CommandType.StoredProcedure)
                                             select new TaxAgents
                                             {
-                                                UTIN = t.UTIN,
+                                                PayerUtin = t.PayerUtin,
                                                 UIN = t.UIN,
-                                                Name = t.Name,
+                                                PayerName = t.PayerName,
                                                 Email = t.Email,
                                                 ContactName = t.ContactName,
                                                 TypeOfCustomer = t.TypeOfCustomer,
                                                 MetaData = t.MetaData,
-                                                PhoneNumber = t.PhoneNumber,
+                                                PhoneNo = t.PhoneNo,
                                                 TIN = t.TIN,
                                                 RevenueOfficeID = t.RevenueOfficeID,
                                                 RevenueOfficeName = t.RevenueOfficeName,
@@ -205,7 +199,7 @@ namespace Infrastructure.Persistence.Repositories
                                                 DateLastPaid = t.DateLastPaid,
                                                 BusinessTypeID = t.BusinessTypeID,
                                                 BusinessOwnshipID = t.BusinessOwnshipID,
-                                                BusinessType = t.BusinessType,
+                                                BusinessTypeName = t.BusinessTypeName,
                                                 BusinessOwnship = t.BusinessOwnship
                                             }).ToListAsync();
             if (!source.Any())
@@ -230,13 +224,13 @@ namespace Infrastructure.Persistence.Repositories
         {
             Response<IQueryable<TaxAgentQueryResultDto>> record = new();
 
-            var query = await (from payer in _context.TaxPayers
+            var query = await (from payer in _context.Taxpayers
                                join taxAgentType in _context.TaxAgentTypes on payer.AgencyMerchantCode equals taxAgentType.MerchantCode
                                join gender in _context.Genders on payer.GenderId equals gender.GenderId into genderGroup
                                from gender in genderGroup.DefaultIfEmpty()
                                join businessType in _context.BusinessTypes on payer.BusinessTypeId equals businessType.BusinessTypeId into businessTypeGroup
                                from businessType in businessTypeGroup.DefaultIfEmpty()
-                               join businessOwnship in _context.BusinessOwnships on payer.BusinessOwnshipId equals businessOwnship.BusinessOwnshipId into businessOwnshipGroup
+                               join businessOwnship in _context.BusinessOwnships on payer.BusinessOwnshipId equals businessOwnship.BusinessOwnshipID into businessOwnshipGroup
                                from businessOwnship in businessOwnshipGroup.DefaultIfEmpty()
                                join revenueOffice in _context.RevenueOffices on payer.RevenueOfficeId equals revenueOffice.RevenueOfficeId into revenueOfficeGroup
                                from revenueOffice in revenueOfficeGroup.DefaultIfEmpty()
@@ -251,22 +245,22 @@ namespace Infrastructure.Persistence.Repositories
                                {
                                    UTIN = payer.Utin,
                                    UIN = payer.UIN,
-                                   Name = payer.OrganisationName,
+                                   Name = payer.OrganizationName,
                                    Email = payer.Email,
                                    ContactName = payer.ContactName,
                                    TypeOfCustomer = taxAgentType.TaxAgentTypeName,
                                    MetaData = payer.MetaData,
                                    PhoneNumber = payer.PhoneNumber1,
-                                   TIN = payer.TaxAgentTin,
+                                   TaxAgentTIN = payer.TaxAgentTin,
                                    RevenueOfficeID = payer.RevenueOfficeId,
                                    AgencyMerchantCode = payer.AgencyMerchantCode,
-                                   DateCreated = payer.DateCreated,
+                                   Datecreated = payer.DateCreated,
                                    GenderId = payer.GenderId,
                                    GenderName = gender.GenderName,
                                    BusinessTypeID = payer.BusinessTypeId,
                                    BusinessTypeName = businessType.BusinessType1,
                                    BusinessOwnshipID = payer.BusinessOwnshipId,
-                                   BusinessOwnshipName = businessOwnship.BusinessOwnershipName,
+                                   BusinessOwnshipName = businessOwnship.BusinessOwnshipName,
                                    RevenueOfficeName = revenueOffice.RevenueOfficeName,
                                    LgaId = payer.LgaId,
                                    LgaName = lga.LgaName,
@@ -377,14 +371,14 @@ namespace Infrastructure.Persistence.Repositories
                                             where t.AgencyMerchantCode == agencyCode
                                             select new TaxAgents
                                             {
-                                                UTIN = t.UTIN,
+                                                PayerUtin = t.PayerUtin,
                                                 UIN = t.UIN,
-                                                Name = t.Name,
+                                                PayerName = t.PayerName,
                                                 Email = t.Email,
                                                 ContactName = t.ContactName,
                                                 TypeOfCustomer = t.TypeOfCustomer,
                                                 MetaData = t.MetaData,
-                                                PhoneNumber = t.PhoneNumber,
+                                                PhoneNo = t.PhoneNo,
                                                 TIN = t.TIN,
                                                 RevenueOfficeID = t.RevenueOfficeID,
                                                 RevenueOfficeName = t.RevenueOfficeName,
@@ -398,7 +392,7 @@ namespace Infrastructure.Persistence.Repositories
                                                 DateLastPaid = t.DateLastPaid,
                                                 BusinessTypeID = t.BusinessTypeID,
                                                 BusinessOwnshipID = t.BusinessOwnshipID,
-                                                BusinessType = t.BusinessType,
+                                                BusinessTypeName = t.BusinessTypeName,
                                                 BusinessOwnship = t.BusinessOwnship
                                             }).ToListAsync();
             if (!source.Any())
@@ -424,13 +418,13 @@ namespace Infrastructure.Persistence.Repositories
                         {
                             MerchantCode = t.MerchantCode,
                             PayerName = t.OrganisationName,
-                            PayerUTIN = t.Utin,
+                            PayerUtin = t.Utin,
                             RevenueOfficeName = t.RevenueOfficeName,
                             RevenueOfficeId = t.RevenueOfficeId,
                             CreatedDate = t.CreatedDate,
                             Email = t.Email,
                             FENROTORTin = t.FenrotorTin,
-                            TelephoneNo = t.TelephoneNo,
+                            Phone = t.TelephoneNo,
                             StateId = t.StateId,
                             TownId = t.TownId,
                             LgaId = t.LgaId,
@@ -452,15 +446,15 @@ namespace Infrastructure.Persistence.Repositories
                                                         MerchantCode = t.MerchantCode,
                                                         PayerName = t.FirstName + " " + (t.MiddleName != null ? t.MiddleName + " " : "") + t.LastName,
                                                         FirstName = t.FirstName,
-                                                        MiddleName = t.MiddleName,
+                                                        Othernames = t.MiddleName,
                                                         LastName = t.LastName,
-                                                        PayerUTIN = t.Utin,
+                                                        PayerUtin = t.Utin,
                                                         RevenueOfficeName = t.RevenueOfficeName,
                                                         RevenueOfficeId = t.RevenueOfficeId,
                                                         CreatedDate = t.CreatedDate,
                                                         Email = t.Email,
                                                         FENROTORTin = t.FenrotorTin,
-                                                        TelephoneNo = t.TelephoneNo,
+                                                        Phone = t.TelephoneNo,
                                                         StateId = t.StateId,
                                                         TownId = t.TownId,
                                                         LgaId = t.LgaId,
@@ -468,7 +462,7 @@ namespace Infrastructure.Persistence.Repositories
                                                         GenderId = t.GenderId,
                                                         OccupationId = t.OccupationId,
                                                         MaritalStatusId = t.MaritalStatusId,
-                                                        Title = t.Title,
+                                                        CourtesyTitle = t.Title,
                                                         RegistrationTypeCode = "PA"
                                                     };
 
@@ -660,7 +654,7 @@ namespace Infrastructure.Persistence.Repositories
                               (a, agent) => new RegResponse<FetchAgent>
                               {
                                   MerchantCode = a.req.MerchantCode,
-                                  Utin = a.req.UTIN,
+                                  UTIN = a.req.UTIN,
                                   RevenueOfficeID = a.req.RevenueOfficeID,
                                   RevenueOfficeName = a.req.RevenueOfficeName,
                                   UIN = a.req.UIN,
@@ -713,7 +707,7 @@ namespace Infrastructure.Persistence.Repositories
                    responses = results.Tables[1].AsEnumerable().Select(row => new RegResponse<RegistrationPullResponseAgent>
                    {
                        MerchantCode = request.MerchantCode,
-                       Utin = request.UTIN,
+                       UTIN = request.UTIN,
                        RevenueOfficeID = request.RevenueOfficeID,
                        RevenueOfficeName = request.RevenueOfficeName,
                        UIN = request.UIN,

@@ -1,16 +1,12 @@
 using Application;
 using Application.Dtos;
-using Application.Dtos.InternalPayersDto;
+using static Application.Dtos.InternalPayersDto;
 using Application.Exceptions;
 using Application.Interfaces;
-using Application.Interfaces.SPData;
 using Application.Models;
 using Application.Queries;
-using Application.Queries.TaxAgentManager;
 using DevExtreme.AspNet.Data;
 using Domain.Entities;
-using Domain.Entities.Dto;
-using Infrastructure.Persistence.Configuration;
 using Infrastructure.Shared.DapperHelper;
 using Infrastructure.Shared.Helpers;
 using Microsoft.AspNetCore.Http;

@@ -10,8 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Domain.Entities.TaxPayerMaster;
-using Application.Responses;
 using Domain.Entities.Assessment;
 using System.Threading;
 using Microsoft.AspNetCore.Http;

@@ -1,10 +1,7 @@
 using Application;
 using Application.Commands;
 using Application.Dtos;
-using Application.Dtos.Telephone;
 using Application.Dtos.TaxAgent;
-using Application.Dtos.Taxpayer;
-using Application.Filters;
 using Application.Interfaces;
 using Application.Models;
 using Application.Queries;
@@ -14,7 +11,6 @@ using DevExtreme.AspNet.Data;
 using DevExtreme.AspNet.Data.ResponseModel;
 using Domain.Entities;
 using Domain.Entities.TaxAgents;
-using Domain.Entities.TaxPayers;
 using Infrastructure.Shared.DapperHelper;
 using Infrastructure.Shared.Helpers;
 using Microsoft.AspNetCore.Http;
@@ -552,7 +548,7 @@ namespace Infrastructure.Persistence.Repositories
         public async Task<Response<TaxAgentCountDto>> GetTaxAgentsByTaxAgentTin(GetTaxAgentByTaxAgentTINQuery request, CancellationToken cancellationToken)
         {
             var response = new Response<TaxAgentCountDto>();
-            var taxAgentTIN = request.TaxAgentTin;
+            var taxAgentTIN = request.TaxAgentTIN;
 
             var myQuery = "[Taxpayer].[spGetTaxAgents]";
             var param = new { TaxAgentUtin = taxAgentTIN };

@@ -8,7 +8,6 @@ using Dapper;
 using Domain.Entities;
 using Domain.Entities.TaxAgents;
 using Infrastructure.Persistence.Contexts;
-using Infrastructure.Persistence.Services;
 using Infrastructure.Shared.DapperHelper;
 using Infrastructure.Shared.Helpers;
 using Microsoft.EntityFrameworkCore;

@@ -1,24 +1,16 @@
 using Application;
 using Application.Commands;
 using Application.Dtos;
-using Application.Dtos.ITEX;
 using Application.Dtos.TaxAgent;
 using Application.Enums;
 using Application.Exceptions;
-using Application.Features.PayeNormalizationService.Command;
 using Application.Interfaces;
 using Application.Queries;
 using Application.Requests;
-using Application.Responses.v1;
-using Application.Services.Event;
 using AutoMapper;
 using Dapper;
 using DevExtreme.AspNet.Data;
 using Domain.Entities;
-using Domain.Entities.PayeImport;
-using Domain.Entities.PayeImport.ApexPension;
-using Domain.Entities.QueuedJobs;
-using Domain.Entities.Registration;
 using Domain.Entities.TaxAgents;
 using Infrastructure.Persistence.Contexts;
 using Infrastructure.Shared.DapperHelper;
@@ -166,14 +158,14 @@ namespace Infrastructure.Persistence.Repositories
             // If several taxpayers share a FENROTORTin, FirstOrDefault returns whichever row the
             // database yields first. When none is found, Data stays null and Succeeded stays
             // false.
-            var taxPayerResult = await _context.Taxpayers.FirstOrDefaultAsync(_ => _.FENROTORTin == searchParameters.FenrotorTin);
+            var taxPayerResult = await _context.Taxpayers.FirstOrDefaultAsync(_ => _.FENROTORTin == searchParameters.FENROTORTin);
             if (taxPayerResult != null)
             {
                 var tPayerVm = new ViewTaxPayerDto
                 {
                     FirstName = taxPayerResult.FirstName,
                     Surname = taxPayerResult.Surname,
-                    OtherNames = taxPayerResult.OtherNames,
+                    OtherNames = taxPayerResult.OtherName,
                     CorporateName = taxPayerResult.CorporateName,
                     BranchState = taxPayerResult.BranchState,
                     HeadOfficeState = taxPayerResult.HeadOfficeState,
@@ -187,7 +179,7 @@ namespace Infrastructure.Persistence.Repositories
             }
             else
             {
-                response.Message = $"We could not not find any record for TIN " + searchParameters.FenrotorTin;
+                response.Message = $"We could not not find any record for TIN " + searchParameters.FENROTORTin;
             }
 
             return response;
@@ -397,7 +389,7 @@ namespace Infrastructure.Persistence.Repositories
             var response = new Response<ViewTaxAgentDto>();
             // Flag is always "1" on a found agent. When no agent is found, Data stays null and
             // Succeeded stays false.
-            var taxAgentResult = await _context.TaxAgents.FirstOrDefaultAsync(_ => _.FENROTORTin == searchParameters.FenrotorTin);
+            var taxAgentResult = await _context.TaxAgents.FirstOrDefaultAsync(_ => _.FENROTORTin == searchParameters.FENROTORTin);
             if (taxAgentResult != null)
             {
                 var agentVm = new ViewTaxAgentDto
@@ -422,7 +414,7 @@ namespace Infrastructure.Persistence.Repositories
             }
             else
             {
-                response.Message = $"We could not not find any record for TIN " + searchParameters.FenrotorTin;
+                response.Message = $"We could not not find any record for TIN " + searchParameters.FENROTORTin;
             }
 
             return response;

@@ -13,9 +13,7 @@ using Domain.Entities;
 using Infrastructure.Persistence.Contexts;
 using Infrastructure.Shared.ApiNegotiator;
 using Infrastructure.Shared.DapperHelper;
-using Infrastructure.Shared.DocumentManager;
 using Infrastructure.Shared.Helpers;
-using Infrastructure.Shared.Models.Iwr;
 using Microsoft.AspNetCore.Http;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
@@ -535,7 +533,7 @@ namespace Infrastructure.Persistence.Repositories
                 organzationTaxpayer.RegistrationNumber = verifyPayerUtinResult.CacNumber;
                 // An unparseable or missing ownership value becomes null, not 0.
                 organzationTaxpayer.BusinessOwnshipId = int.TryParse(request.BusinessOwnership, out int ownerId) ? ownerId : (int?)null;
-                organzationTaxpayer.FenrotorTin = legacyRefNo;
+                organzationTaxpayer.FENROTORTin = legacyRefNo;
                 organzationTaxpayer.TinSource = "From Payer Etranzact Controller";
                 organzationTaxpayer.WebConfigKey = _appSettings.MerchantCode;
 
@@ -552,7 +550,7 @@ namespace Infrastructure.Persistence.Repositories
                 // Taxpayer registration
                 var individualTaxpayerForAccess = _mapper.Map<Taxpayer>(request);
 
-                individualTaxpayerForAccess.BusinessOwnershipId = int.TryParse(request.BusinessOwnership, out int parsedOwnerId) ? parsedOwnerId : null;
+                individualTaxpayerForAccess.BusinessOwnshipId = int.TryParse(request.BusinessOwnership, out int parsedOwnerId) ? parsedOwnerId : null;
 
                 // This is the composed agent TIN, so the individual and organisation records share
                 // one number.

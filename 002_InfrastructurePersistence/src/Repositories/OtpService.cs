@@ -5,7 +5,6 @@ using Infrastructure.Persistence.Contexts;
 using Infrastructure.Shared.Helpers;
 using Microsoft.EntityFrameworkCore;
 using Application.Dtos;
-using Application.Dtos.Email;
 
 namespace Infrastructure.Persistence.Repositories;
 
@@ -115,5 +114,15 @@ public class OtpService : IOtpService
         await _context.SaveChangesAsync();
 
         return true;
+    }
+
+    /// <summary>
+    /// Finds the transaction OTP issued under the given code, or null when there is none.
+    /// </summary>
+    public async Task<TransactionOtp> GetTransactionOtpAsync(string transactionOtpCode)
+    {
+        return await _context.Set<TransactionOtp>()
+            .Where(x => x.Code == transactionOtpCode)
+            .FirstOrDefaultAsync();
     }
 }

@@ -1,4 +1,4 @@
-using Application.Dtos.InternalPayersDto;
+using static Application.Dtos.InternalPayersDto;
 using Application.Interfaces;
 
 using Microsoft.AspNetCore.Mvc;

@@ -136,7 +136,7 @@ namespace WebApi.Controllers.v1
             if (command is null)
                 return BadRequest(new Response<RegistrationResponseDto> { Message = "Request cant be null.", Succeeded = false });
 
-            if (string.IsNullOrWhiteSpace(command.JTBTIN))
+            if (string.IsNullOrWhiteSpace(command.FENROTORTin))
                 return BadRequest(new Response<RegistrationResponseDto> { Message = "FENROTOR TIN is required.", Succeeded = false });
 
 

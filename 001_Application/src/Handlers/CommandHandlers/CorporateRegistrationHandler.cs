@@ -6,8 +6,6 @@ using Application.Interfaces;
 using Application.Models;
 using Application.Wrappers;
 using AutoMapper;
-using Domain.Enums;
-using Domain.Exceptions;
 using MediatR;
 
 namespace Application.Handlers.CommandHandlers

@@ -3,7 +3,6 @@ using MediatR;
 using Application.Commands;
 using Application.Interfaces;
 using Application.Models;
-using Application.Validators;
 using Application.Wrappers;
 using System.Threading;
 using System.Threading.Tasks;

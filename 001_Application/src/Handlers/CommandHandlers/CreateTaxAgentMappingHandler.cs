@@ -1,6 +1,5 @@
 using Application.Commands;
 using Application.Interfaces;
-using Application.Validators;
 using Application.Wrappers;
 using AutoMapper;
 using MediatR;

@@ -1,7 +1,6 @@
 using Application.Commands;
 using Application.Interfaces;
 using Application.Models;
-using Application.Validators;
 using Application.Wrappers;
 using Domain.Entities;
 using MediatR;

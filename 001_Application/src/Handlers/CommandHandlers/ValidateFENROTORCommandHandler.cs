@@ -1,8 +1,6 @@
 using Application.Commands;
 using Application.Dtos;
-using Application.Handlers.CommandHandlers.Constants;
 using Application.Interfaces;
-using Application.Validators;
 using Application.Wrappers;
 using AutoMapper;
 using MediatR;

@@ -1,7 +1,5 @@
 using Application.Commands;
-using Application.Handlers.CommandHandlers.Constants;
 using Application.Interfaces;
-using Application.Validators;
 using Application.Wrappers;
 using AutoMapper;
 using MediatR;

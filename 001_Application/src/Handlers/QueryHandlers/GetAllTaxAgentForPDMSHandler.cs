@@ -1,10 +1,8 @@
-using Application.Dtos.ExternalParty;
 using Application.Dtos.TaxAgent;
 using Application.Interfaces;
 using Application.Models;
 using Application.Queries;
 using Application.Wrappers;
-using Domain.Sieve.Extensions;
 
 namespace Application.Handlers.QueryHandlers;
 

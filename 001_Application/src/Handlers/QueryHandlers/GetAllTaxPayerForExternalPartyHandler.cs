@@ -1,9 +1,7 @@
-using Application.Dtos.ExternalParty;
 using Application.Interfaces;
 using Application.Models;
 using Application.Queries;
 using Application.Wrappers;
-using Domain.Sieve.Extensions;
 
 namespace Application.Handlers.QueryHandlers;
 

@@ -8,7 +8,6 @@ using AutoMapper;
 using MediatR;
 using System;
 using Application.Dtos;
-using Domain.Exceptions;
 
 namespace Application.Handlers.QueryHandlers
 {

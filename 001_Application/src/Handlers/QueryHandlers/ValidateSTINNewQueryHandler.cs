@@ -2,7 +2,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Application.Dtos;
 using Application.Interfaces;
-using Application.Models.ApiResponses;
 using Application.Queries;
 using Application.Wrappers;
 using MediatR;

@@ -1,7 +1,6 @@
 using System.Threading;
 using System.Threading.Tasks;
 using Application.Interfaces;
-using Application.Models.ApiResponses;
 using Application.Queries;
 using Application.Wrappers;
 using MediatR;

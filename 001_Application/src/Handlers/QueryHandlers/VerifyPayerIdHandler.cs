@@ -28,9 +28,9 @@ namespace Application.Handlers.QueryHandlers
 
             // Either way the message names the identifier; only the flag shows the outcome.
             if (!verifyPayerId)
-                return new Response<bool>($"Verification Unsuccessful: {request.PayerId}" ,false);
+                return new Response<bool>(message: $"Verification Unsuccessful: {request.PayerId}", succeeded: false);
 
-            return new Response<bool>($"Verification Successful: {request.PayerId}", true);
+            return new Response<bool>(message: $"Verification Successful: {request.PayerId}", succeeded: true);
           
         }
     }

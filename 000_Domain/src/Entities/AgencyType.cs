@@ -1,0 +1,7 @@
+namespace Domain.Entities
+{
+    public class AgencyType
+    {
+        public int AgencyTypeId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Domain.Entities.Assessment
+{
+    public class RevenueType
+    {
+        public int RevenueTypeID { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Domain.Entities
+{
+    public class AssessmentMethod
+    {
+        public int AssessmentMethodId { get; set; }
+        public string AssessmentMethodName { get; set; }
+    }
+}

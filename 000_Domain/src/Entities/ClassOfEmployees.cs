@@ -1,0 +1,7 @@
+namespace Domain.Entities
+{
+    public class ClassOfEmployees
+    {
+        public int ClassOfEmployeesId { get; set; }
+    }
+}

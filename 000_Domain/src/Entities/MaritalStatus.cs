@@ -1,0 +1,7 @@
+namespace Domain.Entities
+{
+    public class MaritalStatus
+    {
+        public int MaritalStatusId { get; set; }
+    }
+}

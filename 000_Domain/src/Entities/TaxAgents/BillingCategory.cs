@@ -1,0 +1,7 @@
+namespace Domain.Entities.TaxAgents
+{
+    public enum BillingCategory
+    {
+        TaxAgent
+    }
+}

@@ -1,0 +1,9 @@
+using Application.Wrappers;
+
+namespace Application.Commands
+{
+    public class DisApproveTaxPayerRegistrationCommand : IRequestWrapper<string>
+    {
+        public string ContactEmail { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Application.Dtos.TaxAgent
+{
+    public class RegistrationTypeDto
+    {
+        public string RegTypeDescription { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Application.Dtos.TaxAgent
+{
+    public class TaxAgentDetailsUpdate
+    {
+        public string TaxAgentTIN { get; set; }
+    }
+}

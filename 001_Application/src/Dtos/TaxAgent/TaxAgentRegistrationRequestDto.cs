@@ -1,0 +1,7 @@
+namespace Application.Dtos.TaxAgent
+{
+    public class TaxAgentRegistrationRequestDto
+    {
+        public string OrganizationName { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Application.Dtos.TaxPayer
+{
+    public class TaxPayerDetailsUpdate
+    {
+        public string TaxPayerTIN { get; set; }
+    }
+}

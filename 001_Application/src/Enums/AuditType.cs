@@ -1,0 +1,10 @@
+namespace Application.Enums
+{
+    public enum AuditType
+    {
+        None,
+        Create,
+        Update,
+        Delete
+    }
+}

@@ -1,0 +1,6 @@
+namespace Application.Interfaces
+{
+    public interface IRepository<T> where T : class
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Application.LogsCleanUp
+{
+    public interface ICleanEventLogs
+    {
+        Task<MessageClass> DeletePreviousLogsAsync();
+    }
+}

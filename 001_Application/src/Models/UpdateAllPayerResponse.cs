@@ -1,0 +1,7 @@
+namespace Application.Models
+{
+    public class UpdateAllPayerResponse
+    {
+        public List<StatusDetails> statusDetails { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using Application.Dtos.TaxAgent;
+using Application.Wrappers;
+
+namespace Application.Queries
+{
+    public class GetAllTaxAgentQuery : IRequestWrapper<IQueryable<TaxAllAgentDto>>
+    {
+    }
+}

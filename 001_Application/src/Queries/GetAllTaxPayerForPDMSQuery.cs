@@ -1,0 +1,13 @@
+using Application.Models;
+using Application.Wrappers;
+using Application.Requests;
+
+namespace Application.Queries
+{
+    public class GetAllTaxPayerForPDMSQuery : IRequestWrapper<TaxPayerResponse>
+    {
+        public bool IncludeBackLog { get; set; }
+        public string MerchantCode { get; set; }
+        public PagedSearchRequest requestModel { get; set; }
+    }
+}

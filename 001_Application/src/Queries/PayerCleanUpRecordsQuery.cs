@@ -1,0 +1,9 @@
+using Application.Wrappers;
+using Domain.Entities.TaxAgents;
+
+namespace Application.Queries
+{
+    public class PayerCleanUpRecordsQuery : IRequestWrapper<List<PayerCleanUpRecords>>
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Application.Requests
+{
+    public class PagedRequest
+    {
+        public bool AllRecord { get; set; }
+    }
+}

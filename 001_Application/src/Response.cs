@@ -1,0 +1,39 @@
+using Application.Models;
+
+namespace Application
+{
+    /// <summary>
+    /// Envelope every handler and entity manager call answers with.
+    /// </summary>
+    public class Response<T>
+    {
+        public Response()
+        {
+        }
+
+        public Response(T data = default, bool succeeded = true, string message = null)
+        {
+            Data = data;
+            Succeeded = succeeded;
+            Message = message;
+        }
+
+        public bool Succeeded { get; set; }
+        public string Message { get; set; }
+        public List<string> Errors { get; set; }
+        public T Data { get; set; }
+        public int StatusId { get; set; }
+        public string StatusMessage { get; set; }
+        public PaginationMetaData Meta { get; set; }
+
+        public static Task<Response<T>> SuccessAsync(T data, string message = null)
+        {
+            return Task.FromResult(new Response<T>(data, true, message));
+        }
+
+        public static Task<Response<T>> FailAsync(string message)
+        {
+            return Task.FromResult(new Response<T>(default, false, message));
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Application.Interfaces;
+
+namespace Infrastructure.Shared.Services
+{
+    public class DateTimeService : IDateTimeService
+    {
+    }
+}
