@@ -5,6 +5,7 @@ using Infrastructure.Persistence.LogsCleanUp;
 using Infrastructure.Persistence.Repositories;
 using Infrastructure.Shared.DapperHelper;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Diagnostics;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -20,7 +21,7 @@ namespace Infrastructure.Persistence
                 // The in-memory store is named, so every scope and context instance shares the
                 // same data for the process lifetime.
                 services.AddDbContext<ApplicationDbContext>(options =>
-                options.UseInMemoryDatabase("ApplicationDb"), ServiceLifetime.Scoped, ServiceLifetime.Scoped);
+                options.UseInMemoryDatabase("ApplicationDb").ConfigureWarnings(warnings => warnings.Ignore(InMemoryEventId.TransactionIgnoredWarning)), ServiceLifetime.Scoped, ServiceLifetime.Scoped);
             }
             else
             {
@@ -36,6 +37,7 @@ namespace Infrastructure.Persistence
             services.AddTransient<ICorporateRegistrationRepository, CorporateRegistrationRepositoryAsync>();
             services.AddTransient<IEntityManager, EntityManagerAsync>();
             services.AddTransient<ICleanEventLogs, CleanEventLogs>();
+            services.AddHostedService<CleanEventLogsHostedService>();
             #endregion
             services.AddScoped<IOtpService, OtpService>();
             // Resolves to the same scoped context, so IDbContext and ApplicationDbContext users in

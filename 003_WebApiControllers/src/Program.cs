@@ -1,3 +1,8 @@
+using Application.Interfaces;
+using Infrastructure.Persistence;
+using Infrastructure.Shared.ApiNegotiator;
+using Infrastructure.Shared.DapperHelper;
+using Infrastructure.Shared.Services;
 using Microsoft.AspNetCore.Mvc;
 
 var builder = WebApplication.CreateBuilder(args);
@@ -9,6 +14,15 @@ builder.Services.AddApiVersioning(options =>
     options.AssumeDefaultVersionWhenUnspecified = true;
     options.ReportApiVersions = true;
 });
+
+builder.Services.AddHttpContextAccessor();
+builder.Services.AddTransient<IDateTimeService, DateTimeService>();
+builder.Services.AddTransient<IDapper, DapperService>();
+builder.Services.AddTransient<IEmailService, EmailService>();
+builder.Services.AddHttpClient<IGenericHttpClientHandlerService, GenericHttpClientHandlerService>();
+builder.Services.AddAutoMapper(_ => { }, typeof(Application.Response<>).Assembly);
+builder.Services.AddMediatR(cfg => cfg.RegisterServicesFromAssembly(typeof(Application.Response<>).Assembly));
+builder.Services.AddPersistenceInfrastructure(builder.Configuration);
 
 var app = builder.Build();
 

@@ -22,7 +22,6 @@ namespace Application.Dtos
         {
             public string Utin { get; set; }
             public string MerchantCode { get; set; }
-            public string PayerIdentity { get; set; }
         }
 
         /// <summary>

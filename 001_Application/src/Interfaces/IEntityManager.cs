@@ -57,6 +57,7 @@ namespace Application.Interfaces
         Task<Response<List<PayerInfoDto>>> RetrievePayerInformationListAsync(RetrievePayerInformationListQuery request, CancellationToken cancellationToken);
         Task<List<RegistrationInfoObjectResponse>> ReturnPayerDetailsByUtinOnlyAsync(FetchPayerInput request, CancellationToken cancellationToken);
         Task<Response<UpdateAllPayerResponse>> UpdateAllTaxAgentRecordDownloaded(UpdateAllTaxAgentRecordDownloadedCommand request, CancellationToken cancellationToken);
+        Task<Response<UpdateAllPayerResponse>> UpdateAllTaxPayerRecordDownloaded(UpdateAllTaxPayerRecordDownloadedCommand request, CancellationToken cancellationToken);
         Task<Response<TaxAgentResponse>> GetAllTaxAgentForExternalPartyAsync(GetAllTaxAgentForExternalPartyQuery request, CancellationToken cancellationToken);
         Task<Response<TaxPayerResponse>> GetAllTaxPayerForForExternalPartyAsync(GetAllTaxPayerForExternalPartyQuery request, CancellationToken cancellationToken);
         Task<Response<List<TaxAgentDto>>> GetMainTaxAgents(GetTaxAgentQuery request, CancellationToken cancellationToken);

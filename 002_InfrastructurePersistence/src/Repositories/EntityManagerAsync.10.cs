@@ -616,6 +616,164 @@ namespace Infrastructure.Persistence.Repositories
 
             }
         }
+        /// <summary>
+        /// Merchant-wide compliant payers: the merchant's taxpayers whose UTIN is a compliant
+        /// identifier and whose type is in PayerType (no type filter when PayerType is null), each
+        /// with its received returns of the agency's revenue type (one row per return; a payer with
+        /// no return keeps one row without amounts).
+        /// </summary>
+        private async Task<Response<CompliantTaxPayersCard>> GetAllCompliantTaxPayerAsync(GetCompliantTaxPayerQuery request, CancellationToken cancellationToken)
+        {
+            var receivedReturns = _context.Assessments.Where(w => w.MerchantCode == request.MerchantCode && w.RevenueType.RevenueTypeID == request.AgencyRevenueId);
+            var compliantPayers = await (from t in _context.Taxpayers
+                                         where t.MerchantCode == request.MerchantCode
+                                               && request.CompliantIdentifiers.Contains(t.PayerUtin)
+                                               && (request.PayerType == null || request.PayerType.Contains(t.TaxPayerTypeID.ToString()))
+                                         join a in receivedReturns on t.PayerUtin equals a.AgentUtin into returnGroup
+                                         from a in returnGroup.DefaultIfEmpty()
+                                         select new TaxPayerDetails
+                                         {
+                                             PayerUtin = t.PayerUtin,
+                                             PayerName = t.PayerName ?? "",
+                                             Surname = t.Surname,
+                                             FirstName = t.FirstName,
+                                             OtherName = t.OtherName,
+                                             Email = t.Email,
+                                             PhoneNo1 = t.MobileLine,
+                                             MerchantCode = t.MerchantCode,
+                                             TaxpayerTypeCode = t.TaxpayertypeCode,
+                                             DateCreated = t.DateCreated,
+                                             AssessmentRefNo = a.AssessmentRefNo,
+                                             CumulativeTaxDue = (decimal?)a.TotalAmount,
+                                             CumulativeAmountPaid = (decimal?)a.BalBroughtForwards,
+                                             OutstandingBalance = (decimal?)a.BalCarriedForwards
+                                         }).AsNoTracking().ToListAsync(cancellationToken);
+
+            return ToCompliantTaxPayersCard(compliantPayers, request.Page, request.PageSize, request.SearchTerm);
+        }
+
+        /// <summary>
+        /// Compliant payers of one MDA: the compliant identifiers are narrowed to the MDA's mandated
+        /// customers, then listed as the merchant-wide query lists them for the merchant's revenue
+        /// type.
+        /// </summary>
+        private async Task<Response<CompliantTaxPayersCard>> GetAllCompliantTaxPayerMDA(GetCompliantTaxPayerMDAQuery request, CancellationToken cancellationToken)
+        {
+            List<int> mdaCustomers = await GetMdaCustomerAgencyIdsAsync(request.MDAUTIN, cancellationToken);
+            if (mdaCustomers == null)
+            {
+                return new Response<CompliantTaxPayersCard>
+                {
+                    Succeeded = false,
+                    Message = "MDA not found"
+                };
+            }
+
+            var agencyRevenueId = await _context.PaymentAccounts.Where(w => w.MerchantCode == request.MerchantCode && w.IsActive == true).Select(x => x.Merchant.AgencyRevenueId).FirstOrDefaultAsync(cancellationToken);
+            var mdaCompliantIdentifiers = request.CompliantIdentifiers.Where(w => int.TryParse(w, out var customerId) && mdaCustomers.Contains(customerId)).ToList();
+
+            return await GetAllCompliantTaxPayerAsync(new GetCompliantTaxPayerQuery(agencyRevenueId, request.MerchantCode, request.PayerType, mdaCompliantIdentifiers, request.Page, request.PageSize, request.SearchTerm), cancellationToken);
+        }
+
+        /// <summary>
+        /// Compliant high-net-worth payers: the merchant's high-net-worth list from the TaxSmart
+        /// service, kept to the compliant identifiers, each with its received returns of the
+        /// agency's revenue type. An unavailable service gives an empty list.
+        /// </summary>
+        private async Task<Response<CompliantTaxPayersCard>> GetAllCompliantHighNetworthTaxPayersAsync(GetCompliantHighNetworthTaxPayersQuery request, CancellationToken cancellationToken)
+        {
+            var highNetworthPayers = (await GetAllHighNetWorthIndividualsAsync(request.MerchantCode) ?? new List<HighNetworthExternalResponse>())
+                .Where(x => request.CompliantIdentifiers.Contains(x.TaxPayerUtin)).ToList();
+            var highNetworthUtins = highNetworthPayers.Select(x => x.TaxPayerUtin).ToList();
+            var receivedReturns = await _context.Assessments
+                .Where(w => w.MerchantCode == request.MerchantCode && w.RevenueType.RevenueTypeID == request.AgencyRevenueId && highNetworthUtins.Contains(w.AgentUtin))
+                .AsNoTracking().ToListAsync(cancellationToken);
+
+            var compliantPayers = (from h in highNetworthPayers
+                                   join a in receivedReturns on h.TaxPayerUtin equals a.AgentUtin into returnGroup
+                                   from a in returnGroup.DefaultIfEmpty()
+                                   select new TaxPayerDetails
+                                   {
+                                       PayerUtin = h.TaxPayerUtin,
+                                       PayerName = h.TaxPayerName ?? "",
+                                       MerchantCode = request.MerchantCode,
+                                       DateCreated = h.DateCreated,
+                                       AssessmentRefNo = a?.AssessmentRefNo,
+                                       CumulativeTaxDue = a?.TotalAmount,
+                                       CumulativeAmountPaid = a?.BalBroughtForwards,
+                                       OutstandingBalance = a?.BalCarriedForwards
+                                   }).ToList();
+
+            return ToCompliantTaxPayersCard(compliantPayers, request.Page, request.PageSize, request.SearchTerm);
+        }
+
+        /// <summary>
+        /// Compliant high-net-worth payers of one MDA: the compliant identifiers are narrowed to the
+        /// high-net-worth records the payment account's creator flagged (CreateBy, ignoring case)
+        /// and to the MDA's mandated customers, then listed as the merchant-wide query lists them
+        /// for the merchant's revenue type.
+        /// </summary>
+        private async Task<Response<CompliantTaxPayersCard>> GetAllHighNetworthTaxpayers(GetHighNetworthTaxpayersQuery request, CancellationToken cancellationToken)
+        {
+            List<int> mdaCustomers = await GetMdaCustomerAgencyIdsAsync(request.MDAUTIN, cancellationToken);
+            if (mdaCustomers == null)
+            {
+                return new Response<CompliantTaxPayersCard>
+                {
+                    Succeeded = false,
+                    Message = "MDA not found"
+                };
+            }
+
+            var flaggedByCreator = (await GetAllHighNetWorthIndividualsAsync(request.MerchantCode) ?? new List<HighNetworthExternalResponse>())
+                .Where(x => string.Equals(x.CreateBy, request.CreatedBy, StringComparison.OrdinalIgnoreCase)).Select(x => x.TaxPayerUtin).ToList();
+            var agencyRevenueId = await _context.PaymentAccounts.Where(w => w.MerchantCode == request.MerchantCode && w.IsActive == true).Select(x => x.Merchant.AgencyRevenueId).FirstOrDefaultAsync(cancellationToken);
+            var mdaCompliantIdentifiers = request.CompliantIdentifiers.Where(w => flaggedByCreator.Contains(w) && int.TryParse(w, out var customerId) && mdaCustomers.Contains(customerId)).ToList();
+
+            return await GetAllCompliantHighNetworthTaxPayersAsync(new GetCompliantHighNetworthTaxPayersQuery(agencyRevenueId, request.MerchantCode, null, mdaCompliantIdentifiers, request.Page, request.PageSize, request.SearchTerm), cancellationToken);
+        }
+
+        /// <summary>
+        /// Customer agency ids from the ACTIVE or APPROVED mandates of the MDA whose AgencyTIN is
+        /// mdaUtin, without repeats; null when no agency has that TIN.
+        /// </summary>
+        private async Task<List<int>> GetMdaCustomerAgencyIdsAsync(int mdaUtin, CancellationToken cancellationToken)
+        {
+            var agencyTin = mdaUtin.ToString();
+            var currentMDA = await _context.Agencies.FirstOrDefaultAsync(s => s.AgencyTIN == agencyTin, cancellationToken);
+            if (currentMDA == null)
+            {
+                return null;
+            }
+
+            return (await _context.CustomerMandates.Where(w => w.ContractorAgencyId == currentMDA.AgencyId && (w.Status == "ACTIVE" || w.Status == "APPROVED")).Select(x => x.CustomerAgencyID).ToListAsync(cancellationToken)).Distinct().ToList();
+        }
+
+        /// <summary>
+        /// Keeps the payers whose UTIN or name contains searchTerm (ignoring case; every payer when
+        /// it is blank), orders them by UTIN descending and returns the requested page (default 1,
+        /// size 10) with the number of distinct payers matched and the matched list's JSON size in
+        /// kilobytes, rounded up.
+        /// </summary>
+        private static Response<CompliantTaxPayersCard> ToCompliantTaxPayersCard(List<TaxPayerDetails> payers, int? page, int? pageSize, string searchTerm)
+        {
+            var matched = string.IsNullOrWhiteSpace(searchTerm)
+                ? payers
+                : payers.Where(x => (x.PayerUtin ?? "").Contains(searchTerm.Trim(), StringComparison.OrdinalIgnoreCase) || (x.PayerName ?? "").Contains(searchTerm.Trim(), StringComparison.OrdinalIgnoreCase)).ToList();
+
+            var (data, count) = Paginate(matched.OrderByDescending(o => o.PayerUtin).ToList(), page ?? 1, pageSize ?? 10);
+
+            return new Response<CompliantTaxPayersCard>(new CompliantTaxPayersCard
+            {
+                TaxpayerDetails = data,
+                CompliantPayersCount = matched.Select(x => x.PayerUtin).Distinct().Count(),
+                FileSizeKiloBytes = (System.Text.Encoding.UTF8.GetByteCount(JsonConvert.SerializeObject(matched)) + 1023) / 1024
+            })
+            {
+                Meta = new PaginationMetaData(count, page ?? 1, pageSize ?? 10)
+            };
+        }
+
         public async Task<Response<HighNetWorthTaxPayersCard>> GetFilteredHighNetworthPayersAsync(FilteredHighNetworthPayersQuery request, CancellationToken cancellationToken)
         {
             var details = new List<HighNetWorthTaxPayers>();
@@ -745,6 +903,18 @@ namespace Infrastructure.Persistence.Repositories
             return response;
         }
 
+        /// <summary>
+        /// The payer's instalment payment schedule rows, read by the procedure of the same name on
+        /// the TaxSmart connection, as returned (column names kept).
+        /// </summary>
+        private async Task<IEnumerable<object>> GetAllPayerInstallmentPaymentSchedule(string payerUtin)
+        {
+            var parameters = new DynamicParameters();
+            parameters.Add("@PayerUtin", payerUtin, DbType.String, ParameterDirection.Input);
+
+            return await _dapper.StoredProcedureAsync<dynamic>("dbo.GetAllPayerInstallmentPaymentSchedule", parameters, _appSettings.TaxSmartSuiteNewConnection);
+        }
+
         public async Task<Response<List<TaxPayerDetails>>> GetAllUncompliantTaxPayersAsync(GetAllUncompliantTaxPayersQuery request, CancellationToken cancellationToken)
         {
             // Any "12" entry anywhere in PayerType picks the high-net-worth branch.
@@ -856,6 +1026,15 @@ namespace Infrastructure.Persistence.Repositories
                          Data = data2,
                          Meta = new PaginationMetaData(count2, request.Page ?? 1, request.PageSize ?? 10)
                      };
+        }
+
+        /// <summary>
+        /// The page-th slice of pageSize items (pages count from 1) and the number of items in
+        /// source.
+        /// </summary>
+        private static (List<T> data, int count) Paginate<T>(List<T> source, int page, int pageSize)
+        {
+            return (source.Skip((page - 1) * pageSize).Take(pageSize).ToList(), source.Count);
         }
         }
         }

@@ -21,6 +21,8 @@ using Application.Dtos.TaxAgent;
 using Newtonsoft.Json;
 using static Application.Dtos.InternalPayersDto;
 using Infrastructure.Shared.Helpers;
+using Application.Enums;
+using OutsideEngines;
 using System.Runtime.InteropServices;
 
 namespace Infrastructure.Persistence.Repositories
@@ -182,7 +184,7 @@ namespace Infrastructure.Persistence.Repositories
             try
             {
 
-                var queryallData = await _taxPayerServiceRepository.GetTaxPayerCompiledData(request.Taxpayerno, null, null, true);
+                var queryallData = await GetTaxPayerCompiledData(request.Taxpayerno, null, null, true);
 
                 var result = queryallData.Data;
 
@@ -196,7 +198,7 @@ namespace Infrastructure.Persistence.Repositories
                     }
                     else
                     {
-                        var recievedGeneratedUtin = Generator.ComputeUtin();
+                        var recievedGeneratedUtin = await GeneratePayerUtinAsync((int)PayerType.Personal);
 
                         result.His_Utin = recievedGeneratedUtin;
                     }
@@ -204,7 +206,7 @@ namespace Infrastructure.Persistence.Repositories
                 }
                 else
                 {
-                    var recievedGeneratedUtin = Generator.ComputeUtin();
+                    var recievedGeneratedUtin = await GeneratePayerUtinAsync((int)PayerType.Personal);
 
                     result = new ViewTaxPayerDto
                     {
@@ -309,7 +311,7 @@ namespace Infrastructure.Persistence.Repositories
                         var returnedMsgClass = GeneralMessageMailer.GeneralDetailsMessage(taxPayerTemp.TaxpayerName!,
                                               taxPayerTemp.TaxpayerNo!, recievedGeneratedUtin);
 
-                        var sendMailResponse = await mailService.SendMailAsync(new MailRequest()
+                        var sendMailResponse = await _emailService.SendMailAsync(new MailRequest()
                         {
                             FromEmail = "info@taxoffice.example",
                             Subject = "Notification",
@@ -340,6 +342,71 @@ namespace Infrastructure.Persistence.Repositories
                 Console.WriteLine(exx.Message);
                 return await Response<TaxPayerTemp>.FailAsync("Processing Payer Registration Failed");
             }
+        }
+
+        /// <summary>
+        /// Compiles what the office already holds for a payer from its latest registration record
+        /// (TaxpayerTemp), matched on the taxpayer number, mobile number or RC number given (null
+        /// criteria are skipped). Records not yet processed count only when includeUnprocessed is
+        /// set. Data stays null and Succeeded false when no record matches.
+        /// </summary>
+        private async Task<Response<ViewTaxPayerDto>> GetTaxPayerCompiledData(string taxpayerNo, string mobileNo, string rccNo, bool includeUnprocessed)
+        {
+            var record = await _context.TaxpayerTemp
+                .Where(x => (includeUnprocessed || x.Isproccessed)
+                            && ((taxpayerNo != null && x.TaxpayerNo == taxpayerNo)
+                                || (mobileNo != null && x.MobileNo == mobileNo)
+                                || (rccNo != null && x.Rccnno == rccNo)))
+                .OrderByDescending(x => x.TaxpayertempId)
+                .FirstOrDefaultAsync();
+
+            if (record == null)
+                return new Response<ViewTaxPayerDto>(null, false, "No registration record found for " + (taxpayerNo ?? mobileNo ?? rccNo));
+
+            return new Response<ViewTaxPayerDto>(new ViewTaxPayerDto
+            {
+                His_Utin = record.His_Utin,
+                Tin = record.TaxpayerNo,
+                Taxpayername = record.TaxpayerName,
+                FirstName = record.FirstName,
+                Surname = record.Surname,
+                OtherNames = record.OtherName,
+                MerchantCode = record.MerchantCode,
+                Branch = record.Branch,
+                Email = record.EmailAddress,
+                EmailAddress = record.EmailAddress,
+                MobileNo = record.MobileNo,
+                Telephoneno = record.MobileNo,
+                Address1 = record.Address1,
+                Address2 = record.Address2,
+                Dateofbirth = record.Dateofbirth,
+                Sex = record.Sex,
+                Marital_Status = record.Marital_Status,
+                Nationality = record.Nationality,
+                Stateoforigin = record.Stateoforigin,
+                Stateofresidence = record.Stateofresidence,
+                Statecode = record.Statecode,
+                Lgacode = record.Lgacode,
+                Countrycode = record.Countrycode,
+                Occupationcode = record.Occupationcode,
+                Occupationdesc = record.Occupationdesc,
+                Sectorcode = record.Sectorcode,
+                Naics2017 = record.Naics2017,
+                Uscc = record.Uscc,
+                InlandRevCode = record.InlandRevCode,
+                Dateofincorporation = record.Dateofincorporation,
+                Rccnno = record.Rccnno,
+                Cacn = record.Cacn,
+                Salastatusdesc = record.Salastatusdesc,
+                Doi = DateTime.TryParse(record.Doi, out var doi) ? doi : null,
+                Poi = record.Poi,
+                Des = record.Des,
+                Vatnumber = record.Vatnumber,
+                Icno = long.TryParse(record.Icno, out var icno) ? icno : null,
+                Relationshipresponsibilitycode = record.Relationshipresponsibilitycode,
+                Relationshipresponsibilitydesc = record.Relationshipresponsibilitydesc,
+                Relationshipauthorityno = record.Relationshipauthorityno
+            });
         }
 
 
@@ -399,7 +466,7 @@ namespace Infrastructure.Persistence.Repositories
             try
             {
 
-                var queryallData = _taxPayerServiceRepository.GetTaxPayerCompiledData(request.TaxPayerNo, null, null, true);
+                var queryallData = GetTaxPayerCompiledData(request.TaxPayerNo, null, null, true);
 
 
                 var result = queryallData.Result.Data;
@@ -416,13 +483,13 @@ namespace Infrastructure.Persistence.Repositories
                     }
                     else
                     {
-                        var recievedGeneratedUtin = Generator.ComputeUtin();
+                        var recievedGeneratedUtin = await GeneratePayerUtinAsync((int)PayerType.Personal);
                         result.His_Utin = recievedGeneratedUtin;
                     }
                 }
                 else
                 {
-                    var recievedGeneratedUtin = Generator.ComputeUtin();
+                    var recievedGeneratedUtin = await GeneratePayerUtinAsync((int)PayerType.Personal);
 
                     result = new ViewTaxPayerDto
                     {

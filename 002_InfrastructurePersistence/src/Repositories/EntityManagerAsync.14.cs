@@ -26,7 +26,7 @@ namespace Infrastructure.Persistence.Repositories
         /// </summary>
         public async Task<Response<ViewTaxPayerDto>> GetTaxPayerByTaxPayerId(SearchParameters searchParameters)
         {
-            var taxPayer = await _repositoryManager.TaxPayerInfoRepository.GetTaxPayerByTaxPayerId(searchParameters);
+            var taxPayer = (await GetSearchPayerRecordAsync(searchParameters)).Data;
             return new Response<ViewTaxPayerDto>(taxPayer);
         }
 
@@ -39,7 +39,7 @@ namespace Infrastructure.Persistence.Repositories
         {
             // The list comes back as the repository built it, with no extra filtering or ordering
             // here.
-            return await _repositoryManager.TaxAgentSubProfileRepository.GetTaxAgentProfiles(taxAgentUtin);
+            return await GetRegisterStaff(taxAgentUtin);
         }
         #endregion
 
@@ -49,7 +49,7 @@ namespace Infrastructure.Persistence.Repositories
         /// </summary>
         public async Task<Response<IQueryable<TaxAgentQueryResultDto>>> GetAssignedTaxAgentsForMerchant(string merchantCode, CancellationToken cancellationToken)
         {
-            return await _repositoryManager.TaxAgentRepository.GetAssignedTaxAgentsForMerchant(merchantCode);
+            return await GetTaxAgentListAsync(merchantCode, cancellationToken: cancellationToken);
         }
     }
 }

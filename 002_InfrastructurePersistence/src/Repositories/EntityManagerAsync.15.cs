@@ -1,4 +1,5 @@
 using Application;
+using Application.Dtos;
 using Application.Dtos.TaxAgent;
 using Application.Interfaces;
 using Domain.Entities;
@@ -100,7 +101,7 @@ namespace Infrastructure.Persistence.Repositories
                     TaxAgentId = x.ta.TaxAgentId,
                     TaxAgentReferenceNumber = x.ta.TaxAgentReferenceNumber ?? "",
                     RevenueOfficeCode = x.ro != null ? x.ro.RevenueOfficeCode : null,
-                    TaxAgentStatusCode = x.ta.TaxAgentStatusCode ?? "",
+                    TaxAgentStatusCode = x.ta.TaxAgentStatusCode?.ToString() ?? "",
                     BusinessTypeName = x.bt?.BusinessTypeName,
                     BusinessClassName = x.btc?.BusinessTypeName,
                     PropertyTypeCategory = x.ta.PropertyTypeCategory,

@@ -133,11 +133,11 @@ namespace Infrastructure.Persistence.Repositories
                     platFormCode = request.PlatFormCode;
                 }
 
-                if (!string.IsNullOrWhiteSpace(request.RevenueOfficeId))
+                if (!string.IsNullOrWhiteSpace(request.RevenueOfficeId.ToString()))
                 {
                     // The office must belong to the configured merchant code. A non-numeric id
                     // makes int.Parse throw, which the general catch below handles.
-                    var verifyIfRevenueOfficeIDIsValid = await _context.RevenueOffices.AnyAsync(x => x.RevenueOfficeId == int.Parse(request.RevenueOfficeId) && x.MerchantCode == _appSettings.MerchantCode);
+                    var verifyIfRevenueOfficeIDIsValid = await _context.RevenueOffices.AnyAsync(x => x.RevenueOfficeId == int.Parse(request.RevenueOfficeId.ToString()) && x.MerchantCode == _appSettings.MerchantCode);
                     if (!verifyIfRevenueOfficeIDIsValid)
                     {
                         response.StatusId = -1;
@@ -145,7 +145,7 @@ namespace Infrastructure.Persistence.Repositories
                         return response;
                     }
 
-                    revenueOfficeId = int.Parse(request.RevenueOfficeId);
+                    revenueOfficeId = int.Parse(request.RevenueOfficeId.ToString());
                 }
                 else
                 {

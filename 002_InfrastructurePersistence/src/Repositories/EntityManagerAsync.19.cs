@@ -23,7 +23,7 @@ namespace Infrastructure.Persistence.Repositories
         public async Task<List<RegistrationInfoObjectResponse>> FetchTaxpayerInformationAsync(FetchPayerInput request, CancellationToken cancellationToken)
         {
             var registrationResponseDatum = new List<RegistrationInfoObjectResponse>();
-            var results = await ReturnPayerDetailsByDigitsOnlyAsync(request.Utin);
+            var results = await ReturnPayerDetailsByDigitsOnlyAsync(request.Utin, cancellationToken);
 
             return registrationResponseDatum;
         }
@@ -40,6 +40,30 @@ namespace Infrastructure.Persistence.Repositories
             searchPayer = await GetPayerDetailsWithAgentAsync(request.FENROTOR!,
                                                                     request.AgentCode!);
             return searchPayer;
+        }
+
+        /// <summary>
+        /// The taxpayers holding the FENROTOR TIN that are registered under the agent whose TIN is
+        /// agentCode, each with the agent as employer and the taxpayer's first address.
+        /// </summary>
+        private async Task<List<SearchPayerResponseDto>> GetPayerDetailsWithAgentAsync(string fenrotorTin, string agentCode)
+        {
+            return await (from payer in _context.Taxpayers
+                          join agent in _context.TaxAgents on payer.TaxAgentReferenceNumber equals agent.TaxAgentReferenceNumber
+                          where payer.FENROTORTin == fenrotorTin && agent.TaxAgentTin == agentCode
+                          select new SearchPayerResponseDto
+                          {
+                              FirstName = payer.FirstName,
+                              LastName = payer.Surname,
+                              MiddleName = payer.OtherName,
+                              EmployerName = agent.OrganizationName,
+                              Address = _context.Addresss
+                                  .Where(a => a.TaxPayerReferenceNumber == payer.TaxPayerReferenceNumber)
+                                  .OrderBy(a => a.AddressID)
+                                  .Select(a => a.Address1)
+                                  .FirstOrDefault(),
+                              TaxPayerReferenceNo = payer.TaxPayerReferenceNumber
+                          }).ToListAsync();
         }
     }
 }

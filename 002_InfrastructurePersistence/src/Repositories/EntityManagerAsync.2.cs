@@ -626,6 +626,28 @@ namespace Infrastructure.Persistence.Repositories
 
         }
 
+        /// <summary>
+        /// Records the UTIN on the pending registration held for the email. Fails when no pending
+        /// registration has that email.
+        /// </summary>
+        private async Task<Response<string>> UpdateTinAgainstIndividualPayer(string email, string payerUtin)
+        {
+            var pendingTaxPayer = await _context.TaxpayerTemp
+                .Where(x => x.EmailAddress.Trim() == email.Trim())
+                .FirstOrDefaultAsync();
+
+            if (pendingTaxPayer is null)
+            {
+                return new Response<string>(null, false, "Record not found for provided email address " + email + ".");
+            }
+
+            pendingTaxPayer.His_Utin = payerUtin.Trim();
+            _context.TaxpayerTemp.Update(pendingTaxPayer);
+            await _context.SaveChangesAsync();
+
+            return new Response<string>(pendingTaxPayer.His_Utin, true, "UTIN " + pendingTaxPayer.His_Utin + " recorded against " + email + ".");
+        }
+
         public async Task<Response<string>> DisApproveIndividualPayerRegistrationAsync(DisApproveTaxPayerRegistrationCommand request, CancellationToken cancellationToken)
         {
             Response<string> bc = new Response<string>();

@@ -171,7 +171,7 @@ namespace Infrastructure.Persistence.Repositories
             // Runs the procedure, then copies each row into a new TaxAgents in memory. The copy
             // lists every field explicitly, so a property added to TaxAgents keeps its default
             // unless it is also added here.
-            List<TaxAgents> source = await (from t in await _context.Database.GetDbConnection()
+            List<TaxAgents> source = (from t in await _context.Database.GetDbConnection()
                        .QueryAsync<TaxAgents>("FetchTaxAgentUTINList", new
                        {
                            merchantCode = merchantCode
@@ -201,7 +201,7 @@ namespace Infrastructure.Persistence.Repositories
                                                 BusinessOwnshipID = t.BusinessOwnshipID,
                                                 BusinessTypeName = t.BusinessTypeName,
                                                 BusinessOwnship = t.BusinessOwnship
-                                            }).ToListAsync();
+                                            }).ToList();
             if (!source.Any())
             {
                 record.Succeeded = false;
@@ -357,13 +357,62 @@ namespace Infrastructure.Persistence.Repositories
             result.Data = payers;
             return result;
         }
+
+        /// <summary>
+        /// The merchant's tax agents followed by its adhoc payers, as one deferred query. Agents
+        /// take their address, LGA and revenue office through Organizatiocontact and carry
+        /// PayerType "org"; the left joins repeat an agent once per contact row, as the SQL does.
+        /// </summary>
+        private IQueryable<PayerDto> FetchTaxAgents(string merchantCode)
+        {
+            IQueryable<PayerDto> agents = from ta in _context.TaxAgents
+                                          join oc in _context.Organizatiocontacts on ta.TaxAgentReferenceNumber equals oc.TaxAgentReferenceNumber into ocGroup
+                                          from oc in ocGroup.DefaultIfEmpty()
+                                          join cp in _context.ContactPersons on ta.TaxAgentReferenceNumber equals cp.TaxAgentReferenceNumber into cpGroup
+                                          from cp in cpGroup.DefaultIfEmpty()
+                                          join address in _context.Addresss on oc.AddressID equals address.AddressID into addressGroup
+                                          from address in addressGroup.DefaultIfEmpty()
+                                          join lga in _context.Lgas on address.LgaId equals lga.LgaId into lgaGroup
+                                          from lga in lgaGroup.DefaultIfEmpty()
+                                          join revenueOffice in _context.RevenueOffices on address.RevenueOfficeID equals revenueOffice.RevenueOfficeId into revenueOfficeGroup
+                                          from revenueOffice in revenueOfficeGroup.DefaultIfEmpty()
+                                          where ta.MerchantCode == merchantCode
+                                          select new PayerDto
+                                          {
+                                              PayerName = ta.OrganizationName,
+                                              PayerUtin = ta.TaxAgentTin,
+                                              Address = (address.Address1 ?? "") + " " + (address.Address2 ?? ""),
+                                              Email = ta.Email,
+                                              FENROTORTin = ta.FENROTORTin,
+                                              TelephoneNumber = ta.MobileLine,
+                                              MerchantCode = ta.MerchantCode,
+                                              StateId = (int?)lga.StateId,
+                                              TownID = address.TownID,
+                                              LgaId = address.LgaId,
+                                              LgaName = lga.LgaName,
+                                              PayerType = "org",
+                                              IsPramary = ta.IsPramary,
+                                              IsParent = ta.IsParent,
+                                              StaffNumber = ta.StaffNumber,
+                                              CACNumber = ta.RegistrationNumber,
+                                              RegTypeCode = ta.RegTypeCode,
+                                              RevenueOfficeID = address.RevenueOfficeID,
+                                              RevenueOfficeName = revenueOffice.RevenueOfficeName,
+                                              DateCreated = ta.Datecreated,
+                                              TaxAgentReferenceNumber = ta.TaxAgentReferenceNumber,
+                                              BusinessTypeID = ta.BusinessTypeId,
+                                              BusinessOwnshipId = ta.BusinessOwnshipId,
+                                              ContactName = cp.Name,
+                                          };
+            return agents.Concat(FetchAdhocPayers(merchantCode));
+        }
         public async Task<Response<List<TaxAgents>>> GetTaxAgentsByMerchantAndAgencyCodeAsync(string merchantCode, string agencyCode)
         {
             Response<List<TaxAgents>> record = new();
             // The procedure returns every agent for merchantCode, and the agencyCode filter runs
             // in memory afterwards. That comparison is ordinal and case-sensitive. A null
             // agencyCode matches only rows whose AgencyMerchantCode is null.
-            List<TaxAgents> source = await (from t in await _context.Database.GetDbConnection()
+            List<TaxAgents> source = (from t in await _context.Database.GetDbConnection()
                        .QueryAsync<TaxAgents>("FetchTaxAgentUTINList", new
                        {
                            merchantCode = merchantCode
@@ -394,7 +443,7 @@ namespace Infrastructure.Persistence.Repositories
                                                 BusinessOwnshipID = t.BusinessOwnshipID,
                                                 BusinessTypeName = t.BusinessTypeName,
                                                 BusinessOwnship = t.BusinessOwnship
-                                            }).ToListAsync();
+                                            }).ToList();
             if (!source.Any())
             {
                 record.Succeeded = false;
@@ -544,6 +593,31 @@ namespace Infrastructure.Persistence.Repositories
                 record.Data = ta;
                 return record;
             }
+        }
+        /// <summary>
+        /// Payer counterpart of GetAgentListAsync: the merchant's taxpayers, limited to the given
+        /// revenue offices when the list is not empty. Data is the unexecuted query; Any() runs it
+        /// once to set Succeeded.
+        /// </summary>
+        public Response<IQueryable<TaxPayerViewModel>> GetPayerList(string merchantCode, List<long> revenueOffices)
+        {
+            Response<IQueryable<TaxPayerViewModel>> record = new();
+            IQueryable<Taxpayer> taxpayers = _context.Taxpayers.Where(t => t.MerchantCode == merchantCode);
+            if (revenueOffices.Any())
+            {
+                taxpayers = taxpayers.Where(t => t.RevenueOfficeId != null && revenueOffices.Contains((long)t.RevenueOfficeId));
+            }
+            IQueryable<TaxPayerViewModel> payers = taxpayers.Select(t =>
+                                   new TaxPayerViewModel
+                                   {
+                                       TaxPayerReferenceNumber = t.TaxPayerReferenceNumber,
+                                       PayerUtin = t.PayerUtin,
+                                       PayerName = t.PayerName,
+                                   });
+            record.Succeeded = payers.Any();
+            record.Message = (record.Succeeded == true) ? "Record found." : "Record not found.";
+            record.Data = payers;
+            return record;
         }
         /// <summary>
         /// Looks up registration details for many agents in one procedure call, then pairs each

@@ -501,7 +501,7 @@ namespace Infrastructure.Persistence.Repositories
         {
             List<RegistrationInfoObjectResponse> _viewTaxPayer = new();
             RegistrationInfoObjectResponse response = new();
-            string parameter = request.PayerIdentity.Trim();
+            string parameter = request.Utin.Trim();
 
             using (IDbConnection dbConnection = _dapper.GetDbconnection(_appSettings.DefaultConnection))
             {
@@ -584,6 +584,18 @@ namespace Infrastructure.Persistence.Repositories
                 }
             }
 
+        }
+
+        /// <summary>
+        /// The payer's tax streams: every row of the tax payer streams view for the UTIN, as
+        /// Dapper rows.
+        /// </summary>
+        private IEnumerable<object> TaxPayerStreamsByPayerUtin(string payerUtin)
+        {
+            using (IDbConnection dbConnection = _dapper.GetDbconnection(_appSettings.DefaultConnection))
+            {
+                return Dapper.SqlMapper.Query(dbConnection, "SELECT * FROM [dbo].[vwTaxPayerStreams] WHERE PayerUtin = @PayerUtin", new { PayerUtin = payerUtin }).ToList();
+            }
         }
     }
 }

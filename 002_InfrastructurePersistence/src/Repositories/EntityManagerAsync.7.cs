@@ -599,7 +599,7 @@ namespace Infrastructure.Persistence.Repositories
 
             var response = new Response<IQueryable<ViewTaxAgentDto>>();
 
-            response.Data = _mapper.Map<IQueryable<ViewTaxAgentDto>>(tasks);
+            response.Data = _mapper.Map<List<ViewTaxAgentDto>>(tasks).AsQueryable();
             response.Succeeded = true;
             response.Message = "Tax Agent Retreived Successfully.";
             return response;

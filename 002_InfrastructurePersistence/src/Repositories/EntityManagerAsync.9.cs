@@ -435,7 +435,7 @@ namespace Infrastructure.Persistence.Repositories
                         return;
                     // Each staff member's details come from PayeService, not from the merger row.
                     // Only the FENROTOR from the row is used.
-                    var validPayerTin = PayeService.GetValidatePayerTinRecord(_.FENROTOR);
+                    var validPayerTin = GetValidatePayerTinRecord(_.FENROTOR);
                     staffDto.Add(new ViewTaxPayerDto
                     {
                         CorporateName = validPayerTin.CorporateName,
@@ -462,6 +462,61 @@ namespace Infrastructure.Persistence.Repositories
 
             // The result is never null; an agent with no staff gets an empty list.
             return staffDto;
+        }
+
+        /// <summary>
+        /// The registered details of the taxpayer holding the FENROTOR TIN, with the taxpayer's LGA
+        /// as the local government of operation. When no taxpayer holds it, only FENROTORTin is set.
+        /// </summary>
+        private ValidPayerTinRecord GetValidatePayerTinRecord(string fenrotorTin)
+        {
+            var record = (from payer in _context.Taxpayers.AsNoTracking()
+                          where payer.FENROTORTin == fenrotorTin
+                          join lga in _context.Lgas on payer.LgaId equals lga.LgaId into lgas
+                          from lga in lgas.DefaultIfEmpty()
+                          select new ValidPayerTinRecord
+                          {
+                              CorporateName = payer.CorporateName,
+                              Surname = payer.Surname,
+                              OtherNames = payer.OtherName,
+                              FirstName = payer.FirstName,
+                              Email = payer.Email,
+                              EmployeeRegNumber = payer.StaffNumber,
+                              CompanyLocalGovernmentOfOperation = lga.LgaName,
+                              CompanyLocalGovernmentOfOperationCode = lga.LgaCode,
+                              BranchState = payer.BranchState,
+                              HeadOfficeState = payer.HeadOfficeState,
+                              LocalGovernmentHeadOffice = payer.LocalGovernmentHeadOffice,
+                              LocalGovernmentBranch = payer.LocalGovernmentBranch,
+                              PhoneNo = payer.PhoneNo,
+                              MobileNo = payer.MobileLine,
+                              FENROTORTin = payer.FENROTORTin,
+                              TaxAgentReferenceNumber = payer.TaxAgentReferenceNumber,
+                              TaxPayerReferenceNumber = payer.TaxPayerReferenceNumber
+                          }).FirstOrDefault();
+
+            return record ?? new ValidPayerTinRecord { FENROTORTin = fenrotorTin };
+        }
+
+        private class ValidPayerTinRecord
+        {
+            public string CorporateName { get; set; }
+            public string Surname { get; set; }
+            public string OtherNames { get; set; }
+            public string FirstName { get; set; }
+            public string Email { get; set; }
+            public string EmployeeRegNumber { get; set; }
+            public string CompanyLocalGovernmentOfOperation { get; set; }
+            public string CompanyLocalGovernmentOfOperationCode { get; set; }
+            public string BranchState { get; set; }
+            public string HeadOfficeState { get; set; }
+            public string LocalGovernmentHeadOffice { get; set; }
+            public string LocalGovernmentBranch { get; set; }
+            public string PhoneNo { get; set; }
+            public string MobileNo { get; set; }
+            public string FENROTORTin { get; set; }
+            public string TaxAgentReferenceNumber { get; set; }
+            public string TaxPayerReferenceNumber { get; set; }
         }
 
         public async Task<Response<Application.MessageClass>> UpdateSelfServicePayerInfo(UpdateViewPayerInfoCommand request, CancellationToken cancellationToken)

@@ -1,5 +1,6 @@
 using Application;
 using Application.Dtos;
+using Application.Dtos.TaxPayer;
 using Application.Enums;
 using Application.Exceptions;
 using Application.Interfaces;
@@ -10,6 +11,7 @@ using Dapper;
 using DevExtreme.AspNet.Data;
 using Domain.Common;
 using Domain.Entities;
+using Domain.Entities.TaxAgents;
 using Infrastructure.Persistence.Contexts;
 using Infrastructure.Shared.ApiNegotiator;
 using Infrastructure.Shared.DapperHelper;
@@ -660,7 +662,7 @@ namespace Infrastructure.Persistence.Repositories
                 }
 
                 // Registration notification mails
-                (bool isSuccessful, string? ErrorMsg) response = await HelperUtilities.SendCorporateRegistrationMailsAsync(organzationTaxpayer, individualTaxpayerForAccess, _appSettings);
+                (bool isSuccessful, string? ErrorMsg) response = await HelperUtilities.SendCorporateRegistrationMailsAsync(organzationTaxpayer, individualTaxpayerForAccess, _appSettings, _emailService);
 
                 // Mails are sent only after the records are saved, so a mail failure does not undo
                 // the registration.
@@ -698,6 +700,142 @@ namespace Infrastructure.Persistence.Repositories
 
             return message;
         }    
+
+        /// <summary>
+        /// Generates a 10-digit payer id, the form of a FENROTOR number, that no stored or pending
+        /// tax agent or taxpayer holds as FENROTORTin. The digits are drawn from the email, so an
+        /// email gives the same first candidate each time; a blank email draws them at random.
+        /// </summary>
+        private string GeneratePayerId(string email)
+        {
+            string seed = string.IsNullOrWhiteSpace(email) ? Guid.NewGuid().ToString("N") : email.Trim().ToLowerInvariant();
+            for (int attempt = 0; ; attempt++)
+            {
+                byte[] hash = System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes($"{seed}|{attempt}"));
+                string payerId = (1000000000UL + BitConverter.ToUInt64(hash, 0) % 9000000000UL).ToString();
+
+                bool inUse = _context.TaxAgents.Local.Any(x => x.FENROTORTin == payerId)
+                    || _context.Taxpayers.Local.Any(x => x.FENROTORTin == payerId)
+                    || _context.TaxAgents.AsNoTracking().Any(x => x.FENROTORTin == payerId)
+                    || _context.Taxpayers.AsNoTracking().Any(x => x.FENROTORTin == payerId);
+                if (!inUse)
+                {
+                    return payerId;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Returns the next generated staff id: one more than the highest number among the stored
+        /// or pending taxpayers' staff numbers of the form "(n)", starting at 1.
+        /// </summary>
+        private static string GenerateStaffId(ApplicationDbContext dbContext)
+        {
+            IEnumerable<string> staffNumbers = dbContext.Taxpayers.AsNoTracking()
+                .Where(x => x.StaffNumber != null && x.StaffNumber.StartsWith("("))
+                .Select(x => x.StaffNumber)
+                .ToList()
+                .Concat(dbContext.Taxpayers.Local.Select(x => x.StaffNumber));
+
+            long highest = 0;
+            foreach (string staffNumber in staffNumbers)
+            {
+                if (staffNumber != null && staffNumber.StartsWith("(") && staffNumber.EndsWith(")")
+                    && long.TryParse(staffNumber.Substring(1, staffNumber.Length - 2), out long number) && number > highest)
+                {
+                    highest = number;
+                }
+            }
+
+            return (highest + 1).ToString();
+        }
+
+        /// <summary>
+        /// Returns the RegTypeCode of the registration type the value names (by RegType or by the
+        /// code itself), or null when no registration type matches.
+        /// </summary>
+        private string FromEnum(string registrationType)
+        {
+            if (string.IsNullOrWhiteSpace(registrationType))
+            {
+                return null;
+            }
+
+            string value = registrationType.Trim();
+            return _context.RegistrationType
+                .Where(x => x.RegType == value || x.RegTypeCode == value)
+                .Select(x => x.RegTypeCode)
+                .FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Applies the settings a new corporate registration needs before it is saved: the revenue
+        /// office (the suggested one when it exists for the merchant, otherwise the office most
+        /// addresses in the LGA are filed under, otherwise the configured default), the merchant
+        /// code, the FENROTOR number, the creation date and the active flag.
+        /// </summary>
+        private async Task ApplyRequiredRegFiles(TaxAgent taxAgent, ApplicationDbContext dbContext, int taxOfficeSuggestedAlgorithmBasedCode, int? lgaId, string fenroTorTaxpayerNumber)
+        {
+            RevenueOffice revenueOffice = null;
+            if (taxOfficeSuggestedAlgorithmBasedCode > 0)
+            {
+                revenueOffice = await dbContext.RevenueOffices
+                    .FirstOrDefaultAsync(x => x.RevenueOfficeId == taxOfficeSuggestedAlgorithmBasedCode && x.MerchantCode == _appSettings.MerchantCode);
+            }
+
+            if (revenueOffice == null && lgaId.HasValue)
+            {
+                int? lgaOfficeId = await dbContext.Addresss
+                    .Where(x => x.LgaId == lgaId && x.RevenueOfficeID != null)
+                    .GroupBy(x => x.RevenueOfficeID)
+                    .OrderByDescending(x => x.Count())
+                    .Select(x => x.Key)
+                    .FirstOrDefaultAsync();
+                if (lgaOfficeId.HasValue)
+                {
+                    revenueOffice = await dbContext.RevenueOffices
+                        .FirstOrDefaultAsync(x => x.RevenueOfficeId == lgaOfficeId.Value && x.MerchantCode == _appSettings.MerchantCode);
+                }
+            }
+
+            if (revenueOffice == null)
+            {
+                int defaultOfficeId = Convert.ToInt32(_appSettings.DefaultRevenueOfficeId);
+                revenueOffice = await dbContext.RevenueOffices.FirstOrDefaultAsync(x => x.RevenueOfficeId == defaultOfficeId);
+                taxAgent.RevenueOfficeId = defaultOfficeId;
+            }
+            else
+            {
+                taxAgent.RevenueOfficeId = revenueOffice.RevenueOfficeId;
+            }
+
+            taxAgent.RevenueOfficeName = revenueOffice?.RevenueOfficeName;
+            taxAgent.MerchantCode = _appSettings.MerchantCode;
+            taxAgent.FENROTORTin = fenroTorTaxpayerNumber;
+            taxAgent.Datecreated = DateTime.Now;
+            taxAgent.IsActive = true;
+        }
+
+        /// <summary>
+        /// The record returned with a successful corporate registration: the organisation's S-TIN
+        /// and name, its revenue office, and the access account's reference number, name, phone
+        /// and email.
+        /// </summary>
+        private static RegistrationResponseDto CreateMessageObject(TaxAgent organisation, Taxpayer individual)
+        {
+            return new RegistrationResponseDto
+            {
+                STIN = organisation.TaxAgentTin,
+                Name = organisation.OrganizationName,
+                TaxpayerId = individual.TaxPayerReferenceNumber,
+                TaxpayerName = string.Join(" ", new[] { individual.Surname, individual.FirstName, individual.OtherName }.Where(x => !string.IsNullOrWhiteSpace(x))),
+                Telephoneno = individual.MobileLine,
+                Email = individual.Email,
+                City = organisation.City,
+                RevenueOfficeId = organisation.RevenueOfficeId ?? 0,
+                RevenueOfficeName = organisation.RevenueOfficeName
+            };
+        }
         #endregion
 
 

@@ -14,12 +14,6 @@ namespace Infrastructure.Shared.Helpers
     public static class HelperUtilities
     {
         /// <summary>
-        /// The e-mail service the static mail helpers send through. It is handed over once at
-        /// start-up from the service provider.
-        /// </summary>
-        public static IEmailService EmailService { get; set; }
-
-        /// <summary>
         /// Trims the name and collapses every run of white space inside it to one space. Null
         /// stays null.
         /// </summary>
@@ -38,13 +32,8 @@ namespace Infrastructure.Shared.Helpers
         /// notice to the individual's address. Blank addresses are skipped. The result is false,
         /// with the reasons, when nothing could be sent or any send failed.
         /// </summary>
-        public static async Task<(bool isSuccessful, string? ErrorMsg)> SendCorporateRegistrationMailsAsync(TaxAgent organisation, Taxpayer individual, AppSettings appSettings)
+        public static async Task<(bool isSuccessful, string? ErrorMsg)> SendCorporateRegistrationMailsAsync(TaxAgent organisation, Taxpayer individual, AppSettings appSettings, IEmailService emailService)
         {
-            if (EmailService == null)
-            {
-                return (false, "No e-mail service has been handed to HelperUtilities.");
-            }
-
             var organisationName = WebUtility.HtmlEncode(organisation?.OrganizationName ?? string.Empty);
             var taxId = WebUtility.HtmlEncode(individual?.PayerUtin ?? string.Empty);
             var footer = BuildFooter(appSettings);
@@ -80,7 +69,7 @@ namespace Infrastructure.Shared.Helpers
             {
                 try
                 {
-                    await EmailService.SendEmailAsync(message);
+                    await emailService.SendEmailAsync(message);
                 }
                 catch (Exception ex)
                 {

@@ -1,0 +1,48 @@
+using Application.Commands;
+using Application.Dtos;
+using Application.Dtos.TaxAgent;
+using Application.Models;
+using AutoMapper;
+using Domain.Entities;
+using Domain.Entities.TaxAgents;
+
+namespace Application.Mappings
+{
+    /// <summary>
+    /// The maps that the handlers' and the entity manager's _mapper.Map calls need.
+    /// </summary>
+    public class MappingProfile : Profile
+    {
+        public MappingProfile()
+        {
+            CreateMap<CreateCorporatePayerCommand, CorporatePayerRequest>();
+            CreateMap<CreateCorporatePayerSelfServiceCommand, RegisterAgentParameters>();
+            CreateMap<ApproveTaxAgentRegistrationCommand, RegisterAgentParameters>();
+            CreateMap<CreateOthersPayerCommand, OthersPayerRequest>();
+            CreateMap<SearchPayerRecordCommand, SearchParameters>();
+            CreateMap<SearchAgentRecordCommand, SearchParameters>();
+
+            CreateMap<CorporatePayerRequest, TaxAgent>();
+            CreateMap<CorporatePayerRequest, Taxpayer>();
+            CreateMap<RegisterEmployerReturnsDto, TaxAgent>();
+            CreateMap<RegisterEmployerReturnsDto, Address>();
+            CreateMap<RegisterEmployerReturnsDto, Organizatiocontact>();
+            CreateMap<RegisterEmployerReturnsDto, ContactPerson>();
+            CreateMap<RegisterEmployerDto, AdhocReg>();
+            CreateMap<OthersPayerDto, AdhocReg>();
+            CreateMap<TaxPayerTemp, Taxpayer>();
+            CreateMap<TaxPayerTemp, Address>();
+            CreateMap<CreateIndividualPayerCommand, Taxpayer>();
+
+            CreateMap<State, StateDto>();
+            CreateMap<Country, CountryDto>();
+            CreateMap<Lga, LgaDto>();
+            CreateMap<Town, TownDto>();
+            CreateMap<BusinessType, BusinessTypeDto>();
+            CreateMap<BusinessOwnship, BusinessOwnshipDto>();
+            CreateMap<TaxAgent, TaxAgentDto>();
+            CreateMap<TaxAgentRegistrationRequest, TaxAgentRegistrationRequestDto>();
+            CreateMap<TaxAgentRegistrationRequest, ViewTaxAgentDto>();
+        }
+    }
+}

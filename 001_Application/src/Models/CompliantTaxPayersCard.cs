@@ -1,0 +1,13 @@
+namespace Application.Models
+{
+    /// <summary>
+    /// One page of compliant payers, with the number of compliant payers matched and the size of
+    /// the whole matched list as JSON, in kilobytes.
+    /// </summary>
+    public class CompliantTaxPayersCard
+    {
+        public List<TaxPayerDetails> TaxpayerDetails { get; set; }
+        public int CompliantPayersCount { get; set; }
+        public long FileSizeKiloBytes { get; set; }
+    }
+}
