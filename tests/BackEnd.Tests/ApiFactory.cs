@@ -8,8 +8,9 @@ using Microsoft.Extensions.DependencyInjection;
 namespace BackEnd.Tests
 {
     /// <summary>
-    /// The real Program on the in-memory store. The store is shared by every factory in the test
-    /// run, so each test puts in rows with values of its own.
+    /// The real Program on the in-memory store, with its mail and outside services pointed at
+    /// <see cref="OutsideHosts"/>. The store is shared by every factory in the test run, so each
+    /// test puts in rows with values of its own.
     /// </summary>
     public class ApiFactory : WebApplicationFactory<Program>
     {
@@ -18,6 +19,10 @@ namespace BackEnd.Tests
         protected override void ConfigureWebHost(IWebHostBuilder builder)
         {
             builder.UseSetting("UseInMemoryDatabase", "true");
+            builder.UseSetting("MailSettings:Port", OutsideHosts.Smtp.Configuration.Port.ToString());
+            builder.UseSetting("AppSettings:FENROTORPortalUrl", OutsideHosts.ServicesUrl);
+            builder.UseSetting("AppSettings:UtinValidationBaseUrl", OutsideHosts.ServicesUrl);
+            builder.UseSetting("AppSettings:TaxSmartServiceBaseURL", OutsideHosts.ServicesUrl);
         }
 
         public async Task SeedAsync(params object[] rows)
