@@ -231,8 +231,6 @@ namespace Infrastructure.Persistence.Contexts
             builder.Entity<TaxAgent>().Property(o => o.TaxAgentReferenceNumber)
                 .HasValueGenerator<TaxAgentReferenceNumberValueGenerator>();
 
-            builder.Entity<TaxAgentMergerEntity>().HasNoKey();
-
             // Read through Set<TransactionOtp>() only, so it is added to the model here.
             builder.Entity<TransactionOtp>();
             base.OnModelCreating(builder);

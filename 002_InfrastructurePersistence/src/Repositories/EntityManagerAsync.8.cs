@@ -122,7 +122,7 @@ namespace Infrastructure.Persistence.Repositories
 
             // The branch updates were already saved, so this count covers only the new audit rows.
             response.Succeeded = result > 0;
-            response.Message = result > 0 ? "Successful!" : "Operation can'\t be completed, kindly try again later!";
+            response.Message = result > 0 ? "Successful!" : "Operation can't be completed, kindly try again later!";
 
             return response;
         }
@@ -178,7 +178,7 @@ namespace Infrastructure.Persistence.Repositories
             var result = await _context.SaveChangeAsync(cancellationToken);
 
             response.Succeeded = result > 0;
-            response.Message = result > 0 ? "Agent Unmapped Successfully!" : "Operation can'\t be completed at the moment, kindly try again later!";
+            response.Message = result > 0 ? "Agent Unmapped Successfully!" : "Operation can't be completed at the moment, kindly try again later!";
 
             return response;
         }

@@ -433,8 +433,8 @@ namespace Infrastructure.Persistence.Repositories
                 {
                     if (_.FENROTOR == null)
                         return;
-                    // Each staff member's details come from PayeService, not from the merger row.
-                    // Only the FENROTOR from the row is used.
+                    // Each staff member's details come from the taxpayer holding the FENROTOR, not
+                    // from the merger row. Only the FENROTOR from the row is used.
                     var validPayerTin = GetValidatePayerTinRecord(_.FENROTOR);
                     staffDto.Add(new ViewTaxPayerDto
                     {
