@@ -920,6 +920,7 @@ namespace Infrastructure.Persistence.Repositories
 
                     //remove Taxpayetemp after successful pulling
                     _context.TaxpayerTemp.Remove(pendingTaxPayer);
+                    await _context.SaveChangesAsync();
 
                     bc.Data = request.PayerUtin.Trim();
                     bc.Message = "Registration was approved and created successfully.";

@@ -1,0 +1,157 @@
+using System.Net;
+using System.Net.Http.Json;
+using System.Text;
+using Domain.Entities;
+using Infrastructure.Persistence.Contexts;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using MimeKit;
+using Xunit;
+
+namespace BackEnd.Tests
+{
+    public class IndividualRegistrationTests : IClassFixture<ApiFactory>
+    {
+        private readonly ApiFactory _factory;
+        private readonly HttpClient _client;
+
+        public IndividualRegistrationTests(ApiFactory factory)
+        {
+            _factory = factory;
+            _client = factory.CreateClient();
+        }
+
+        [Theory]
+        [InlineData("create-tax-payer-individual")]
+        [InlineData("create-tax-payer-individual-with-TIN")]
+        public async Task PendingRecordBecomesATaxpayer(string route)
+        {
+            var pending = Pending("Bola", "Wt8Create", null);
+            await _factory.SeedAsync(pending);
+            var utin = ApiFactory.Unique("U");
+
+            var response = await _client.PostAsJsonAsync(ApiFactory.Api + route, new { contactEmail = pending.EmailAddress, payerUtin = utin, fenrotorTin = "8100000099" });
+
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            var json = await ApiFactory.ReadJsonAsync(response);
+            Assert.Equal((utin, "Registration was approved and created successfully."), (json.GetProperty("data").GetString(), json.GetProperty("message").GetString()));
+            using var scope = _factory.Services.CreateScope();
+            var context = scope.ServiceProvider.GetRequiredService<ApplicationDbContext>();
+            var payer = await context.Taxpayers.SingleAsync(x => x.PayerUtin == utin);
+            Assert.Equal(("Bola", "Wt8Create", "MERCHANT001"), (payer.FirstName, payer.Surname, payer.MerchantCode));
+            Assert.Equal(pending.MobileNo, (await context.Telephones.SingleAsync(x => x.TaxPayerReferenceNumber == utin)).PhoneNo1);
+            Assert.False(await context.TaxpayerTemp.AnyAsync(x => x.EmailAddress == pending.EmailAddress));
+        }
+
+        [Fact]
+        public async Task ApprovalValidatesTheTinAndCreatesTaxpayerAddressAndPhone()
+        {
+            var pending = Pending("Ngozi", "Wt8Approve", "8100000082");
+            await _factory.SeedAsync(pending);
+            var utin = ApiFactory.Unique("U");
+
+            var response = await _client.PostAsJsonAsync(ApiFactory.Api + "approve-tax-payer-individual", new { contactEmail = pending.EmailAddress, payerUtin = utin, fenrotorTin = "8100000082" });
+
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            var json = await ApiFactory.ReadJsonAsync(response);
+            Assert.Equal("Registration was approved and created successfully.", json.GetProperty("message").GetString());
+            Assert.Equal((utin, "Ngozi"), (json.GetProperty("data").GetProperty("stin").GetString(), json.GetProperty("data").GetProperty("name").GetString()));
+            using var scope = _factory.Services.CreateScope();
+            var context = scope.ServiceProvider.GetRequiredService<ApplicationDbContext>();
+            var payer = await context.Taxpayers.SingleAsync(x => x.PayerUtin == utin);
+            var address = await context.Addresss.SingleAsync(x => x.TaxPayerReferenceNumber == payer.TaxPayerReferenceNumber);
+            Assert.Equal((pending.Address1, pending.EmailAddress, 7), (address.Address1, address.Email, address.LgaId));
+            Assert.Equal(pending.MobileNo, (await context.Telephones.SingleAsync(x => x.TaxPayerReferenceNumber == payer.TaxPayerReferenceNumber)).PhoneNo1);
+            Assert.Equal(utin, (await context.TaxpayerTemp.SingleAsync(x => x.EmailAddress == pending.EmailAddress)).His_Utin);
+        }
+
+        [Fact]
+        public async Task DisapprovalRemovesThePendingRecord()
+        {
+            var pending = Pending("Sade", "Wt8Refuse", null);
+            await _factory.SeedAsync(pending);
+
+            var response = await _client.PostAsJsonAsync(ApiFactory.Api + "disapprove-tax-payer-individual", new { contactEmail = pending.EmailAddress });
+
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            var json = await ApiFactory.ReadJsonAsync(response);
+            Assert.Equal(("Sade", "Registration was disapproved successfully."), (json.GetProperty("data").GetString(), json.GetProperty("message").GetString()));
+            using var scope = _factory.Services.CreateScope();
+            var context = scope.ServiceProvider.GetRequiredService<ApplicationDbContext>();
+            Assert.False(await context.TaxpayerTemp.AnyAsync(x => x.EmailAddress == pending.EmailAddress));
+        }
+
+        [Fact]
+        public async Task StinIsMailedToTheTaxpayer()
+        {
+            var payer = Payer(ApiFactory.Unique("stin") + "@wt8.example");
+            await _factory.SeedAsync(payer);
+
+            var response = await _client.GetAsync(ApiFactory.Api + "get-stin/" + payer.Email);
+
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("STIN sent to your email address, kindly check your mail.", (await ApiFactory.ReadJsonAsync(response)).GetProperty("message").GetString());
+            Assert.Contains("<h2>" + payer.PayerUtin + "</h2>", await MailBodyAsync(payer.Email));
+        }
+
+        [Fact]
+        public async Task PayerDetailsUpdateChangesPhoneAndEmailAndMailsAVerificationLink()
+        {
+            var payer = Payer(null);
+            var newEmail = ApiFactory.Unique("upd") + "@wt8.example";
+            await _factory.SeedAsync(payer, new Telephone { TaxPayerReferenceNumber = payer.TaxPayerReferenceNumber, PhoneNo1 = "08000000001" });
+
+            var response = await _client.PostAsJsonAsync(ApiFactory.Api + "update-payer-details", new { utin = payer.PayerUtin, email = newEmail, phoneNumber = "08081000082" });
+
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("Tax payer record updated successfully. A verification email has been sent.", (await ApiFactory.ReadJsonAsync(response)).GetProperty("message").GetString());
+            Assert.Contains("verify-payer-email?utin=" + payer.PayerUtin, await MailBodyAsync(newEmail));
+            using var scope = _factory.Services.CreateScope();
+            var context = scope.ServiceProvider.GetRequiredService<ApplicationDbContext>();
+            var stored = await context.Taxpayers.SingleAsync(x => x.PayerUtin == payer.PayerUtin);
+            Assert.Equal((newEmail, false, true), (stored.Email, stored.IsEmailVerified, stored.VerificationEmailSentDate.HasValue));
+            Assert.Equal("08081000082", (await context.Telephones.SingleAsync(x => x.TaxPayerReferenceNumber == payer.TaxPayerReferenceNumber)).PhoneNo1);
+        }
+
+        [Fact]
+        public async Task PayerEmailIsVerifiedWithinTheLinkLifetime()
+        {
+            var payer = Payer(ApiFactory.Unique("ver") + "@wt8.example");
+            payer.VerificationEmailSentDate = DateTime.UtcNow.AddHours(-1);
+            await _factory.SeedAsync(payer);
+
+            var response = await _client.PostAsync(ApiFactory.Api + "verify-payer-email?payerUtin=" + payer.PayerUtin, null);
+
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            var json = await ApiFactory.ReadJsonAsync(response);
+            Assert.Equal((payer.PayerUtin, "Email verified successfully"), (json.GetProperty("data").GetString(), json.GetProperty("message").GetString()));
+            using var scope = _factory.Services.CreateScope();
+            var context = scope.ServiceProvider.GetRequiredService<ApplicationDbContext>();
+            var stored = await context.Taxpayers.SingleAsync(x => x.PayerUtin == payer.PayerUtin);
+            Assert.True(stored.IsEmailVerified && stored.EmailVerifiedDate.HasValue);
+        }
+
+        private static TaxPayerTemp Pending(string firstName, string surname, string tin)
+        {
+            return new TaxPayerTemp
+            {
+                FirstName = firstName, Surname = surname, EmailAddress = ApiFactory.Unique("pend") + "@wt8.example", MobileNo = "0803" + Random.Shared.Next(1000000, 9999999),
+                Address1 = "12 Wt8 Close", EmployeeFENROTORTin = tin, LgaId = 7, StateId = 2, CountryId = 1, Stateofresidence = "Wt8 State", MerchantCode = "MERCHANT001"
+            };
+        }
+
+        private static Taxpayer Payer(string email)
+        {
+            return new Taxpayer { TaxPayerReferenceNumber = ApiFactory.Unique("TP"), PayerUtin = ApiFactory.Unique("U"), FirstName = "Emeka", Surname = "Wt8Payer", Email = email, MerchantCode = "MERCHANT001" };
+        }
+
+        private static async Task<string> MailBodyAsync(string email)
+        {
+            for (var i = 0; i < 100 && OutsideHosts.MailsTo(email).Count == 0; i++)
+            {
+                await Task.Delay(20);
+            }
+            return MimeMessage.Load(new MemoryStream(Encoding.UTF8.GetBytes(OutsideHosts.MailsTo(email)[0].Data))).HtmlBody;
+        }
+    }
+}
