@@ -1,8 +1,7 @@
 namespace Application.Models
 {
     /// <summary>
-    /// One page of compliant payers, with the number of compliant payers matched and the size of
-    /// the whole matched list as JSON, in kilobytes.
+    /// One page of compliant payers, with the number of compliant payers matched.
     /// </summary>
     public class CompliantTaxPayersCard
     {

@@ -417,6 +417,8 @@ namespace Infrastructure.Persistence.Repositories
             // list further down checks every entry for "12".
             bool isHighNetWorth = request.PayerType is not null && request.PayerType[0].Equals("12");
 
+            request.MerchantCode = await _context.TaxAgents.Where(w => w.TaxAgentReferenceNumber == request.TaxAgentRefNumber).Select(x => x.MerchantCode).FirstOrDefaultAsync(cancellationToken);
+
             // The merchant's AgencyRevenueId chooses the demand notice procedure and filters
             // assessments. CreatedBy is passed on to the MDA high-net-worth query.
             var merchantCodeResponse = await _context.PaymentAccounts.Where(w => w.MerchantCode == request.MerchantCode && w.IsActive == true).Select(x => new
@@ -447,7 +449,7 @@ namespace Infrastructure.Persistence.Repositories
                 // also lists.
                 compliantIdentifierList = demandNoticeCompliant.Intersect(highNetworthPayerList.Select(x => x.TaxPayerUtin)).ToList();
             }
-            else if (request.PayerType[0] is "A" or "B" or "C" or "5")
+            else if (request.PayerType?[0] is "A" or "B" or "C" or "5")
             {
                 var resolvedStin = await semaphoreSlim.WaitAsync(0, cancellationToken) ? request.PayerType : await _context.Taxpayers.Where(w => request.PayerType.Contains(w.TaxPayerTypeID.ToString())).Select(x => x.PayerUtin).ToArrayAsync(cancellationToken);
                 semaphoreSlim.Release();
@@ -617,50 +619,38 @@ namespace Infrastructure.Persistence.Repositories
             }
         }
         /// <summary>
-        /// Merchant-wide compliant payers: the merchant's taxpayers whose UTIN is a compliant
-        /// identifier and whose type is in PayerType (no type filter when PayerType is null), each
-        /// with its received returns of the agency's revenue type (one row per return; a payer with
-        /// no return keeps one row without amounts).
+        /// The merchant's received returns of the agency's revenue type whose agent UTIN is a
+        /// compliant identifier, listed and paged as the uncompliant list lists its returns.
         /// </summary>
         private async Task<Response<CompliantTaxPayersCard>> GetAllCompliantTaxPayerAsync(GetCompliantTaxPayerQuery request, CancellationToken cancellationToken)
         {
-            var receivedReturns = _context.Assessments.Where(w => w.MerchantCode == request.MerchantCode && w.RevenueType.RevenueTypeID == request.AgencyRevenueId);
-            var compliantPayers = await (from t in _context.Taxpayers
-                                         where t.MerchantCode == request.MerchantCode
-                                               && request.CompliantIdentifiers.Contains(t.PayerUtin)
-                                               && (request.PayerType == null || request.PayerType.Contains(t.TaxPayerTypeID.ToString()))
-                                         join a in receivedReturns on t.PayerUtin equals a.AgentUtin into returnGroup
-                                         from a in returnGroup.DefaultIfEmpty()
-                                         select new TaxPayerDetails
-                                         {
-                                             PayerUtin = t.PayerUtin,
-                                             PayerName = t.PayerName ?? "",
-                                             Surname = t.Surname,
-                                             FirstName = t.FirstName,
-                                             OtherName = t.OtherName,
-                                             Email = t.Email,
-                                             PhoneNo1 = t.MobileLine,
-                                             MerchantCode = t.MerchantCode,
-                                             TaxpayerTypeCode = t.TaxpayertypeCode,
-                                             DateCreated = t.DateCreated,
-                                             AssessmentRefNo = a.AssessmentRefNo,
-                                             CumulativeTaxDue = (decimal?)a.TotalAmount,
-                                             CumulativeAmountPaid = (decimal?)a.BalBroughtForwards,
-                                             OutstandingBalance = (decimal?)a.BalCarriedForwards
-                                         }).AsNoTracking().ToListAsync(cancellationToken);
+            var compliantPayers = await _context.Assessments
+                .Where(w => w.MerchantCode == request.MerchantCode && w.RevenueType.RevenueTypeID == request.AgencyRevenueId && request.CompliantIdentifiers.Contains(w.AgentUtin))
+                .Select(x => new TaxPayerDetails
+                {
+                    PayerUtin = x.AgentUtin,
+                    PayerName = x.PayerName ?? "",
+                    AssessmentRefNo = x.AssessmentRefNo,
+                    CumulativeTaxDue = x.TotalAmount,
+                    CumulativeAmountPaid = x.BalBroughtForwards,
+                    OutstandingBalance = x.BalCarriedForwards
+                }).AsNoTracking().ToListAsync(cancellationToken);
 
-            return ToCompliantTaxPayersCard(compliantPayers, request.Page, request.PageSize, request.SearchTerm);
+            var (data, count) = Paginate(compliantPayers.OrderByDescending(o => o.PayerUtin).ToList(), request.Page ?? 1, request.PageSize ?? 10);
+
+            return new Response<CompliantTaxPayersCard>(new CompliantTaxPayersCard { TaxpayerDetails = data, CompliantPayersCount = count });
         }
 
         /// <summary>
-        /// Compliant payers of one MDA: the compliant identifiers are narrowed to the MDA's mandated
-        /// customers, then listed as the merchant-wide query lists them for the merchant's revenue
-        /// type.
+        /// Compliant payers of one MDA: the compliant identifiers that are customer agency ids of
+        /// the MDA's ACTIVE or APPROVED mandates (as the filtered high-net-worth list narrows its
+        /// payers), listed as the merchant-wide query lists them.
         /// </summary>
         private async Task<Response<CompliantTaxPayersCard>> GetAllCompliantTaxPayerMDA(GetCompliantTaxPayerMDAQuery request, CancellationToken cancellationToken)
         {
-            List<int> mdaCustomers = await GetMdaCustomerAgencyIdsAsync(request.MDAUTIN, cancellationToken);
-            if (mdaCustomers == null)
+            var agencyTin = request.MDAUTIN.ToString();
+            var currentMDA = await _context.Agencies.FirstOrDefaultAsync(s => s.AgencyTIN == agencyTin, cancellationToken);
+            if (currentMDA == null)
             {
                 return new Response<CompliantTaxPayersCard>
                 {
@@ -669,109 +659,25 @@ namespace Infrastructure.Persistence.Repositories
                 };
             }
 
+            var allMyCustomers = await _context.CustomerMandates.Where(w => w.ContractorAgencyId == currentMDA.AgencyId && (w.Status == "ACTIVE" || w.Status == "APPROVED")).Select(x => x.CustomerAgencyID).ToListAsync(cancellationToken);
             var agencyRevenueId = await _context.PaymentAccounts.Where(w => w.MerchantCode == request.MerchantCode && w.IsActive == true).Select(x => x.Merchant.AgencyRevenueId).FirstOrDefaultAsync(cancellationToken);
-            var mdaCompliantIdentifiers = request.CompliantIdentifiers.Where(w => int.TryParse(w, out var customerId) && mdaCustomers.Contains(customerId)).ToList();
+            var mdaCompliantIdentifiers = request.CompliantIdentifiers.Where(w => int.TryParse(w, out var customerId) && allMyCustomers.Contains(customerId)).ToList();
 
             return await GetAllCompliantTaxPayerAsync(new GetCompliantTaxPayerQuery(agencyRevenueId, request.MerchantCode, request.PayerType, mdaCompliantIdentifiers, request.Page, request.PageSize, request.SearchTerm), cancellationToken);
         }
 
         /// <summary>
-        /// Compliant high-net-worth payers: the merchant's high-net-worth list from the TaxSmart
-        /// service, kept to the compliant identifiers, each with its received returns of the
-        /// agency's revenue type. An unavailable service gives an empty list.
+        /// The high-net-worth path's compliant identifiers are already high-net-worth UTINs, so they
+        /// are listed as the merchant-wide query lists them.
         /// </summary>
-        private async Task<Response<CompliantTaxPayersCard>> GetAllCompliantHighNetworthTaxPayersAsync(GetCompliantHighNetworthTaxPayersQuery request, CancellationToken cancellationToken)
+        private Task<Response<CompliantTaxPayersCard>> GetAllCompliantHighNetworthTaxPayersAsync(GetCompliantHighNetworthTaxPayersQuery request, CancellationToken cancellationToken)
         {
-            var highNetworthPayers = (await GetAllHighNetWorthIndividualsAsync(request.MerchantCode) ?? new List<HighNetworthExternalResponse>())
-                .Where(x => request.CompliantIdentifiers.Contains(x.TaxPayerUtin)).ToList();
-            var highNetworthUtins = highNetworthPayers.Select(x => x.TaxPayerUtin).ToList();
-            var receivedReturns = await _context.Assessments
-                .Where(w => w.MerchantCode == request.MerchantCode && w.RevenueType.RevenueTypeID == request.AgencyRevenueId && highNetworthUtins.Contains(w.AgentUtin))
-                .AsNoTracking().ToListAsync(cancellationToken);
-
-            var compliantPayers = (from h in highNetworthPayers
-                                   join a in receivedReturns on h.TaxPayerUtin equals a.AgentUtin into returnGroup
-                                   from a in returnGroup.DefaultIfEmpty()
-                                   select new TaxPayerDetails
-                                   {
-                                       PayerUtin = h.TaxPayerUtin,
-                                       PayerName = h.TaxPayerName ?? "",
-                                       MerchantCode = request.MerchantCode,
-                                       DateCreated = h.DateCreated,
-                                       AssessmentRefNo = a?.AssessmentRefNo,
-                                       CumulativeTaxDue = a?.TotalAmount,
-                                       CumulativeAmountPaid = a?.BalBroughtForwards,
-                                       OutstandingBalance = a?.BalCarriedForwards
-                                   }).ToList();
-
-            return ToCompliantTaxPayersCard(compliantPayers, request.Page, request.PageSize, request.SearchTerm);
+            return GetAllCompliantTaxPayerAsync(new GetCompliantTaxPayerQuery(request.AgencyRevenueId, request.MerchantCode, request.PayerType, request.CompliantIdentifiers, request.Page, request.PageSize, request.SearchTerm), cancellationToken);
         }
 
-        /// <summary>
-        /// Compliant high-net-worth payers of one MDA: the compliant identifiers are narrowed to the
-        /// high-net-worth records the payment account's creator flagged (CreateBy, ignoring case)
-        /// and to the MDA's mandated customers, then listed as the merchant-wide query lists them
-        /// for the merchant's revenue type.
-        /// </summary>
-        private async Task<Response<CompliantTaxPayersCard>> GetAllHighNetworthTaxpayers(GetHighNetworthTaxpayersQuery request, CancellationToken cancellationToken)
+        private Task<Response<CompliantTaxPayersCard>> GetAllHighNetworthTaxpayers(GetHighNetworthTaxpayersQuery request, CancellationToken cancellationToken)
         {
-            List<int> mdaCustomers = await GetMdaCustomerAgencyIdsAsync(request.MDAUTIN, cancellationToken);
-            if (mdaCustomers == null)
-            {
-                return new Response<CompliantTaxPayersCard>
-                {
-                    Succeeded = false,
-                    Message = "MDA not found"
-                };
-            }
-
-            var flaggedByCreator = (await GetAllHighNetWorthIndividualsAsync(request.MerchantCode) ?? new List<HighNetworthExternalResponse>())
-                .Where(x => string.Equals(x.CreateBy, request.CreatedBy, StringComparison.OrdinalIgnoreCase)).Select(x => x.TaxPayerUtin).ToList();
-            var agencyRevenueId = await _context.PaymentAccounts.Where(w => w.MerchantCode == request.MerchantCode && w.IsActive == true).Select(x => x.Merchant.AgencyRevenueId).FirstOrDefaultAsync(cancellationToken);
-            var mdaCompliantIdentifiers = request.CompliantIdentifiers.Where(w => flaggedByCreator.Contains(w) && int.TryParse(w, out var customerId) && mdaCustomers.Contains(customerId)).ToList();
-
-            return await GetAllCompliantHighNetworthTaxPayersAsync(new GetCompliantHighNetworthTaxPayersQuery(agencyRevenueId, request.MerchantCode, null, mdaCompliantIdentifiers, request.Page, request.PageSize, request.SearchTerm), cancellationToken);
-        }
-
-        /// <summary>
-        /// Customer agency ids from the ACTIVE or APPROVED mandates of the MDA whose AgencyTIN is
-        /// mdaUtin, without repeats; null when no agency has that TIN.
-        /// </summary>
-        private async Task<List<int>> GetMdaCustomerAgencyIdsAsync(int mdaUtin, CancellationToken cancellationToken)
-        {
-            var agencyTin = mdaUtin.ToString();
-            var currentMDA = await _context.Agencies.FirstOrDefaultAsync(s => s.AgencyTIN == agencyTin, cancellationToken);
-            if (currentMDA == null)
-            {
-                return null;
-            }
-
-            return (await _context.CustomerMandates.Where(w => w.ContractorAgencyId == currentMDA.AgencyId && (w.Status == "ACTIVE" || w.Status == "APPROVED")).Select(x => x.CustomerAgencyID).ToListAsync(cancellationToken)).Distinct().ToList();
-        }
-
-        /// <summary>
-        /// Keeps the payers whose UTIN or name contains searchTerm (ignoring case; every payer when
-        /// it is blank), orders them by UTIN descending and returns the requested page (default 1,
-        /// size 10) with the number of distinct payers matched and the matched list's JSON size in
-        /// kilobytes, rounded up.
-        /// </summary>
-        private static Response<CompliantTaxPayersCard> ToCompliantTaxPayersCard(List<TaxPayerDetails> payers, int? page, int? pageSize, string searchTerm)
-        {
-            var matched = string.IsNullOrWhiteSpace(searchTerm)
-                ? payers
-                : payers.Where(x => (x.PayerUtin ?? "").Contains(searchTerm.Trim(), StringComparison.OrdinalIgnoreCase) || (x.PayerName ?? "").Contains(searchTerm.Trim(), StringComparison.OrdinalIgnoreCase)).ToList();
-
-            var (data, count) = Paginate(matched.OrderByDescending(o => o.PayerUtin).ToList(), page ?? 1, pageSize ?? 10);
-
-            return new Response<CompliantTaxPayersCard>(new CompliantTaxPayersCard
-            {
-                TaxpayerDetails = data,
-                CompliantPayersCount = matched.Select(x => x.PayerUtin).Distinct().Count(),
-                FileSizeKiloBytes = (System.Text.Encoding.UTF8.GetByteCount(JsonConvert.SerializeObject(matched)) + 1023) / 1024
-            })
-            {
-                Meta = new PaginationMetaData(count, page ?? 1, pageSize ?? 10)
-            };
+            return GetAllCompliantTaxPayerMDA(new GetCompliantTaxPayerMDAQuery(request.MDAUTIN, request.MerchantCode, null, request.CompliantIdentifiers, request.Page, request.PageSize, request.SearchTerm), cancellationToken);
         }
 
         public async Task<Response<HighNetWorthTaxPayersCard>> GetFilteredHighNetworthPayersAsync(FilteredHighNetworthPayersQuery request, CancellationToken cancellationToken)
@@ -919,6 +825,8 @@ namespace Infrastructure.Persistence.Repositories
         {
             // Any "12" entry anywhere in PayerType picks the high-net-worth branch.
             var isHighNetWorth = request.PayerType is not null && request.PayerType.Intersect(["12"]).Any();
+
+            request.MerchantCode = await _context.TaxAgents.Where(w => w.TaxAgentReferenceNumber == request.TaxAgentRefNumber).Select(x => x.MerchantCode).FirstOrDefaultAsync(cancellationToken);
 
             // A merchant with no active account yields 0, so assessments are then filtered by
             // revenue type 0.
