@@ -5,7 +5,7 @@ namespace Domain.Entities
         public int Id { get; set; }
         public string Email { get; set; }
         public string CodeHash { get; set; }
-        public DateTime CreatedAt { get; set; } = DateTime.UtcNow;
+        public DateTime CreatedAt { get; set; }
         public DateTime ExpiresAt { get; set; }
         public bool IsUsed { get; set; }
         public int AttemptCount { get; set; }

@@ -58,6 +58,7 @@ public class OtpService : IOtpService
         {
             Email = email,
             CodeHash = otpHash,
+            CreatedAt = utcNow,
             ExpiresAt = utcNow.AddMinutes(5)
         };
 
