@@ -4,6 +4,7 @@ using Application.Dtos.TaxAgent;
 using Application.Dtos.TaxPayer;
 using Application.Models;
 using Application.Queries;
+using Application.Requests;
 using Domain.Entities;
 using Domain.Entities.TaxAgents;
 using static Application.Dtos.InternalPayersDto;
@@ -60,7 +61,7 @@ namespace Application.Interfaces
         Task<Response<UpdateAllPayerResponse>> UpdateAllTaxPayerRecordDownloaded(UpdateAllTaxPayerRecordDownloadedCommand request, CancellationToken cancellationToken);
         Task<Response<TaxAgentResponse>> GetAllTaxAgentForExternalPartyAsync(GetAllTaxAgentForExternalPartyQuery request, CancellationToken cancellationToken);
         Task<Response<TaxPayerResponse>> GetAllTaxPayerForForExternalPartyAsync(GetAllTaxPayerForExternalPartyQuery request, CancellationToken cancellationToken);
-        Task<Response<List<TaxAgentDto>>> GetMainTaxAgents(GetTaxAgentQuery request, CancellationToken cancellationToken);
+        Task<Response<List<TaxAgentDto>>> GetAllTaxAgents(PagedRequest request, CancellationToken cancellationToken);
         Response<IQueryable<TaxAllAgentDto>> GetAllTaxAgents(GetAllTaxAgentQuery request, CancellationToken cancellationToken);
         Task<Response<TaxAgentCountDto>> GetTaxAgentsByTaxAgentTin(GetTaxAgentByTaxAgentTINQuery request, CancellationToken cancellationToken);
         Task<Response<List<TaxAgentRegistrationRequestDto>>> GetAllTaxAgentRegistrationAsync(GetTaxAgentRegistrationQuery request, CancellationToken cancellationToken);

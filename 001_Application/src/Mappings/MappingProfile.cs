@@ -40,9 +40,9 @@ namespace Application.Mappings
             CreateMap<Town, TownDto>();
             CreateMap<BusinessType, BusinessTypeDto>();
             CreateMap<BusinessOwnship, BusinessOwnshipDto>();
-            CreateMap<TaxAgent, TaxAgentDto>();
+            CreateMap<TaxAgent, TaxAgentDto>().ForMember(d => d.TaxAgentUtin, o => o.MapFrom(s => s.TaxAgentTin));
             CreateMap<TaxAgentRegistrationRequest, TaxAgentRegistrationRequestDto>();
-            CreateMap<TaxAgentRegistrationRequest, ViewTaxAgentDto>();
+            CreateMap<TaxAgentRegistrationRequest, ViewTaxAgentDto>().ForMember(d => d.TaxAgentUtin, o => o.MapFrom(s => s.TaxAgentTin));
         }
     }
 }

@@ -6,6 +6,6 @@ namespace Application.Queries
     public class GetTaxAgentRegistrationQuery : IRequestWrapper<List<TaxAgentRegistrationRequestDto>>
     {
         public string TaxAgentTIN { get; set; }
-        public int? WorkFlowRiskRegisterId { get; set; }
+        public int WorkFlowRiskRegisterId { get; set; }
     }
 }

@@ -460,13 +460,17 @@ namespace Infrastructure.Persistence.Repositories
         {
             Response<List<TaxPayers>> record = new();
             // Selects organisations only, tagged "CO". The query stays deferred until one of the
-            // two branches below runs it.
+            // two branches below runs it. It assigns the same members in the same order as the
+            // high net worth projection, as the Concat below needs.
             var query = from t in _context.TaxPayerOrganisations
                         where t.MerchantCode == merchantCode
                         select new TaxPayers
                         {
                             MerchantCode = t.MerchantCode,
                             PayerName = t.OrganisationName,
+                            FirstName = null,
+                            Othernames = null,
+                            LastName = null,
                             PayerUtin = t.Utin,
                             RevenueOfficeName = t.RevenueOfficeName,
                             RevenueOfficeId = t.RevenueOfficeId,
@@ -477,6 +481,11 @@ namespace Infrastructure.Persistence.Repositories
                             StateId = t.StateId,
                             TownId = t.TownId,
                             LgaId = t.LgaId,
+                            IdentityNo = null,
+                            GenderId = null,
+                            OccupationId = null,
+                            MaritalStatusId = null,
+                            CourtesyTitle = null,
                             RegistrationNumber = t.CACRegistrationNo,
                             RegistrationTypeCode = "CO"
                         };
@@ -512,6 +521,7 @@ namespace Infrastructure.Persistence.Repositories
                                                         OccupationId = t.OccupationId,
                                                         MaritalStatusId = t.MaritalStatusId,
                                                         CourtesyTitle = t.Title,
+                                                        RegistrationNumber = null,
                                                         RegistrationTypeCode = "PA"
                                                     };
 

@@ -6,7 +6,7 @@ using Application.Wrappers;
 namespace Application.Handlers.QueryHandlers;
 
 /// <summary>
-/// Handles GetTaxAgentQuery via GetMainTaxAgents.
+/// Handles GetTaxAgentQuery via GetAllTaxAgents(PagedRequest), which reads AllRecord.
 /// </summary>
 public class GetMainTaxAgentHandler :
     IHandlerWrapper<GetTaxAgentQuery, List<TaxAgentDto>>
@@ -20,7 +20,7 @@ public class GetMainTaxAgentHandler :
 
     public async Task<Response<List<TaxAgentDto>>> Handle(GetTaxAgentQuery request, CancellationToken cancellationToken)
     {
-        var response = await _entityManager.GetMainTaxAgents(request, cancellationToken);
+        var response = await _entityManager.GetAllTaxAgents(request, cancellationToken);
         // Data, success flag and message pass through unchanged, unlike the branch handler, which
         // always reports success.
         return new Response<List<TaxAgentDto>>(response.Data, response.Succeeded, response.Message);
