@@ -23,7 +23,9 @@ namespace Application.Mappings
             CreateMap<SearchAgentRecordCommand, SearchParameters>();
 
             CreateMap<CorporatePayerRequest, TaxAgent>();
-            CreateMap<CorporatePayerRequest, Taxpayer>();
+            CreateMap<CorporatePayerRequest, Taxpayer>()
+                .ForMember(d => d.OrganizationName, o => o.MapFrom(s => s.CompanyName))
+                .ForMember(d => d.MobileLine, o => o.MapFrom(s => s.ContactPhoneNo));
             CreateMap<RegisterEmployerReturnsDto, TaxAgent>();
             CreateMap<RegisterEmployerReturnsDto, Address>();
             CreateMap<RegisterEmployerReturnsDto, Organizatiocontact>();

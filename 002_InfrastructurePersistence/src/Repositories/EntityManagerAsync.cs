@@ -566,6 +566,7 @@ namespace Infrastructure.Persistence.Repositories
                 individualTaxpayerForAccess.StaffNumber = "(" + GenerateStaffId(_context) + ")";
                 individualTaxpayerForAccess.TinSource = "From Payer Etranzact Controller";
                 individualTaxpayerForAccess.WebConfigKey = _appSettings.MerchantCode;
+                individualTaxpayerForAccess.MerchantCode = _appSettings.MerchantCode;
                 // Stored as an empty string rather than null.
                 individualTaxpayerForAccess.TaxAgentReferenceNumber = "";
                 individualTaxpayerForAccess.Surname = request.Surname;
