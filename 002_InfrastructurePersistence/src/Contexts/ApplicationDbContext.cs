@@ -306,13 +306,7 @@ namespace Infrastructure.Persistence.Contexts
         /// </summary>
         public string GetTaxPayerPk()
         {
-            string key;
-            do
-            {
-                key = Guid.NewGuid().ToString("N");
-            }
-            while (_issuedTaxPayerPks.Contains(key) || Taxpayers.AsNoTracking().Any(o => o.TaxPayerReferenceNumber == key));
-
+            var key = NewKey(k => _issuedTaxPayerPks.Contains(k) || Taxpayers.AsNoTracking().Any(o => o.TaxPayerReferenceNumber == k));
             _issuedTaxPayerPks.Add(key);
             return key;
         }
@@ -323,13 +317,21 @@ namespace Infrastructure.Persistence.Contexts
         /// </summary>
         public string GetPkv3()
         {
+            return NewKey(k => FilesRepository.Local.Any(o => o.FileId == k || (o.FileName != null && o.FileName.StartsWith(k)))
+                || FilesRepository.AsNoTracking().Any(o => o.FileId == k || o.FileName.StartsWith(k)));
+        }
+
+        /// <summary>
+        /// A new key of 32 lowercase hex characters for which isTaken answers false.
+        /// </summary>
+        internal static string NewKey(Func<string, bool> isTaken)
+        {
             string key;
             do
             {
                 key = Guid.NewGuid().ToString("N");
             }
-            while (FilesRepository.Local.Any(o => o.FileId == key || (o.FileName != null && o.FileName.StartsWith(key)))
-                || FilesRepository.AsNoTracking().Any(o => o.FileId == key || o.FileName.StartsWith(key)));
+            while (isTaken(key));
 
             return key;
         }

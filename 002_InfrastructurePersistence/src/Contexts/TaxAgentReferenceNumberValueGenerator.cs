@@ -15,14 +15,7 @@ namespace Infrastructure.Persistence.Contexts
         public override string Next(EntityEntry entry)
         {
             var taxAgents = ((ApplicationDbContext)entry.Context).TaxAgents.AsNoTracking();
-            string referenceNumber;
-            do
-            {
-                referenceNumber = Guid.NewGuid().ToString("N");
-            }
-            while (taxAgents.Any(o => o.TaxAgentReferenceNumber == referenceNumber));
-
-            return referenceNumber;
+            return ApplicationDbContext.NewKey(k => taxAgents.Any(o => o.TaxAgentReferenceNumber == k));
         }
     }
 }

@@ -642,7 +642,6 @@ namespace Infrastructure.Persistence.Repositories
             }
 
             pendingTaxPayer.His_Utin = payerUtin.Trim();
-            _context.TaxpayerTemp.Update(pendingTaxPayer);
             await _context.SaveChangesAsync();
 
             return new Response<string>(pendingTaxPayer.His_Utin, true, "UTIN " + pendingTaxPayer.His_Utin + " recorded against " + email + ".");
