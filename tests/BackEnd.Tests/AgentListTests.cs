@@ -80,15 +80,19 @@ namespace BackEnd.Tests
         [Fact]
         public async Task RegistrationRequestsAreListed()
         {
-            var approved = new TaxAgentRegistrationRequest { TaxAgentTin = ApiFactory.Unique("R"), Status = "APPROVED", DateCreated = DateTime.Now };
-            var pending = new TaxAgentRegistrationRequest { TaxAgentTin = null, Status = "PENDING", DateCreated = DateTime.Now };
+            var approved = new TaxAgentRegistrationRequest { TaxAgentTin = ApiFactory.Unique("R"), Status = "APPROVED", DateCreated = DateTime.Now, TaxAgentReferenceNumber = ApiFactory.Unique("TA"), OrganizationName = ApiFactory.Unique("Org") };
+            var pending = new TaxAgentRegistrationRequest { TaxAgentTin = null, Status = "PENDING", DateCreated = DateTime.Now, TaxAgentReferenceNumber = ApiFactory.Unique("TA"), OrganizationName = ApiFactory.Unique("Org") };
             await _factory.SeedAsync(approved, pending);
 
-            var registration = await DataAsync(ApiFactory.Api + "self-get-all-tax-agents-registration");
-            var fromRegistration = await DataAsync(ApiFactory.Api + "self-get-all-tax-agents-from-registration");
+            var registration = (await DataAsync(ApiFactory.Api + "self-get-all-tax-agents-registration")).EnumerateArray()
+                .Single(x => x.GetProperty("taxAgentReferenceNumber").GetString() == pending.TaxAgentReferenceNumber);
+            var fromRegistration = (await DataAsync(ApiFactory.Api + "self-get-all-tax-agents-from-registration")).EnumerateArray()
+                .Single(x => x.GetProperty("taxAgentReferenceNumber").GetString() == approved.TaxAgentReferenceNumber);
 
-            Assert.NotEmpty(registration.EnumerateArray());
-            Assert.Contains(approved.TaxAgentTin, Texts(fromRegistration, "taxAgentUtin"));
+            Assert.Equal(pending.OrganizationName, registration.GetProperty("organizationName").GetString());
+            Assert.Equal("PENDING", registration.GetProperty("status").GetString());
+            Assert.Equal(approved.OrganizationName, fromRegistration.GetProperty("organizationName").GetString());
+            Assert.Equal(approved.TaxAgentTin, fromRegistration.GetProperty("taxAgentUtin").GetString());
         }
 
         [Fact]
@@ -124,9 +128,10 @@ namespace BackEnd.Tests
             var inOffice = Agent(merchant, true);
             inOffice.RevenueOfficeId = 7;
             inOffice.RevenueOfficeName = "Office Seven";
+            inOffice.TaxAgentReferenceNumber = ApiFactory.Unique("TA");
             var elsewhere = Agent(merchant, true);
             elsewhere.RevenueOfficeId = 8;
-            await _factory.SeedAsync(inOffice, elsewhere);
+            await _factory.SeedAsync(inOffice, elsewhere, Agent(merchant, true));
             var request = new HttpRequestMessage(HttpMethod.Get, "/api/reg/agentList");
             request.Headers.Add("Tss-Merchant", merchant);
             request.Headers.Add("Tss-SerUI", "{\"UserId\":1,\"RevenueOffices\":[7]}");
@@ -137,6 +142,9 @@ namespace BackEnd.Tests
             var row = (await ApiFactory.ReadJsonAsync(response)).GetProperty("data").EnumerateArray().Single();
             Assert.Equal(7, row.GetProperty("revenueOfficeId").GetInt64());
             Assert.Equal("Office Seven", row.GetProperty("revenueOfficeName").GetString());
+            Assert.Equal(inOffice.TaxAgentReferenceNumber, row.GetProperty("TaxAgentReferenceNumber").GetString());
+            Assert.Equal(inOffice.OrganizationName, row.GetProperty("TaxAgentName").GetString());
+            Assert.Equal(inOffice.TaxAgentTin, row.GetProperty("TaxAgentUtin").GetString());
         }
     }
 }

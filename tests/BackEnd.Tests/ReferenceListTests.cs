@@ -89,10 +89,11 @@ namespace BackEnd.Tests
         [Fact]
         public async Task BusinessTypesAreListed()
         {
-            var type = new BusinessType { BusinessTypeName = ApiFactory.Unique("Type") };
+            var type = new BusinessType { BusinessTypeName = ApiFactory.Unique("Type"), ApprovedSbbaBusiness = true };
             await _factory.SeedAsync(type);
 
-            Assert.Contains(type.BusinessTypeName, Texts(await ListAsync("get-businessType-lists"), "businessTypeName"));
+            var row = (await ListAsync("get-businessType-lists")).Single(x => x.GetProperty("businessTypeName").GetString() == type.BusinessTypeName);
+            Assert.True(row.GetProperty("sbbaApproved").GetBoolean());
         }
 
         [Fact]
@@ -101,7 +102,8 @@ namespace BackEnd.Tests
             var ownership = new BusinessOwnship { BusinessOwnshipName = ApiFactory.Unique("Owner") };
             await _factory.SeedAsync(ownership);
 
-            Assert.Contains(ownership.BusinessOwnshipName, Texts(await ListAsync("get-businessOwnerShip-lists"), "businessOwnshipName"));
+            var row = (await ListAsync("get-businessOwnerShip-lists")).Single(x => x.GetProperty("businessOwnshipName").GetString() == ownership.BusinessOwnshipName);
+            Assert.Equal(ownership.BusinessOwnshipID, row.GetProperty("businessOwnshipCode").GetInt32());
         }
 
         [Fact]
@@ -130,10 +132,11 @@ namespace BackEnd.Tests
         [Fact]
         public async Task MaritalStatusesAreListed()
         {
-            var status = new MaritalStatus();
+            var status = new MaritalStatus { MaritalStatusType = ApiFactory.Unique("Status") };
             await _factory.SeedAsync(status);
 
-            Assert.Contains(status.MaritalStatusId.ToString(), Texts(await ListAsync("get-maritalStatus-lists"), "maritalStatusId"));
+            var row = (await ListAsync("get-maritalStatus-lists")).Single(x => x.GetProperty("maritalStatusId").GetInt32() == status.MaritalStatusId);
+            Assert.Equal(status.MaritalStatusType, row.GetProperty("maritalStatusType").GetString());
         }
     }
 }

@@ -3,5 +3,6 @@ namespace Domain.Entities
     public class MaritalStatus
     {
         public int MaritalStatusId { get; set; }
+        public string MaritalStatusType { get; set; }
     }
 }

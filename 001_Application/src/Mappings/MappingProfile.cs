@@ -40,8 +40,8 @@ namespace Application.Mappings
             CreateMap<Country, CountryDto>();
             CreateMap<Lga, LgaDto>();
             CreateMap<Town, TownDto>();
-            CreateMap<BusinessType, BusinessTypeDto>();
-            CreateMap<BusinessOwnship, BusinessOwnshipDto>();
+            CreateMap<BusinessType, BusinessTypeDto>().ForMember(d => d.SbbaApproved, o => o.MapFrom(s => s.ApprovedSbbaBusiness));
+            CreateMap<BusinessOwnship, BusinessOwnshipDto>().ForMember(d => d.BusinessOwnshipCode, o => o.MapFrom(s => s.BusinessOwnshipID));
             CreateMap<TaxAgent, TaxAgentDto>().ForMember(d => d.TaxAgentUtin, o => o.MapFrom(s => s.TaxAgentTin));
             CreateMap<TaxAgentRegistrationRequest, TaxAgentRegistrationRequestDto>();
             CreateMap<TaxAgentRegistrationRequest, ViewTaxAgentDto>().ForMember(d => d.TaxAgentUtin, o => o.MapFrom(s => s.TaxAgentTin));

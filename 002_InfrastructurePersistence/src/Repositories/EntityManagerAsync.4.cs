@@ -565,13 +565,16 @@ namespace Infrastructure.Persistence.Repositories
             {
                 // Contains over the in-memory id list becomes an SQL IN over the given office ids.
                 List<TaxAgentViewModel> ta = await _context.TaxAgents
-                                       .Where(t => t.MerchantCode == merchantCode && revenueOffices.Contains((long)t.RevenueOfficeId))
+                                       .Where(t => t.MerchantCode == merchantCode && t.RevenueOfficeId != null && revenueOffices.Contains((long)t.RevenueOfficeId))
                                        .Select(t =>
                                        new TaxAgentViewModel
                                        {
+                                           TaxAgentReferenceNumber = t.TaxAgentReferenceNumber,
+                                           TaxAgentName = t.OrganizationName,
+                                           TaxAgentUtin = t.TaxAgentTin,
                                            MerchantCode = t.MerchantCode,
                                            RevenueOfficeName = t.RevenueOfficeName,
-                                           RevenueOfficeId = (long)t.RevenueOfficeId,
+                                           RevenueOfficeId = t.RevenueOfficeId ?? 0,
                                        }).ToListAsync();
                 if (!ta.Any())
                 {
@@ -592,9 +595,12 @@ namespace Infrastructure.Persistence.Repositories
                                        .Select(t =>
                                        new TaxAgentViewModel
                                        {
+                                           TaxAgentReferenceNumber = t.TaxAgentReferenceNumber,
+                                           TaxAgentName = t.OrganizationName,
+                                           TaxAgentUtin = t.TaxAgentTin,
                                            MerchantCode = t.MerchantCode,
                                            RevenueOfficeName = t.RevenueOfficeName,
-                                           RevenueOfficeId = (long)t.RevenueOfficeId,
+                                           RevenueOfficeId = t.RevenueOfficeId ?? 0,
                                        }).ToListAsync();
                 // In this branch Succeeded follows Any(), giving the same outcome as the explicit
                 // checks in the filtered branch.
