@@ -60,6 +60,14 @@ namespace BackEnd.Tests
             Assert.Equal(1, json.GetProperty("totalCount").GetInt32());
             var payer = json.GetProperty("data")[0];
             Assert.Equal(("66000001", "Late Filer", "AR-66-1", 1000m, 800m), (payer.GetProperty("payerUtin").GetString(), payer.GetProperty("payerName").GetString(), payer.GetProperty("assessmentRefNo").GetString(), payer.GetProperty("cumulativeTaxDue").GetDecimal(), payer.GetProperty("outstandingBalance").GetDecimal()));
+
+            // A merchant for whom TaxSmart lists no high-net-worth payers keeps all its returns.
+            var plainType = new RevenueType { RevenueTypeID = revenueType.RevenueTypeID + 1 };
+            var plainRef = await SeedAgentAsync("DASHPLAIN66", plainType.RevenueTypeID,
+                new Assessment { MerchantCode = "DASHPLAIN66", AgentUtin = "66000003", PayerName = "Plain Filer", AssessmentRefNo = "AR-66-3", TotalAmount = 300, RevenueType = plainType });
+            var plain = await _factory.CreateClient().GetAsync(ApiFactory.Api + "get-uncompliant-taxpayers?taxAgentRefNumber=" + plainRef);
+            Assert.Equal(HttpStatusCode.OK, plain.StatusCode);
+            Assert.Equal("66000003", (await ApiFactory.ReadJsonAsync(plain)).GetProperty("data")[0].GetProperty("payerUtin").GetString());
         }
     }
 }

@@ -26,7 +26,7 @@ namespace BackEnd.Tests
         [InlineData("create-tax-payer-individual-with-TIN")]
         public async Task PendingRecordBecomesATaxpayer(string route)
         {
-            var pending = Pending("Bola", "Wt8Create", null);
+            var pending = Pending("Bola", "Wt8Create", ApiFactory.Unique("T"));
             await _factory.SeedAsync(pending);
             var utin = ApiFactory.Unique("U");
 
@@ -38,7 +38,7 @@ namespace BackEnd.Tests
             using var scope = _factory.Services.CreateScope();
             var context = scope.ServiceProvider.GetRequiredService<ApplicationDbContext>();
             var payer = await context.Taxpayers.SingleAsync(x => x.PayerUtin == utin);
-            Assert.Equal(("Bola", "Wt8Create", "MERCHANT001"), (payer.FirstName, payer.Surname, payer.MerchantCode));
+            Assert.Equal(("Bola", "Wt8Create", "MERCHANT001", pending.EmailAddress, pending.EmployeeFENROTORTin), (payer.FirstName, payer.Surname, payer.MerchantCode, payer.Email, payer.FENROTORTin));
             Assert.Equal(pending.MobileNo, (await context.Telephones.SingleAsync(x => x.TaxPayerReferenceNumber == utin)).PhoneNo1);
             Assert.False(await context.TaxpayerTemp.AnyAsync(x => x.EmailAddress == pending.EmailAddress));
         }
@@ -63,6 +63,10 @@ namespace BackEnd.Tests
             Assert.Equal((pending.Address1, pending.EmailAddress, 7), (address.Address1, address.Email, address.LgaId));
             Assert.Equal(pending.MobileNo, (await context.Telephones.SingleAsync(x => x.TaxPayerReferenceNumber == payer.TaxPayerReferenceNumber)).PhoneNo1);
             Assert.Equal(utin, (await context.TaxpayerTemp.SingleAsync(x => x.EmailAddress == pending.EmailAddress)).His_Utin);
+
+            var again = await _client.PostAsJsonAsync(ApiFactory.Api + "approve-tax-payer-individual", new { contactEmail = pending.EmailAddress, payerUtin = ApiFactory.Unique("U"), fenrotorTin = "8100000082" });
+            Assert.Equal(HttpStatusCode.BadRequest, again.StatusCode);
+            Assert.Equal("Transaction Unsuccessful: Employee Id or FenrotorTin already exist in Database.", (await ApiFactory.ReadJsonAsync(again)).GetProperty("message").GetString());
         }
 
         [Fact]

@@ -32,7 +32,9 @@ namespace Application.Mappings
             CreateMap<RegisterEmployerReturnsDto, ContactPerson>();
             CreateMap<RegisterEmployerDto, AdhocReg>();
             CreateMap<OthersPayerDto, AdhocReg>();
-            CreateMap<TaxPayerTemp, Taxpayer>();
+            CreateMap<TaxPayerTemp, Taxpayer>()
+                .ForMember(d => d.Email, o => o.MapFrom(s => s.EmailAddress))
+                .ForMember(d => d.FENROTORTin, o => o.MapFrom(s => s.EmployeeFENROTORTin));
             CreateMap<TaxPayerTemp, Address>();
             CreateMap<CreateIndividualPayerCommand, Taxpayer>();
 

@@ -436,7 +436,7 @@ namespace Infrastructure.Persistence.Repositories
                 };
             }
 
-            var highNetworthPayerList = await GetAllHighNetWorthIndividualsAsync(request.MerchantCode);
+            var highNetworthPayerList = await GetAllHighNetWorthIndividualsAsync(request.MerchantCode) ?? new List<HighNetworthExternalResponse>();
 
             List<string> compliantIdentifierList;
 
@@ -849,7 +849,7 @@ namespace Infrastructure.Persistence.Repositories
             {
                 return new Response<List<TaxPayerDetails>>();
             }
-            var highNetworthPayerList = await GetAllHighNetWorthIndividualsAsync(request.MerchantCode);
+            var highNetworthPayerList = await GetAllHighNetWorthIndividualsAsync(request.MerchantCode) ?? new List<HighNetworthExternalResponse>();
 
             var nonRemittedMainReturn = new List<TaxPayerDetails>();
 
