@@ -22,8 +22,12 @@ namespace Application
         public string Message { get; set; }
         public List<string> Errors { get; set; }
         public T Data { get; set; }
-        public int StatusId { get; set; }
-        public string StatusMessage { get; set; }
+        /// <summary>
+        /// The entity manager's other name for the outcome: StatusId 1 is success, and
+        /// StatusMessage is Message.
+        /// </summary>
+        public int StatusId { get; set { field = value; Succeeded = value == 1; } }
+        public string StatusMessage { get => Message; set => Message = value; }
         public PaginationMetaData Meta { get; set; }
 
         public static Task<Response<T>> SuccessAsync(T data, string message = null)

@@ -70,6 +70,18 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public async Task PayerIdRequestWithARegisteredEmailAnswersTheEntityManagersReason()
+        {
+            var email = ApiFactory.Unique("adhoc") + "@wt8.example";
+            await _factory.SeedAsync(new AdhocReg { STIN = ApiFactory.Unique("S"), PayerName = "Adhoc Payer", MerchantCode = "MERCHANT001", Email = email });
+
+            var response = await _client.PostAsJsonAsync(ApiFactory.Api + "get-payerId-individual", new { contactEmail = email });
+
+            Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+            Assert.Equal("Transaction Unsuccessful: Registration already exist with this Email Address. " + email + ". Thank you.", (await ApiFactory.ReadJsonAsync(response)).GetProperty("data").GetString());
+        }
+
+        [Fact]
         public async Task DisapprovalRemovesThePendingRecord()
         {
             var pending = Pending("Sade", "Wt8Refuse", null);

@@ -77,7 +77,7 @@ namespace WebApi.Controllers.v1
             }
             if (result != null && result.Succeeded)
             {
-                message.StatusMessage = result.Message;
+                message.StatusMessage = result.Data;
                 message.StatusId = 1;
                 return Ok(message);
             }

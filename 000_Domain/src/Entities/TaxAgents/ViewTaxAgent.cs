@@ -5,6 +5,7 @@ namespace Domain.Entities.TaxAgents
     /// </summary>
     public class ViewTaxAgent
     {
+        public string TaxAgentTIN { get; set; }
         public string MerchantCode { get; set; }
         public bool? IsParent { get; set; }
         public string ParentTaxAgentTIN { get; set; }
