@@ -741,19 +741,28 @@ namespace Infrastructure.Persistence.Repositories
                           )
                           .SelectMany(
                               a => a.agentGroup.DefaultIfEmpty(),
-                              (a, agent) => new RegResponse<FetchAgent>
-                              {
-                                  MerchantCode = a.req.MerchantCode,
-                                  UTIN = a.req.UTIN,
-                                  RevenueOfficeID = a.req.RevenueOfficeID,
-                                  RevenueOfficeName = a.req.RevenueOfficeName,
-                                  UIN = a.req.UIN,
-                                  MetaData = a.req.MetaData,
-                                  CustomerTypeName = a.req.CustomerTypeName,
-                                  CustomerTypeID = a.req.CustomerTypeID,
-                                  Data = agent ?? new FetchAgent(),
-                                  Source = agent == null ? "->None" : "->API"
-                              })?.ToList();
+                              (a, agent) => FetchResponse(a.req, agent))?.ToList();
+        }
+
+        /// <summary>
+        /// One answer of a multiple fetch: the request's identity with its matched row, or an
+        /// empty row and Source "->None" when nothing matched.
+        /// </summary>
+        private static RegResponse<T> FetchResponse<T>(Fetchinfo req, T row) where T : class, new()
+        {
+            return new RegResponse<T>
+            {
+                MerchantCode = req.MerchantCode,
+                UTIN = req.UTIN,
+                RevenueOfficeID = req.RevenueOfficeID,
+                RevenueOfficeName = req.RevenueOfficeName,
+                UIN = req.UIN,
+                MetaData = req.MetaData,
+                CustomerTypeName = req.CustomerTypeName,
+                CustomerTypeID = req.CustomerTypeID,
+                Data = row ?? new T(),
+                Source = row == null ? "->None" : "->API"
+            };
         }
 
         /// <summary>

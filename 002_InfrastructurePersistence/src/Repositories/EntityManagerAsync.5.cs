@@ -125,19 +125,7 @@ namespace Infrastructure.Persistence.Repositories
                )
                .SelectMany(
                    x => x.payerGroup.DefaultIfEmpty(),
-                   (x, payer) => new RegResponse<FecthPayer>
-                   {
-                       MerchantCode = x.req.MerchantCode,
-                       UTIN = x.req.UTIN,
-                       RevenueOfficeID = x.req.RevenueOfficeID,
-                       RevenueOfficeName = x.req.RevenueOfficeName,
-                       UIN = x.req.UIN,
-                       MetaData = x.req.MetaData,
-                       CustomerTypeName = x.req.CustomerTypeName,
-                       CustomerTypeID = x.req.CustomerTypeID,
-                       Data = payer ?? new FecthPayer(),
-                       Source = payer == null ? "->None" : "->API"
-                   }
+                   (x, payer) => FetchResponse(x.req, payer)
                ).ToList();
             }
         }
