@@ -10,6 +10,7 @@ using AutoMapper;
 using Dapper;
 using DevExtreme.AspNet.Data;
 using Domain.Entities;
+using Domain.Entities.TaxAgents;
 using Infrastructure.Persistence.Contexts;
 using Infrastructure.Shared.DapperHelper;
 using Infrastructure.Shared.Helpers;
@@ -20,6 +21,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -555,6 +557,20 @@ namespace Infrastructure.Persistence.Repositories
             return record;
         }
         /// <summary>
+        /// The agent list's row: an agent with no revenue office shows office 0.
+        /// </summary>
+        private static readonly Expression<Func<TaxAgent, TaxAgentViewModel>> AgentView = t =>
+            new TaxAgentViewModel
+            {
+                TaxAgentReferenceNumber = t.TaxAgentReferenceNumber,
+                TaxAgentName = t.OrganizationName,
+                TaxAgentUtin = t.TaxAgentTin,
+                MerchantCode = t.MerchantCode,
+                RevenueOfficeName = t.RevenueOfficeName,
+                RevenueOfficeId = t.RevenueOfficeId ?? 0,
+            };
+
+        /// <summary>
         /// An empty revenueOffices list means no office filter, and every agent of the merchant is
         /// returned. A null list throws at Any().
         /// </summary>
@@ -566,16 +582,7 @@ namespace Infrastructure.Persistence.Repositories
                 // Contains over the in-memory id list becomes an SQL IN over the given office ids.
                 List<TaxAgentViewModel> ta = await _context.TaxAgents
                                        .Where(t => t.MerchantCode == merchantCode && t.RevenueOfficeId != null && revenueOffices.Contains((long)t.RevenueOfficeId))
-                                       .Select(t =>
-                                       new TaxAgentViewModel
-                                       {
-                                           TaxAgentReferenceNumber = t.TaxAgentReferenceNumber,
-                                           TaxAgentName = t.OrganizationName,
-                                           TaxAgentUtin = t.TaxAgentTin,
-                                           MerchantCode = t.MerchantCode,
-                                           RevenueOfficeName = t.RevenueOfficeName,
-                                           RevenueOfficeId = t.RevenueOfficeId ?? 0,
-                                       }).ToListAsync();
+                                       .Select(AgentView).ToListAsync();
                 if (!ta.Any())
                 {
                     record.Succeeded = false;
@@ -592,16 +599,7 @@ namespace Infrastructure.Persistence.Repositories
             {
                 List<TaxAgentViewModel> ta = await _context.TaxAgents
                                        .Where(t => t.MerchantCode == merchantCode)
-                                       .Select(t =>
-                                       new TaxAgentViewModel
-                                       {
-                                           TaxAgentReferenceNumber = t.TaxAgentReferenceNumber,
-                                           TaxAgentName = t.OrganizationName,
-                                           TaxAgentUtin = t.TaxAgentTin,
-                                           MerchantCode = t.MerchantCode,
-                                           RevenueOfficeName = t.RevenueOfficeName,
-                                           RevenueOfficeId = t.RevenueOfficeId ?? 0,
-                                       }).ToListAsync();
+                                       .Select(AgentView).ToListAsync();
                 // In this branch Succeeded follows Any(), giving the same outcome as the explicit
                 // checks in the filtered branch.
                 record.Succeeded = ta.Any();
