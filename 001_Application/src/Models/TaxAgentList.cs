@@ -3,7 +3,7 @@ namespace Application.Models
     /// <summary>
     /// One tax agent row of the PDMS search procedure.
     /// </summary>
-    public class TaxAgentList
+    public class TaxAgentList : TaxAgentResult
     {
     }
 }

@@ -5,5 +5,11 @@ namespace Application.Models
     /// </summary>
     public class TaxAgentResult
     {
+        public string TaxAgent { get; set; }
+        public string TIN { get; set; }
+        public string TARN { get; set; }
+        public string StateID { get; set; }
+        public string LgaId { get; set; }
+        public string IsActive { get; set; }
     }
 }

@@ -3,7 +3,7 @@ namespace Application.Models
     /// <summary>
     /// One taxpayer row of the PDMS search procedure.
     /// </summary>
-    public class TaxPayerList
+    public class TaxPayerList : TaxPayerResult
     {
     }
 }

@@ -5,5 +5,12 @@ namespace Application.Models
     /// </summary>
     public class TaxPayerResult
     {
+        public string Surname { get; set; }
+        public string FirstName { get; set; }
+        public string TaxpayerName { get; set; }
+        public string PayerUTIN { get; set; }
+        public string StateID { get; set; }
+        public string LgaId { get; set; }
+        public string IsActive { get; set; }
     }
 }

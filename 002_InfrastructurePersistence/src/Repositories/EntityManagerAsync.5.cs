@@ -291,6 +291,12 @@ namespace Infrastructure.Persistence.Repositories
                 {
                     _viewTaxPayer = ds.Tables[1].AsEnumerable().Select(row => new TaxAgentList
                     {
+                        TaxAgent = row["TaxAgent"].ObjectToString(),
+                        TIN = row["TIN"].ObjectToString(),
+                        TARN = row["TARN"].ObjectToString(),
+                        StateID = row["StateID"].ObjectToString(),
+                        LgaId = row["LgaId"].ObjectToString(),
+                        IsActive = row["IsActive"].ObjectToString()
                     }
                  ).ToList();
 
@@ -300,6 +306,8 @@ namespace Infrastructure.Persistence.Repositories
 
                     TaxAgentResponse viewTaxPayer = new TaxAgentResponse()
                     {
+                        result = _viewTaxPayer.ToList<TaxAgentResult>(),
+                        TotalCount = totalCount
                     };
 
                     return new Response<TaxAgentResponse>(viewTaxPayer);
@@ -361,6 +369,13 @@ namespace Infrastructure.Persistence.Repositories
                 {
                     _viewTaxPayer = ds.Tables[1].AsEnumerable().Select(row => new TaxPayerList
                     {
+                        Surname = row["Surname"].ObjectToString(),
+                        FirstName = row["FirstName"].ObjectToString(),
+                        TaxpayerName = row["TaxpayerName"].ObjectToString(),
+                        PayerUTIN = row["PayerUTIN"].ObjectToString(),
+                        StateID = row["StateID"].ObjectToString(),
+                        LgaId = row["LgaId"].ObjectToString(),
+                        IsActive = row["IsActive"].ObjectToString()
                     }
                  ).ToList();
 
@@ -368,6 +383,8 @@ namespace Infrastructure.Persistence.Repositories
 
                     TaxPayerResponse viewTaxPayer = new TaxPayerResponse()
                     {
+                        results = _viewTaxPayer.ToList<TaxPayerResult>(),
+                        TotalCount = totalCount
                     };
 
                     return new Response<TaxPayerResponse>(viewTaxPayer);

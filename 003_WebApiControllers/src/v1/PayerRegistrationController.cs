@@ -503,9 +503,9 @@ namespace WebApi.Controllers.v1
 
         [HttpGet]
         [Route("download-all-tax-agent/{includeBackLog}")]
-        public async Task<IActionResult> DownloadAllTaxAgentAsync(bool includeBackLog = false)
+        public async Task<IActionResult> DownloadAllTaxAgentAsync([FromQuery] string merchantCode, [FromQuery] Application.Requests.PagedSearchRequest requestModel, bool includeBackLog = false)
         {
-            var result = await Sender.Send(new GetAllTaxAgentForPDMSQuery() { IncludeBackLog = includeBackLog });
+            var result = await Sender.Send(new GetAllTaxAgentForPDMSQuery() { IncludeBackLog = includeBackLog, MerchantCode = merchantCode, requestModel = requestModel });
             if (result == null || !result.Succeeded)
             {
                 return NotFound(result);
@@ -544,9 +544,9 @@ namespace WebApi.Controllers.v1
 
         [HttpGet]
         [Route("download-all-tax-payer/{includeBackLog}")]
-        public async Task<IActionResult> DownloadAllTaxPayerAsync(bool includeBackLog = false)
+        public async Task<IActionResult> DownloadAllTaxPayerAsync([FromQuery] string merchantCode, [FromQuery] Application.Requests.PagedSearchRequest requestModel, bool includeBackLog = false)
         {
-            var result = await Sender.Send(new GetAllTaxPayerForPDMSQuery() { IncludeBackLog = includeBackLog });
+            var result = await Sender.Send(new GetAllTaxPayerForPDMSQuery() { IncludeBackLog = includeBackLog, MerchantCode = merchantCode, requestModel = requestModel });
             if (result == null || !result.Succeeded)
             {
                 return NotFound(result);
