@@ -88,6 +88,17 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public async Task UnsentMailIsReportedAfterTheRegistrationIsSaved()
+        {
+            var request = await CorporateRequestAsync("9190000006");
+            request.Remove("email");
+            request.Remove("companyEmail");
+            request.Remove("contactPersonEmail");
+
+            Assert.Equal(1, await RefusedPayerCountAsync(request, " Transaction Successful but mail notification not sent. Business registration complete and activated."));
+        }
+
+        [Fact]
         public async Task UploadedDocumentMovesToTheAgentTin()
         {
             var file = new Domain.Entities.File { FileId = ApiFactory.Unique("F"), RefNo = ApiFactory.Unique("DOC"), FileName = "cac.pdf", Ext = ".pdf", ByteData = new byte[] { 1, 2, 3 }, FileTypeId = 1, DocumentId = 2, CreatedBy = "clerk", IsActive = true };

@@ -59,17 +59,21 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public async Task TaxPayerDetailsAreFoundByEmail()
+        public async Task TaxPayerDetailsAreFoundByEmailAndPhone()
         {
-            var payer = new Taxpayer { PayerUtin = ApiFactory.Unique("U"), Email = ApiFactory.Unique("d") + "@mail.example", FirstName = "Ada", Surname = "Obi", OtherName = "K" };
-            await _factory.SeedAsync(payer);
+            var payer = new Taxpayer { TaxPayerReferenceNumber = ApiFactory.Unique("TP"), PayerUtin = ApiFactory.Unique("U"), Email = ApiFactory.Unique("d") + "@mail.example", FirstName = "Ada", Surname = "Obi", OtherName = "K" };
+            await _factory.SeedAsync(payer, new Telephone { TaxPayerReferenceNumber = payer.TaxPayerReferenceNumber, PhoneNo1 = "08031112222" });
 
-            var json = await GetAsync(ApiFactory.Api + "self-get-tax-payer-details?email=" + payer.Email);
+            var json = await GetAsync(ApiFactory.Api + "self-get-tax-payer-details?email=" + payer.Email + "&phoneNo=08031112222");
 
             Assert.True(json.GetProperty("succeeded").GetBoolean());
             var details = json.GetProperty("data").GetProperty("data");
             Assert.Equal("Ada Obi K", details.GetProperty("name").GetString());
             Assert.Equal(payer.PayerUtin, details.GetProperty("stin").GetString());
+
+            var otherPhone = await GetAsync(ApiFactory.Api + "self-get-tax-payer-details?email=" + payer.Email + "&phoneNo=08039998888");
+            Assert.False(otherPhone.GetProperty("succeeded").GetBoolean());
+            Assert.Equal(JsonValueKind.Null, otherPhone.GetProperty("data").ValueKind);
         }
 
         [Fact]

@@ -260,13 +260,9 @@ namespace Infrastructure.Persistence.Repositories
                         _context.ContactPersons.Add(contactPersonEmployer);
                         await _context.SaveChangesAsync(cancellationToken);
 
-                        if (registerAgentParameters.AdhocRegID > 0)
+                        if (pendingRegistrationResult is not null)
                         {
-                            var adHocReg = new AdhocReg
-                            {
-                                AdhocRegID = registerAgentParameters.AdhocRegID
-                            };
-                            _context.Remove(adHocReg);
+                            _context.Remove(pendingRegistrationResult);
                             await _context.SaveChangesAsync();
 
                         }
@@ -1104,7 +1100,8 @@ namespace Infrastructure.Persistence.Repositories
         {
             Response<TaxPayerCheckResponse> bc = new Response<TaxPayerCheckResponse>();
             var taxPayer = await _context.Taxpayers
-                            .Where(x => x.Email == email)
+                            .Where(x => x.Email == email && _context.Telephones.Any(t => t.TaxPayerReferenceNumber == x.TaxPayerReferenceNumber
+                                && (t.PhoneNo1 == phoneNo || t.PhoneNo2 == phoneNo || t.PhoneNo3 == phoneNo)))
                             .FirstOrDefaultAsync(cancellationToken);
             if (taxPayer is not null)
             {

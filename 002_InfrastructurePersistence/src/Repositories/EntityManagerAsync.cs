@@ -203,17 +203,16 @@ namespace Infrastructure.Persistence.Repositories
 
 
             // The three SELECTs run in one batch and must be read in this order. The first set is
-            // read with ReadSingleOrDefault, which throws when more than one row comes back, for
-            // example a taxpayer with several Telephone rows. An individual match wins over an
-            // organisation, which wins over an ad hoc payer. The anonymous object binds @PayerId
-            // in all three statements.
+            // read with ReadFirstOrDefault, so a taxpayer with several Telephone rows gives its
+            // first row. An individual match wins over an organisation, which wins over an ad hoc
+            // payer. The anonymous object binds @PayerId in all three statements.
             var cmd = new Dapper.CommandDefinition(query, new { PayerId = payerId });
             using IDbConnection connection = _dapper.GetDbconnection(_appSettings.DefaultConnection);
             // Read the result sets
             using (var multi = await connection.QueryMultipleAsync(cmd))
             {
                 // Read individual payer
-                PayerInfoDto individualPayer = await multi.ReadSingleOrDefaultAsync<PayerInfoDto>();
+                PayerInfoDto individualPayer = await multi.ReadFirstOrDefaultAsync<PayerInfoDto>();
                 // Read agent payers
                 IEnumerable<PayerInfoDto> agentpayer = await multi.ReadAsync<PayerInfoDto>();
                 // Read adhoc payers
@@ -674,13 +673,15 @@ namespace Infrastructure.Persistence.Repositories
                     message.Message = response.ErrorMsg;
                     _logger.LogError($" Transaction Successful but mail notification not sent. Business registration complete and activated. {response.ErrorMsg}");
                 }
-
-                message = new MessageClass
+                else
                 {
-                    StatusId = 1,
-                    StatusMessage = "Transaction Successful. Registration complete and activated.",
-                    RecordResponseObject = CreateMessageObject(organzationTaxpayer, individualTaxpayerForAccess)
-                };
+                    message = new MessageClass
+                    {
+                        StatusId = 1,
+                        StatusMessage = "Transaction Successful. Registration complete and activated.",
+                        RecordResponseObject = CreateMessageObject(organzationTaxpayer, individualTaxpayerForAccess)
+                    };
+                }
             }
             catch (DbUpdateConcurrencyException ex)
             {
