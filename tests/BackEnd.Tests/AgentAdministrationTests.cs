@@ -203,6 +203,8 @@ namespace BackEnd.Tests
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Equal("Transaction Successful.", (await ApiFactory.ReadJsonAsync(response)).GetProperty("message").GetString());
             Assert.Null(await ReadBackAsync(c => c.Taxpayers.Where(x => x.PayerUtin == utin).Select(x => x.TaxAgentReferenceNumber).SingleAsync()));
+            var delisted = await ReadBackAsync(c => c.DelistedEmployeeRecords.SingleAsync(x => x.PayerUtin == utin));
+            Assert.Equal(("AGENTREF", "resigned"), (delisted.DelistedByAgentRefNumber, delisted.ReasonForDelisting));
         }
 
         [Fact]

@@ -39,7 +39,8 @@ namespace BackEnd.Tests
             var context = scope.ServiceProvider.GetRequiredService<ApplicationDbContext>();
             var payer = await context.Taxpayers.SingleAsync(x => x.PayerUtin == utin);
             Assert.Equal(("Bola", "Wt8Create", "MERCHANT001", pending.EmailAddress, pending.EmployeeFENROTORTin), (payer.FirstName, payer.Surname, payer.MerchantCode, payer.Email, payer.FENROTORTin));
-            Assert.Equal(pending.MobileNo, (await context.Telephones.SingleAsync(x => x.TaxPayerReferenceNumber == utin)).PhoneNo1);
+            Assert.Equal(pending.MobileNo, (await context.Telephones.SingleAsync(x => x.TaxPayerReferenceNumber == payer.TaxPayerReferenceNumber)).PhoneNo1);
+            Assert.Equal(pending.Address1, (await context.Addresss.SingleAsync(x => x.TaxPayerReferenceNumber == payer.TaxPayerReferenceNumber)).Address1);
             Assert.False(await context.TaxpayerTemp.AnyAsync(x => x.EmailAddress == pending.EmailAddress));
         }
 

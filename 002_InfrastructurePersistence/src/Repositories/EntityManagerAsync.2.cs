@@ -364,8 +364,12 @@ namespace Infrastructure.Persistence.Repositories
                     _context.Update(taxpayer);
                     _context.SaveChanges();
 
-                    messageClass.StatusMessage = "Transaction Successful.";
-                    messageClass.StatusId = 1;
+                    var delistMessage = await SaveDelistedEmployeeRecord(taxAgentRegistrationCommand);
+                    if (delistMessage == true)
+                    {
+                        messageClass.StatusMessage = "Transaction Successful.";
+                        messageClass.StatusId = 1;
+                    }
                 }
             }
 
@@ -379,15 +383,9 @@ namespace Infrastructure.Persistence.Repositories
                 var errNo = ExceptionExtensions.Output(ex);
                 _logger.LogError(errNo, "failed");
 
-                var delistMessage = await SaveDelistedEmployeeRecord(taxAgentRegistrationCommand);
-                if (delistMessage == true)
-                {
-                    _context.SaveChanges();
-
-                    messageClass.StatusId = -1;
-                    messageClass.StatusMessage = ex.Message;
-                    messageClass.RecordResponseObject = messageClass.StatusMessage;
-                }
+                messageClass.StatusId = -1;
+                messageClass.StatusMessage = ex.Message;
+                messageClass.RecordResponseObject = messageClass.StatusMessage;
             }
 
             return messageClass;
@@ -860,7 +858,7 @@ namespace Infrastructure.Persistence.Repositories
 
 
                         return txPayer;
-                    });
+                    }).ToList();
                     _context.Taxpayers.AddRange(results);
 
 
@@ -871,6 +869,7 @@ namespace Infrastructure.Persistence.Repositories
 
                     foreach (var address in addressResults)
                     {
+                        address.TaxPayerReferenceNumber = results[0].TaxPayerReferenceNumber;
                         address.Phone = pendingTaxPayer.MobileNo;
                         address.PostalAddress = pendingTaxPayer.Address1;
                         address.RevenueOfficeID = 1;
@@ -888,7 +887,7 @@ namespace Infrastructure.Persistence.Repositories
                         {
                             var telephone = new Telephone
                             {
-                                TaxPayerReferenceNumber = request.PayerUtin.Trim(),
+                                TaxPayerReferenceNumber = results[0].TaxPayerReferenceNumber,
                                 PhoneNo1 = pendingTaxPayer.MobileNo,
                                 PhoneNo2 = pendingTaxPayer.OtherPhoneNo,
                                 IsPrimary = "Y"
@@ -902,7 +901,7 @@ namespace Infrastructure.Persistence.Repositories
                         {
                             var telephone = new Telephone
                             {
-                                TaxPayerReferenceNumber = request.PayerUtin.Trim(),
+                                TaxPayerReferenceNumber = results[0].TaxPayerReferenceNumber,
                                 PhoneNo1 = pendingTaxPayer.MobileNo,
 
                                 IsPrimary = "Y"

@@ -389,15 +389,15 @@ namespace Infrastructure.Persistence.Repositories
             "INNER JOIN Setting.LGA ON LGA.LgaId = AdhocReg.LgaId " +
             "WHERE (STIN = @PayerId OR JTBTIN = @PayerId);";
 
-            // Same read order and precedence as the lookup above. The first set must still yield
-            // at most one row, now across both the UTIN and the FENROTORTin match.
+            // Same read order and precedence as the lookup above. The first row of the first set
+            // is taken, now across both the UTIN and the FENROTORTin match.
             var cmd = new Dapper.CommandDefinition(query, new { PayerId = payerId });
             using var connection = _dapper.GetDbconnection(_appSettings.DefaultConnection);
             // Read the result sets
             using (var multi = await connection.QueryMultipleAsync(cmd))
             {
                 // Read individual payer
-                PayerInfoDto individualPayer = await multi.ReadSingleOrDefaultAsync<PayerInfoDto>();
+                PayerInfoDto individualPayer = await multi.ReadFirstOrDefaultAsync<PayerInfoDto>();
                 // Read agent payers
                 IEnumerable<PayerInfoDto> agentPayer = await multi.ReadAsync<PayerInfoDto>();
                 // Read adhoc payers
