@@ -76,17 +76,18 @@ namespace Infrastructure.Persistence.Repositories
                 //We need to confirm if the generated UTIN already exist in the taxagent table or not
                 //So that we can regenerate and use new one.
                 var taxAgentUtinResult = _context.TaxAgents.Any(x => x.TaxAgentTin == recievedGeneratedUtin);
-                if (taxAgentUtinResult)
+                int i = 0;
+                while (taxAgentUtinResult)
                 {
                     //We regenerate, but if it still returns true more than 3times we stop and return a message . 
-                    int i = 0;
-                    if (i > 3)
+                    if (++i > 3)
                     {
                         messageClass.StatusId = -1;
                         messageClass.StatusMessage = "We are sorry! something went wrong at our end. Kindly try after sometime or contact support.";
                         return messageClass;
                     }
                     recievedGeneratedUtin = await GeneratePayerUtinAsync((int)PayerType.TaxAgent);
+                    taxAgentUtinResult = _context.TaxAgents.Any(x => x.TaxAgentTin == recievedGeneratedUtin);
                 }
 
                 var platFormName = registerAgentParameters.PlatFormName;

@@ -470,17 +470,22 @@ namespace Infrastructure.Persistence.Repositories
                 }
 
                 string payerUtin = request.PayerUtin;
-                if (string.IsNullOrEmpty(request.PayerUtin)) message.Message = "Payer UTIN is required as the company ";
+                if (string.IsNullOrEmpty(request.PayerUtin))
+                {
+                    message.StatusId = -1;
+                    message.StatusMessage = "Payer UTIN is required as the company UTIN.";
+                    return message;
+                }
 
                 // Verify the Payer UTIN
                 var verifyPayerUtinResult = await _genericHttpClientHandlerService.ValidateUtinCommonHttpClientHandlerAsync("validUtin", payerUtin).ConfigureAwait(false);
 
                 // The service status is compared as the decimal string of the enum value, and only
-                // these two success codes let registration continue.
-                if (verifyPayerUtinResult != null && (verifyPayerUtinResult.Status != ((int)ResponseStatusCodes.SUCCESSFUL_WITH_REFERENCE).ToString() && verifyPayerUtinResult.Status != ((int)ResponseStatusCodes.SUCCESSFUL_NO_REFERENCE).ToString()))
+                // these two success codes let registration continue. No answer stops it too.
+                if (verifyPayerUtinResult == null || (verifyPayerUtinResult.Status != ((int)ResponseStatusCodes.SUCCESSFUL_WITH_REFERENCE).ToString() && verifyPayerUtinResult.Status != ((int)ResponseStatusCodes.SUCCESSFUL_NO_REFERENCE).ToString()))
                 {
                     message.StatusId = -1;
-                    message.StatusMessage = verifyPayerUtinResult.Message;
+                    message.StatusMessage = verifyPayerUtinResult?.Message ?? "UTIN " + payerUtin + " could not be validated.";
                     return message;
                 }
 
