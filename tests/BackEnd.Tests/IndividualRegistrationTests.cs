@@ -122,7 +122,7 @@ namespace BackEnd.Tests
 
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Equal("Tax payer record updated successfully. A verification email has been sent.", (await ApiFactory.ReadJsonAsync(response)).GetProperty("message").GetString());
-            Assert.Contains("verify-payer-email?utin=" + payer.PayerUtin, await MailBodyAsync(newEmail));
+            Assert.Contains("verify-payer-email?utin=", await MailBodyAsync(newEmail));
             using var scope = _factory.Services.CreateScope();
             var context = scope.ServiceProvider.GetRequiredService<ApplicationDbContext>();
             var stored = await context.Taxpayers.SingleAsync(x => x.PayerUtin == payer.PayerUtin);
@@ -131,14 +131,18 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public async Task PayerEmailIsVerifiedWithinTheLinkLifetime()
+        public async Task PayerEmailIsVerifiedWithinTheLinkLifetimeByTheMailedLinkOnly()
         {
-            var payer = Payer(ApiFactory.Unique("ver") + "@wt8.example");
-            payer.VerificationEmailSentDate = DateTime.UtcNow.AddHours(-1);
-            await _factory.SeedAsync(payer);
+            var payer = Payer(null);
+            var email = ApiFactory.Unique("ver") + "@wt8.example";
+            await _factory.SeedAsync(payer, new Telephone { TaxPayerReferenceNumber = payer.TaxPayerReferenceNumber, PhoneNo1 = "08000000002" });
+            await _client.PostAsJsonAsync(ApiFactory.Api + "update-payer-details", new { utin = payer.PayerUtin, email });
+            var link = System.Text.RegularExpressions.Regex.Match(await MailBodyAsync(email), "verify-payer-email\\?utin=([^\"&]+)").Groups[1].Value;
 
-            var response = await _client.PostAsync(ApiFactory.Api + "verify-payer-email?payerUtin=" + payer.PayerUtin, null);
+            var byUtin = await _client.PostAsync(ApiFactory.Api + "verify-payer-email?payerUtin=" + payer.PayerUtin, null);
+            var response = await _client.PostAsync(ApiFactory.Api + "verify-payer-email?payerUtin=" + link, null);
 
+            Assert.Equal((HttpStatusCode.BadRequest, "Payer not found"), (byUtin.StatusCode, (await ApiFactory.ReadJsonAsync(byUtin)).GetProperty("message").GetString()));
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             var json = await ApiFactory.ReadJsonAsync(response);
             Assert.Equal((payer.PayerUtin, "Email verified successfully"), (json.GetProperty("data").GetString(), json.GetProperty("message").GetString()));

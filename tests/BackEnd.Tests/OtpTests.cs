@@ -113,6 +113,25 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public async Task OtpTryThatReadTheCountBeforeThreeWrongTriesWereSavedIsNotChecked()
+        {
+            var email = ApiFactory.Unique("race") + "@wt8.example";
+            var otp = await SendOtpAsync(email, 1);
+            var wrong = ((int.Parse(otp) + 1) % 1000000).ToString("D6");
+            using var scope = _factory.Services.CreateScope();
+            await scope.ServiceProvider.GetRequiredService<ApplicationDbContext>().OtpCodes.SingleAsync(x => x.Email == email);
+
+            for (var i = 0; i < 3; i++)
+            {
+                await UpdateTaxIdAsync(ApiFactory.Unique("TP"), "8100000081", email, wrong);
+            }
+
+            await Assert.ThrowsAsync<DbUpdateConcurrencyException>(() => scope.ServiceProvider.GetRequiredService<Application.Interfaces.IOtpService>().VerifyOtpAsync(email, otp));
+            var row = Assert.Single(await OtpRowsAsync(email));
+            Assert.Equal((3, false), (row.AttemptCount, row.IsUsed));
+        }
+
+        [Fact]
         public async Task FourthOtpWithinTenMinutesIsRefused()
         {
             var email = ApiFactory.Unique("rate") + "@wt8.example";

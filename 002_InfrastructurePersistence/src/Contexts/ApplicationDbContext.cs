@@ -89,9 +89,21 @@ namespace Infrastructure.Persistence.Contexts
 
         {
             // The audit hook must run first, so the Audit rows it adds are saved in the same call
-            // as the changes they record.
-            OnBeforeSaveChanges(userId);
-            return await base.SaveChangesAsync(cancellationToken);
+            // as the changes they record. Keys that the database generates are known only after
+            // that call, so the Audit rows of those entries are added and saved after it.
+            var awaitingKeys = OnBeforeSaveChanges(userId);
+            var saved = await base.SaveChangesAsync(cancellationToken);
+            if (awaitingKeys.Count == 0)
+                return saved;
+
+            foreach (var auditEntry in awaitingKeys)
+            {
+                foreach (var property in auditEntry.Entry.Properties.Where(p => p.Metadata.IsPrimaryKey()))
+                    auditEntry.KeyValues[property.Metadata.Name] = property.CurrentValue;
+                AuditLogs.Add(auditEntry.ToAudit());
+            }
+            await base.SaveChangesAsync(cancellationToken);
+            return saved;
         }
 
         public virtual async Task<int> SaveChangeAsync(CancellationToken cancellationToken = new CancellationToken())
@@ -100,12 +112,12 @@ namespace Infrastructure.Persistence.Contexts
 
 
         }
-        private void OnBeforeSaveChanges(string? userId)
+        private List<AuditEntry> OnBeforeSaveChanges(string? userId)
         {
             // DisableAudit switches the whole hook off: no stamping and no Audit rows until
             // EnableAudit.
             if (!_auditEnabled)
-                return;
+                return new List<AuditEntry>();
 
             // Changes are detected first so that entry states reflect property edits made since
             // the last save.
@@ -190,11 +202,14 @@ namespace Infrastructure.Persistence.Contexts
                 }
             }
             // Audit rows are added after the loop so the change tracker is not changed while it is
-            // being enumerated.
-            foreach (var auditEntry in auditEntries)
+            // being enumerated. Entries whose key the database has yet to generate are returned,
+            // to be audited after the save.
+            var awaitingKeys = auditEntries.Where(e => e.Entry.Properties.Any(p => p.Metadata.IsPrimaryKey() && p.IsTemporary)).ToList();
+            foreach (var auditEntry in auditEntries.Except(awaitingKeys))
             {
                 AuditLogs.Add(auditEntry.ToAudit());
             }
+            return awaitingKeys;
         }
 
 
@@ -230,6 +245,9 @@ namespace Infrastructure.Persistence.Contexts
                 .HasPrincipalKey(o => o.TaxAgentReferenceNumber);
             builder.Entity<TaxAgent>().Property(o => o.TaxAgentReferenceNumber)
                 .HasValueGenerator<TaxAgentReferenceNumberValueGenerator>();
+
+            // An OTP attempt is saved only if no other call has saved one since it read the count.
+            builder.Entity<OtpCode>().Property(o => o.AttemptCount).IsConcurrencyToken();
 
             // Read through Set<TransactionOtp>() only, so it is added to the model here.
             builder.Entity<TransactionOtp>();

@@ -13,14 +13,22 @@ using Dapper;
 using Domain.Entities;
 using Domain.Entities.TaxAgents;
 using Infrastructure.Persistence.Contexts;
+using Microsoft.AspNetCore.DataProtection;
 using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.EntityFrameworkCore;
 using System.Data;
+using System.Security.Cryptography;
 
 namespace Infrastructure.Persistence.Repositories;
 
 public partial class EntityManagerAsync : IEntityManager
 {
+    /// <summary>
+    /// Protects the payer UTIN and address carried by an email verification link, so that only
+    /// this service can make a link that verifies an address.
+    /// </summary>
+    private static readonly IDataProtector EmailVerificationProtector = DataProtectionProvider.Create("BackEnd").CreateProtector("EmailVerification");
+
     public async Task<IQueryable<Taxpayer>> GetTaxPayerAsync(GetTaxPayerRegistrationQuery request, CancellationToken cancellationToken)
     {
         return _context.Taxpayers.AsQueryable();
@@ -379,7 +387,8 @@ public partial class EntityManagerAsync : IEntityManager
                 string verificationLink = await GenerateVerificationUrl(
                     taxPayer.PayerUtin.ToString(),
                     _appSettings.SelfServiceFrontendBaseUrl,
-                    taxPayer.PayerUtin);
+                    taxPayer.PayerUtin,
+                    email);
 
                 string message = System.IO.File.ReadAllText(templatePath)
                     .Replace("{{firstName}}", string.IsNullOrEmpty(taxPayer.FirstName) || string.IsNullOrWhiteSpace(taxPayer.FirstName) ? taxPayer.Surname : taxPayer.FirstName)
@@ -429,10 +438,10 @@ public partial class EntityManagerAsync : IEntityManager
     }
 
 
-    private Task<string> GenerateVerificationUrl(string payerId, string origin, string payerUtin)
+    private Task<string> GenerateVerificationUrl(string payerId, string origin, string payerUtin, string email)
     {
         var endpointUri = new Uri(origin + AppConstants.VerifyEmailRoute);
-        var verificationUri = QueryHelpers.AddQueryString(endpointUri.ToString(), "utin", payerUtin);
+        var verificationUri = QueryHelpers.AddQueryString(endpointUri.ToString(), "utin", EmailVerificationProtector.Protect(payerUtin + " " + email));
         return Task.FromResult(verificationUri);
     }
 
@@ -470,8 +479,19 @@ public partial class EntityManagerAsync : IEntityManager
     {
         try
         {
+            // payerUtin is the link's utin value: the payer UTIN and the address the link was sent
+            // to, as GenerateVerificationUrl protected them. A value it did not make finds no payer.
+            string[] link;
+            try
+            {
+                link = EmailVerificationProtector.Unprotect(payerUtin).Split(' ', 2);
+            }
+            catch (CryptographicException)
+            {
+                link = new string[] { null, null };
+            }
             var payer = await _context.Taxpayers
-                .FirstOrDefaultAsync(x => x.PayerUtin == payerUtin);
+                .FirstOrDefaultAsync(x => link[0] != null && x.PayerUtin == link[0] && x.Email == link[1]);
 
             //Check Payer
             if (payer == null)

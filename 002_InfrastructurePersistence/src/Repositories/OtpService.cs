@@ -102,12 +102,13 @@ public class OtpService : IOtpService
             throw new Exception("OTP attempt limit exceeded.");
 
         // The attempt is counted and saved before the comparison, so wrong guesses persist across
-        // calls.
+        // calls. AttemptCount is a concurrency token, so a call that read the count before another
+        // call saved its attempt fails here and its code is not compared.
         record.AttemptCount++;
+        await _context.SaveChangesAsync();
 
         if (record.CodeHash != otpHash)
         {
-            await _context.SaveChangesAsync();
             return false;
         }
 
