@@ -145,7 +145,7 @@ namespace BackEnd.Tests
                 new Taxpayer { PayerUtin = utin, TaxAgentReferenceNumber = reference, MerchantCode = "MERCHANT001", Surname = "Old" },
                 new TaxAgent { TaxAgentReferenceNumber = reference, TaxAgentTin = utin, OrganizationName = "Old Name", BillingCategory = BillingCategory.TaxAgent },
                 new AgentContact { TaxAgentReferenceNumber = reference, Name = "Old" });
-            var command = new { utin, cacRegistrationNo = "RC77", organizationName = "Bola Agents Ltd", street = "2 Broad Street", city = "Lagos", agentEmail = "bola@agents.test", surName = "Bello", firstName = "Bola", otherName = "Ade", phoneNo = "08039999999", stateId = 5, lgaId = 6, townId = 7, countryId = 1 };
+            var command = new { utin, cacRegistrationNo = "RC77", organizationName = "Bola Agents Ltd", street = "2 Broad Street", city = "Lagos", agentEmail = "bola@agents.test", surName = "Bello", firstName = "Bola", otherName = "Ade", phoneNo = "08039999999", stateId = 5, lgaId = 6, townId = 7, countryId = 1, revenueOfficeID = 9 };
 
             var response = await _factory.CreateClient().PostAsJsonAsync(ApiFactory.Api + "update-agent-details", command);
 
@@ -159,7 +159,7 @@ namespace BackEnd.Tests
             var contact = await context.AgentContacts.SingleAsync(x => x.TaxAgentReferenceNumber == reference);
             Assert.Equal(("Bello Bola Ade", "08039999999", 6), (contact.Name, contact.MobilePhone, contact.LGAId));
             var payer = await context.Taxpayers.SingleAsync(x => x.PayerUtin == utin);
-            Assert.Equal(("Bello", "2 Broad Street", 5), (payer.Surname, payer.ResidentialAddress, payer.StateResidenceId));
+            Assert.Equal(("Bello", "2 Broad Street", 5, 9), (payer.Surname, payer.ResidentialAddress, payer.StateResidenceId, payer.TaxOfficeId));
         }
 
         /// <summary>

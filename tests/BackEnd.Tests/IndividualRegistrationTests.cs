@@ -131,13 +131,25 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public async Task PayerDetailsUpdateKeepsThePhoneWhenTheVerificationMailCannotBeMade()
+        {
+            var payer = Payer(null);
+            var email = ApiFactory.Unique("typo") + "@wt8..example";
+            await _factory.SeedAsync(payer, new Telephone { TaxPayerReferenceNumber = payer.TaxPayerReferenceNumber, PhoneNo1 = "08000000003" });
+
+            var response = await _client.PostAsJsonAsync(ApiFactory.Api + "update-payer-details", new { utin = payer.PayerUtin, email, phoneNumber = "08081000083" });
+
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("Failed to send email verification to " + email, (await ApiFactory.ReadJsonAsync(response)).GetProperty("message").GetString());
+            using var scope = _factory.Services.CreateScope();
+            Assert.Equal("08081000083", (await scope.ServiceProvider.GetRequiredService<ApplicationDbContext>().Telephones.SingleAsync(x => x.TaxPayerReferenceNumber == payer.TaxPayerReferenceNumber)).PhoneNo1);
+        }
+
+        [Fact]
         public async Task PayerEmailIsVerifiedWithinTheLinkLifetimeByTheMailedLinkOnly()
         {
             var payer = Payer(null);
-            var email = ApiFactory.Unique("ver") + "@wt8.example";
-            await _factory.SeedAsync(payer, new Telephone { TaxPayerReferenceNumber = payer.TaxPayerReferenceNumber, PhoneNo1 = "08000000002" });
-            await _client.PostAsJsonAsync(ApiFactory.Api + "update-payer-details", new { utin = payer.PayerUtin, email });
-            var link = System.Text.RegularExpressions.Regex.Match(await MailBodyAsync(email), "verify-payer-email\\?utin=([^\"&]+)").Groups[1].Value;
+            var link = await MailedVerificationLinkAsync(payer, ApiFactory.Unique("ver") + "@wt8.example");
 
             var byUtin = await _client.PostAsync(ApiFactory.Api + "verify-payer-email?payerUtin=" + payer.PayerUtin, null);
             var response = await _client.PostAsync(ApiFactory.Api + "verify-payer-email?payerUtin=" + link, null);
@@ -152,6 +164,23 @@ namespace BackEnd.Tests
             Assert.True(stored.IsEmailVerified && stored.EmailVerifiedDate.HasValue);
         }
 
+        [Fact]
+        public async Task PayerEmailWithNoSentDateHasNoPendingVerification()
+        {
+            var payer = Payer(null);
+            var link = await MailedVerificationLinkAsync(payer, ApiFactory.Unique("nodate") + "@wt8.example");
+            using (var scope = _factory.Services.CreateScope())
+            {
+                var context = scope.ServiceProvider.GetRequiredService<ApplicationDbContext>();
+                (await context.Taxpayers.SingleAsync(x => x.PayerUtin == payer.PayerUtin)).VerificationEmailSentDate = null;
+                await context.SaveChangeAsync();
+            }
+
+            var response = await _client.PostAsync(ApiFactory.Api + "verify-payer-email?payerUtin=" + link, null);
+
+            Assert.Equal((HttpStatusCode.BadRequest, "No pending email verification for this payer"), (response.StatusCode, (await ApiFactory.ReadJsonAsync(response)).GetProperty("message").GetString()));
+        }
+
         private static TaxPayerTemp Pending(string firstName, string surname, string tin)
         {
             return new TaxPayerTemp
@@ -164,6 +193,17 @@ namespace BackEnd.Tests
         private static Taxpayer Payer(string email)
         {
             return new Taxpayer { TaxPayerReferenceNumber = ApiFactory.Unique("TP"), PayerUtin = ApiFactory.Unique("U"), FirstName = "Emeka", Surname = "Wt8Payer", Email = email, MerchantCode = "MERCHANT001" };
+        }
+
+        /// <summary>
+        /// Stores the payer with a phone, changes its email through the payer details update, and
+        /// returns the utin value of the verification link mailed to the address.
+        /// </summary>
+        private async Task<string> MailedVerificationLinkAsync(Taxpayer payer, string email)
+        {
+            await _factory.SeedAsync(payer, new Telephone { TaxPayerReferenceNumber = payer.TaxPayerReferenceNumber, PhoneNo1 = "08000000002" });
+            await _client.PostAsJsonAsync(ApiFactory.Api + "update-payer-details", new { utin = payer.PayerUtin, email });
+            return System.Text.RegularExpressions.Regex.Match(await MailBodyAsync(email), "verify-payer-email\\?utin=([^\"&]+)").Groups[1].Value;
         }
 
         private static async Task<string> MailBodyAsync(string email)

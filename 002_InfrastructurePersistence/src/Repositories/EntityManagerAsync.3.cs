@@ -413,10 +413,11 @@ public partial class EntityManagerAsync : IEntityManager
             }
             catch
             {
+                await _context.SaveChangesAsync(cancellationToken);
                 return new Response<string>
                 {
                     Succeeded = true,
-                    Message = "Failed to send email verification to " + taxPayer.Email
+                    Message = "Failed to send email verification to " + email
                 };
             }
         }
@@ -502,7 +503,7 @@ public partial class EntityManagerAsync : IEntityManager
                     Message = "Payer not found"
                 };
             }
-            if (string.IsNullOrWhiteSpace(payer.Email) || string.IsNullOrEmpty(payer.Email))
+            if (string.IsNullOrWhiteSpace(payer.Email) || string.IsNullOrEmpty(payer.Email) || payer.VerificationEmailSentDate == null)
             {
                 //Return 
                 return new Response<string>()
@@ -586,7 +587,7 @@ public partial class EntityManagerAsync : IEntityManager
             dbparams.Add("@TownId", request.TownId, DbType.Int64, ParameterDirection.Input, 255);
             dbparams.Add("@countryId", request.CountryId, DbType.Int64, ParameterDirection.Input, 255);
             dbparams.Add("@OtherTin", request.OtherTin, DbType.String, ParameterDirection.Input, 255);
-            dbparams.Add("@CacNumber", request.CACRegistrationNo, DbType.String, ParameterDirection.Input, 255);
+            dbparams.Add("@CACNumber", request.CACRegistrationNo, DbType.String, ParameterDirection.Input, 255);
             dbparams.Add("@RegistrationNo", request.RegistrationNumber, DbType.String, ParameterDirection.Input, 255);
             dbparams.Add("@RegistrationDate", request.DateOfRegistration, DbType.DateTime, ParameterDirection.Input, 255);
             dbparams.Add("@Tin", request.TIN, DbType.String, ParameterDirection.Input, 255);
@@ -651,7 +652,7 @@ public partial class EntityManagerAsync : IEntityManager
 
             taxpayerRegister.StateResidenceId = request.StateId;
             taxpayerRegister.LgaResidenceId = request.LgaId;
-            taxpayerRegister.TaxOfficeId = request.TownId;
+            taxpayerRegister.TaxOfficeId = request.RevenueOfficeID;
             taxpayerRegister.CountryResidenceId = request.CountryId;
 
 
