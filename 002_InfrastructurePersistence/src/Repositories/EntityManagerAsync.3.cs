@@ -70,7 +70,7 @@ public partial class EntityManagerAsync : IEntityManager
                     generatedSTIN = await GeneratePayerUtinAsync(Convert.ToInt32(PayerType.Personal));
                     recievedGeneratedSTIN = generatedSTIN;
 
-                    while (await _context.AdhocRegs.AnyAsync(x => x.STIN == recievedGeneratedSTIN))
+                    while (string.IsNullOrEmpty(recievedGeneratedSTIN) || await _context.AdhocRegs.AnyAsync(x => x.STIN == recievedGeneratedSTIN))
                     {
                         trialCount++;
                         if (trialCount > 3)
@@ -183,7 +183,7 @@ public partial class EntityManagerAsync : IEntityManager
                 generatedSTIN = await GeneratePayerUtinAsync(Convert.ToInt32(PayerType.Others));
                 recievedGeneratedSTIN = generatedSTIN;
 
-                while (_context.AdhocRegs.Any(x => x.STIN == recievedGeneratedSTIN))
+                while (string.IsNullOrEmpty(recievedGeneratedSTIN) || _context.AdhocRegs.Any(x => x.STIN == recievedGeneratedSTIN))
                 {
                     trialCount++;
                     if (trialCount > 3)
@@ -711,7 +711,7 @@ public partial class EntityManagerAsync : IEntityManager
         }
         catch (Exception ex)
         {
-            _ = ex.InnerException;
+            response.Message = ex.InnerException?.Message ?? ex.Message;
         }
         return response;
 

@@ -27,14 +27,17 @@ namespace Infrastructure.Persistence.Repositories
         }
         public virtual async Task<TEntity> GetByIdAsync(long id, CancellationToken cancellationToken)
         {
-            return await _dbContext.Set<TEntity>().FindAsync(id);
+            return await _dbContext.Set<TEntity>().FindAsync(new object[] { id }, cancellationToken);
         }
         public async Task<IReadOnlyList<TEntity>> GetPagedReponseAsync(int pageNumber, int pageSize, CancellationToken cancellationToken)
         {
             // pageNumber starts at 1. For example, page 3 with size 20 skips 40 rows and takes the
-            // next 20.
-            return await _dbContext
-                .Set<TEntity>()
+            // next 20. Rows are ordered by their key, so pages neither overlap nor skip rows.
+            var keys = _dbContext.Model.FindEntityType(typeof(TEntity)).FindPrimaryKey().Properties;
+            var rows = _dbContext.Set<TEntity>().OrderBy(e => EF.Property<object>(e, keys[0].Name));
+            foreach (var key in keys.Skip(1))
+                rows = rows.ThenBy(e => EF.Property<object>(e, key.Name));
+            return await rows
                 .Skip((pageNumber - 1) * pageSize)
                 .Take(pageSize)
                 .AsNoTracking()
