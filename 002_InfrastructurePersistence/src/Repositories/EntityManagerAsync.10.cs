@@ -451,8 +451,16 @@ namespace Infrastructure.Persistence.Repositories
             }
             else if (request.PayerType?[0] is "A" or "B" or "C" or "5")
             {
-                var resolvedStin = await semaphoreSlim.WaitAsync(0, cancellationToken) ? request.PayerType : await _context.Taxpayers.Where(w => request.PayerType.Contains(w.TaxPayerTypeID.ToString())).Select(x => x.PayerUtin).ToArrayAsync(cancellationToken);
-                semaphoreSlim.Release();
+                string[] resolvedStin;
+                await semaphoreSlim.WaitAsync(cancellationToken);
+                try
+                {
+                    resolvedStin = await _context.Taxpayers.Where(w => request.PayerType.Contains(w.TaxPayerTypeID.ToString())).Select(x => x.PayerUtin).ToArrayAsync(cancellationToken);
+                }
+                finally
+                {
+                    semaphoreSlim.Release();
+                }
 
                 compliantIdentifierList = resolvedStin.Intersect(demandNoticeCompliant).ToList();
             }

@@ -60,18 +60,18 @@ namespace Infrastructure.Persistence.Repositories
                     {
                         var firstResponse = selectResult.FirstOrDefault();
 
-                        // Each row from the procedure becomes one response marked as succeeded.
-                        // The bank account and bank name fields are filled from the row's employee
-                        // bank columns.
+                        // Each row from the procedure becomes one response marked as succeeded,
+                        // carrying the code and office values normalised above. The bank account
+                        // and bank name fields are filled from the row's employee bank columns.
                         queryObj = results
-                            .Select(a => new RegResponse<RegistrationPullResponseAgent>
+                            .Zip(selectResult, (a, n) => new RegResponse<RegistrationPullResponseAgent>
                             {
                                 Data = new RegistrationPullResponseAgent
                                 {
-                                    ClassificationId = a.ClassificationId,
-                                    TaxpayerType = a.TaxpayerType,
-                                    TinNumber = a.TinNumber,
-                                    BranchCode = a.BranchCode,
+                                    ClassificationId = n.ClassificationId,
+                                    TaxpayerType = n.TaxpayerType,
+                                    TinNumber = n.TinNumber,
+                                    BranchCode = n.BranchCode,
                                     BirthRegistrationCardNumber = a.BirthRegistrationCardNumber,
                                     BusinessEndDate = a.BusinessEndDate,
                                     BusinessStartDate = a.BusinessStartDate,                                  
@@ -103,9 +103,9 @@ namespace Infrastructure.Persistence.Repositories
                                     ParentTaxpayerType = a.ParentTaxpayerType,                                    
                                     PositionId = a.PositionId,
                                     ReferenceNumber = a.UniqueTransId,
-                                    ResidentTownshipCode = a.ResidentTownshipCode,
-                                    SubTownshipId = a.SubTownshipId,
-                                    TaxOfficeCode = a.TaxOfficeCode,
+                                    ResidentTownshipCode = n.ResidentTownshipCode,
+                                    SubTownshipId = n.SubTownshipId,
+                                    TaxOfficeCode = n.TaxOfficeCode,
                                     TaxpayerName_EN = a.TaxpayerName_EN,
                                     TaxpayerName_MM = a.TaxpayerName_MM,
                                     TaxpayerRevenueOfficeId = a.HeadOfficeRevenueOfficeId,
@@ -120,20 +120,23 @@ namespace Infrastructure.Persistence.Repositories
                                 BankName1 = a.EmployeeBankName1,
                                 BankName2 = a.EmployeeBankName2,
                                 BankName3 = a.EmployeeBankName3,
+                                // The agent rows carry no selection, step, section, date, agent type,
+                                // transaction or loan columns, so those stay empty rather than repeat
+                                // the transaction id.
                                 newData = new Application.Dtos.InternalPayersDto.NewData
                                 {
                                     Lsd = a.UniqueTransId,
                                     UniqueTransId = a.UniqueTransId,
-                                    SelectionId = a.UniqueTransId,
-                                    StepNo = a.UniqueTransId,
-                                    Section = a.UniqueTransId,
+                                    SelectionId = null,
+                                    StepNo = null,
+                                    Section = null,
                                     SmapId = a.UniqueTransId,
-                                    TransactionDate = a.UniqueTransId,
-                                    RegDate = a.UniqueTransId,
-                                    TaxAgentType = a.UniqueTransId
+                                    TransactionDate = null,
+                                    RegDate = null,
+                                    TaxAgentType = null
                                 },
-                                TransactionInfo = a.UniqueTransId,
-                                LoanInfo = a.UniqueTransId
+                                TransactionInfo = null,
+                                LoanInfo = null
                             }).ToList();
                     }
                 }

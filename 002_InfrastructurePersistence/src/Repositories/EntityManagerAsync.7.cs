@@ -554,7 +554,7 @@ namespace Infrastructure.Persistence.Repositories
             var param = new { TaxAgentUtin = taxAgentTIN };
 
             using var connection = _dapper.GetDbconnection(_appSettings.AlphaConnection);
-            using var multi = await connection.QueryMultipleAsync(myQuery, param).ConfigureAwait(false);
+            using var multi = await connection.QueryMultipleAsync(myQuery, param, commandType: CommandType.StoredProcedure).ConfigureAwait(false);
             // Only the first value of the first result set is read. If there are no rows, the
             // count is 0.
             var taxAgentCount = await multi.ReadFirstOrDefaultAsync<int>();
