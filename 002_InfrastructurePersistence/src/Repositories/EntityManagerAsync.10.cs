@@ -37,7 +37,9 @@ namespace Infrastructure.Persistence.Repositories
         {
         /// <summary>
         /// Hands the whole agent merge to the TaxAgentCleanUpProcess stored procedure on the
-        /// TaxSmart connection. The value returned is whatever the helper's ExecuteAsync reports.
+        /// TaxSmart connection. The value returned is whatever the helper's ExecuteAsync reports. A
+        /// non-zero ErrID is raised as a DbUpdateException carrying ErrMsg, which the merge answers
+        /// as its failure before logging the merge or removing the agent.
         /// </summary>
         private async Task<int> RunTaxAgentCleanUpProcess(string mainTaxAgentUTin, string compareTaxAgentUtin, string compareTaxAgentReferenceNumber, string mainTaxAgentName)
         {
@@ -53,7 +55,12 @@ namespace Infrastructure.Persistence.Repositories
                 parameters.Add("@ErrMsg", null, DbType.String, ParameterDirection.Output, 100);
                 parameters.Add("@ErrID", null, DbType.Int32, ParameterDirection.Output, 2);
 
-                return await _dapper.ExecuteAsync($"[dbo].[TaxAgentCleanUpProcess]", parameters, CommandType.StoredProcedure, _appSettings.TaxSmartSuiteNewConnection);
+                var result = await _dapper.ExecuteAsync($"[dbo].[TaxAgentCleanUpProcess]", parameters, CommandType.StoredProcedure, _appSettings.TaxSmartSuiteNewConnection);
+                if (parameters.Get<int?>("@ErrID") is int errId && errId != 0)
+                {
+                    throw new DbUpdateException(parameters.Get<string>("@ErrMsg"));
+                }
+                return result;
             }
             catch (Exception)
             {
@@ -544,7 +551,7 @@ namespace Infrastructure.Persistence.Repositories
 
             // Lists demand notices whose TIN matches no received assessment. For example, notices
             // for A, B and C with an assessment only for B give A and C.
-            var mainReturnNotReceived = demandNotice.Where(x => !mainReturnReceived.Any(y=> y.AgentUtin.Equals(x.StateIndividualTIN))).Select(x => new
+            var mainReturnNotReceived = demandNotice.Where(x => !mainReturnReceived.Any(y=> y.AgentUtin is not null && y.AgentUtin.Equals(x.StateIndividualTIN))).Select(x => new
             {
                 AgentUtin = x.StateIndividualTIN,
                 x.PayerName,
@@ -725,18 +732,11 @@ namespace Infrastructure.Persistence.Repositories
 
             if (result != null)
             {
-                // The total count is taken before the merchant and date filters, so the pagination
-                // metadata reflects all rows the procedure returned.
-                var totalCount = result.Count();
-
                 var pageNumber = request.Page ?? 1;
                 var limitPerPage = request.PageSize ?? 50;
                 // Merchant codes match by prefix, and both date bounds are inclusive. A null bound
                 // or merchant code turns that filter off.
                 var query = result.Where(x => (request.MerchantCode is null || x.MerchantCode.StartsWith(request.MerchantCode)) && (request.StartDate is null || x.Datecreated >= request.StartDate) && (request.EndDate is null || x.Datecreated <= request.EndDate));
-
-                // Set metadata
-                response.Meta = new PaginationMetaData(totalCount, pageNumber, limitPerPage);
 
                 // Schedules are fetched one payer at a time, with one awaited call per filtered
                 // row.
@@ -783,11 +783,15 @@ namespace Infrastructure.Persistence.Repositories
                 {
                     if (allMyCustomers != null)
                     {
-                        // Non-blank payer UTINs are read as integers and matched against the MDA's
-                        // customer agency ids.
-                        details = details.Where(w => !string.IsNullOrWhiteSpace(w.PayerUtin) && allMyCustomers.Contains(Int32.Parse(w.PayerUtin))).ToList();
+                        // Payer UTINs that read as integers are matched against the MDA's customer
+                        // agency ids; any other UTIN matches none.
+                        details = details.Where(w => int.TryParse(w.PayerUtin, out var customerId) && allMyCustomers.Contains(customerId)).ToList();
                     }
                 }
+
+                // The count and the page are taken after the merchant, date and MDA filters.
+                var (pageDetails, totalCount) = Paginate(details, pageNumber, limitPerPage);
+                response.Meta = new PaginationMetaData(totalCount, pageNumber, limitPerPage);
 
                 // If every row is filtered out, this reports failure even though the procedure
                 // returned data.
@@ -805,7 +809,7 @@ namespace Infrastructure.Persistence.Repositories
                 response.Data = new HighNetWorthTaxPayersCard
                 {
                     HighNetWorthPayersCount = details.Count,
-                    TaxpayerDetails = details
+                    TaxpayerDetails = pageDetails
                 };
 
             }
@@ -864,7 +868,7 @@ namespace Infrastructure.Persistence.Repositories
             if (isHighNetWorth)
             {
 
-                nonRemittedMainReturn = mainReturnReceived.Where(t => !highNetworthPayerList.Any(x => x.TaxPayerUtin == t.AgentUtin)).Select(s => new TaxPayerDetails
+                nonRemittedMainReturn = mainReturnReceived.Where(t => highNetworthPayerList.Any(x => x.TaxPayerUtin == t.AgentUtin)).Select(s => new TaxPayerDetails
                 {
                     PayerUtin = s.AgentUtin,
                     PayerName = s.PayerName ?? "",
