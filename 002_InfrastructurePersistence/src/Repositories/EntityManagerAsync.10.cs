@@ -398,7 +398,7 @@ namespace Infrastructure.Persistence.Repositories
             var domain = parts[1];
 
             if (localPart.Length <= 2)
-                return $"{localPart[0]}***@{domain}";
+                return $"{localPart[..Math.Min(1, localPart.Length)]}***@{domain}";
 
             return $"{localPart.Substring(0, 2)}***@{domain}";
         }

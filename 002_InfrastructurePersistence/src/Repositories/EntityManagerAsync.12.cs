@@ -108,7 +108,7 @@ namespace Infrastructure.Persistence.Repositories
                                     TaxOfficeCode = n.TaxOfficeCode,
                                     TaxpayerName_EN = a.TaxpayerName_EN,
                                     TaxpayerName_MM = a.TaxpayerName_MM,
-                                    TaxpayerRevenueOfficeId = a.HeadOfficeRevenueOfficeId,
+                                    TaxpayerRevenueOfficeId = a.TaxpayerRevenueOfficeId,
                                     HeadOfficeRevenueOfficeId=a.HeadOfficeRevenueOfficeId
                                 },
                                 Succeeded = true,

@@ -209,7 +209,7 @@ namespace Infrastructure.Persistence.Repositories
             }
 
             // Validate PayerType cannot be null
-            if (request.PayerType == PayerType.Taxpayer && string.IsNullOrWhiteSpace(request.FirstName) && string.IsNullOrWhiteSpace(request.LastName) && request.IsFullValidation)
+            if (request.PayerType == PayerType.Taxpayer && (string.IsNullOrWhiteSpace(request.FirstName) || string.IsNullOrWhiteSpace(request.LastName)) && request.IsFullValidation)
             {
                 response.Message = $"FirstName and LastName are required field.";
                 return response;
@@ -259,9 +259,8 @@ namespace Infrastructure.Persistence.Repositories
 
                 if (result != null && result.Succeeded)
                 {
-                    // First and last names are compared trimmed and case-insensitively. Two nulls
-                    // count as equal, so FirstName and LastName can reach ValidateWithTaxPayerName
-                    // unset.
+                    // First and last names are compared trimmed and case-insensitively. Both are
+                    // set here, as full validation refuses a request without either.
                     if (String.Equals(result.Data.First_Name?.Trim(), request.FirstName?.Trim(), StringComparison.OrdinalIgnoreCase) &&
                     String.Equals(result.Data.Last_Name?.Trim(), request.LastName?.Trim(), StringComparison.OrdinalIgnoreCase))
                     {
