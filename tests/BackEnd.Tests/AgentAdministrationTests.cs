@@ -158,8 +158,22 @@ namespace BackEnd.Tests
             Assert.Equal(HttpStatusCode.NotFound, response.StatusCode);
             var json = await ApiFactory.ReadJsonAsync(response);
             Assert.False(json.GetProperty("succeeded").GetBoolean());
-            Assert.Equal("Operation can't be completed at the moment, kindly try again later!", json.GetProperty("data").GetString());
+            Assert.Equal("Branch Tax agent Tin - " + branch + " not yet mapped!", json.GetProperty("data").GetString());
             Assert.Equal("KEEP", await ReadBackAsync(c => c.TaxAgents.Where(x => x.TaxAgentTin == branch).Select(x => x.ParentTaxAgentTin).SingleAsync()));
+        }
+
+        [Fact]
+        public async Task UnknownBranchBesideMappedOneFailsTheUnmapping()
+        {
+            string main = ApiFactory.Unique("MA"), branch = ApiFactory.Unique("BR"), unknown = ApiFactory.Unique("NONE");
+            await _factory.SeedAsync(Agent(main, isParent: true), Agent(branch, parentTin: main),
+                new TaxAgentMappingAudit { MainTaxagentUtin = main, BranchTaxAgentUtin = branch, MappedBy = "admin" });
+
+            var response = await _factory.CreateClient().PostAsJsonAsync(ApiFactory.Api + "unMap-branch-tax-agent", new[] { branch, unknown });
+
+            Assert.Equal(HttpStatusCode.NotFound, response.StatusCode);
+            Assert.Equal("Invalid branch Tax agent Tin - " + unknown + "!", (await ApiFactory.ReadJsonAsync(response)).GetProperty("data").GetString());
+            Assert.Null(await ReadBackAsync(c => c.TaxAgents.Where(x => x.TaxAgentTin == branch).Select(x => x.ParentTaxAgentTin).SingleAsync()));
         }
 
         [Fact]

@@ -450,7 +450,8 @@ namespace Infrastructure.Persistence.Repositories
             }
 
             var proceedIfInvalid = await this.SaveTaxPayerIndividual2(request);
-            proceedIfInvalid.Data.TaxpayerTypeCode = "03";
+            if (proceedIfInvalid.Succeeded)
+                proceedIfInvalid.Data.TaxpayerTypeCode = "03";
 
             return proceedIfInvalid;
         }
@@ -516,14 +517,14 @@ namespace Infrastructure.Persistence.Repositories
                 {
                     TaxpayerName = result.Taxpayername,
                     TaxpayerNo = request.TaxPayerNo,
-                    EmailAddress = result.Email,
+                    EmailAddress = request.EmailAddress,
                     TaxpayerStatusCode = 1,
                     TaxpayerTypeCode = 3,
                     Address1 = request.Address1,
                     Address2 = request.Address2,
                     City = "",
                     Zipcode = "x",
-                    MobileNo = result.MobileNo,
+                    MobileNo = request.Telephone,
                     LgaId = 1,
                     StateId = 1,
                     CountryId = 1,
@@ -576,7 +577,7 @@ namespace Infrastructure.Persistence.Repositories
                 await _context.TaxpayerTemp.AddAsync(taxPayerTemp);
                 await _context.SaveChangesAsync();
 
-                var find = await _context.TaxpayerTemp.Where(p => p.EmailAddress.Equals(result.Email) && p.MobileNo.Equals(result.MobileNo))
+                var find = await _context.TaxpayerTemp.Where(p => p.EmailAddress.Equals(request.EmailAddress) && p.MobileNo.Equals(request.Telephone))
                                                               .OrderByDescending(x => x.TaxpayertempId)
                                                               .Select(x => x.TaxpayertempId)
                                                               .FirstOrDefaultAsync();
@@ -792,12 +793,12 @@ namespace Infrastructure.Persistence.Repositories
                         taxPayerTemp.BusinessClassName = existData.BusinessClassName;
                         taxPayerTemp.BusinessTypeId = existData.BusinessTypeId;
                         taxPayerTemp.BusinessTypeName = existData.BusinessTypeName;
-                        if(resCode.OldClassCode != resCode.NewClassCode)
+                        if(resCode?.OldClassCode != resCode?.NewClassCode)
                         {
                             taxPayerTemp.BusinessClassId = existData.BusinessClassId;
                             taxPayerTemp.OldBusinessTypeId = existData.OldBusinessTypeId;
                         }
-                        else if (resCode.OldClassCode == resCode.NewClassCode)
+                        else if (resCode?.OldClassCode == resCode?.NewClassCode)
                         {
                             taxPayerTemp.OldBusinessTypeId = existData.OldBusinessTypeId;
                         }
@@ -828,8 +829,8 @@ namespace Infrastructure.Persistence.Repositories
                     BusinessTypeID = existData.BusinessTypeId,
                     TaxpayerTypeCode = existData.TaxpayerTypeCode.ToString(),
                     TaxpayerGrading = existData.TaxpayerGradingCode,
-                    ReclassCode = resCode.NewClassCode,
-                    ReclassStatus = resCode.IsRuleObtained,
+                    ReclassCode = resCode?.NewClassCode ?? 0,
+                    ReclassStatus = resCode?.IsRuleObtained ?? false,
                     UTIN = existData.His_Utin,
 
                 });
@@ -837,13 +838,14 @@ namespace Infrastructure.Persistence.Repositories
             }
 
             var proceedIfInvalid = await this.SaveTaxPayerIndividual2(request);
+            if (!proceedIfInvalid.Succeeded)
+                return proceedIfInvalid;
             proceedIfInvalid.Data.TaxpayerTypeCode = "03";
 
 
-            if(proceedIfInvalid != null)
-                await this.CreateIndividualPayer2(request, cancellationToken);
-
-            return null;
+            // The record just saved carries the request's TIN, email and phone, so this call
+            // finds it pending and creates the payer from it.
+            return await this.CreateIndividualPayer2(request, cancellationToken);
         }
 
         public async Task<Response<int>> UpdateIndividualPayer(PayerUpdateCommand request, CancellationToken cancellationToken)

@@ -171,11 +171,16 @@ namespace Infrastructure.Persistence.Repositories
                 }
             });
 
-            // Agent and audit changes go out in one save. With no valid TINs nothing is pending,
-            // the count is zero and the failure message is returned.
+            // Agent and audit changes go out in one save. With no TINs nothing is pending, the
+            // count is zero and the failure message is returned.
             _context.TaxAgentMappingAudit.UpdateRange(unMapObj);
             _context.TaxAgents.UpdateRange(updateAgent);
             var result = await _context.SaveChangeAsync(cancellationToken);
+
+            // A TIN that failed above keeps its message and fails the call; the valid TINs beside
+            // it are still unmapped by the save.
+            if (response.Message != null)
+                return response;
 
             response.Succeeded = result > 0;
             response.Message = result > 0 ? "Agent Unmapped Successfully!" : "Operation can't be completed at the moment, kindly try again later!";
@@ -396,7 +401,7 @@ namespace Infrastructure.Persistence.Repositories
         public async Task<Response<AgentTransactionDto>> GetCollectionReportDetailsAsync(GetCollectionReportQuery request, CancellationToken cancellationToken)
         {
             var MainAgentUtin = request.MainAgentUtin;
-            var year = 2024;
+            var year = DateTime.Now.Year;
             Response<AgentTransactionDto> response = new Response<AgentTransactionDto>();
 
             // Rows match on either PayerUtin or PayerID but are grouped by PayerUtin. A match
