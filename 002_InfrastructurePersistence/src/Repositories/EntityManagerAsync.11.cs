@@ -83,6 +83,10 @@ namespace Infrastructure.Persistence.Repositories
 
                     await _context.Addresss.AddAsync(newTaxPayerAddress);
 
+                    // The record saved above for this registration is processed along with the
+                    // pending one, so no second pending record is left behind.
+                    taxPayer.Data.Isproccessed = true;
+
                     var entitysvd = await _context.SaveChangesAsync();
 
                     TaxPayerTemp tempfindforupdate = _context.TaxpayerTemp.Where(p => p.TaxpayertempId.Equals(existData.TaxpayertempId)).FirstOrDefault();
@@ -426,7 +430,9 @@ namespace Infrastructure.Persistence.Repositories
             if (existData != null)
             {
                 //These methods produce a UTIN and sends message to SMS and Email
-                await this.CreateIndividualPayer2(request, cancellationToken);
+                var created = await this.CreateIndividualPayer2(request, cancellationToken);
+                if (!created.Succeeded)
+                    return created;
 
                 return await Response<CreateTaxPayerIndividualCommand>.SuccessAsync(new CreateTaxPayerIndividualCommand
                 {
@@ -853,8 +859,8 @@ namespace Infrastructure.Persistence.Repositories
             var param = await _context.TaxAgents.Where(x => x.FinalUtin.Equals(request.UTIN)).FirstOrDefaultAsync();
 
 
-            if (param.Title != request.CourtesyTitle || param.Surname != request.Surname || param.Othername != request.OtherName
-                || param.LandLine != request.PhoneNumber)
+            if (param != null && (param.Title != request.CourtesyTitle || param.Surname != request.Surname || param.Othername != request.OtherName
+                || param.LandLine != request.PhoneNumber))
             {
                 param.Title = request.CourtesyTitle;
                 param.Surname = request.Surname;
@@ -887,6 +893,9 @@ namespace Infrastructure.Persistence.Repositories
             var param1 = await _context.Addresss.Where(x => x.PayerUtin == request.FinalUTIN && x.RevenueOfficeID != null).FirstOrDefaultAsync();
 
             var param2 = await _context.Addresss.Where(x => x.PayerUtin == request.FinalUTIN && x.LgaId != null).FirstOrDefaultAsync();
+
+            if (param == null || param1 == null || param2 == null)
+                return await Response<int>.FailAsync("Agent or its address not found for TIN " + request.TIN);
 
             if (param.OrganizationName != request.OrganizationName || param.LandLine != request.LandLine || param.Email != request.AgentEmail ||
                 param.Director1 != request.Director1 || param.Director2 != request.Director2 || param1.RevenueOfficeID != request.RevenueOfficeID)
@@ -972,8 +981,8 @@ namespace Infrastructure.Persistence.Repositories
                                     .ThenInclude(a => a.AgencyType)
                                     .ToDictionaryAsync(bt => bt.BusinessTypeId, bt => new
                                     {
-                                        AgencyCode = bt.BusinessClass.Agency.AgencyCode,
-                                        AgencyName = bt.BusinessClass.Agency.AgencyName
+                                        AgencyCode = bt.BusinessClass?.Agency?.AgencyCode,
+                                        AgencyName = bt.BusinessClass?.Agency?.AgencyName
                                     });
 
             foreach (var taxpayer in taxpayers)

@@ -228,11 +228,10 @@ namespace Infrastructure.Persistence.Repositories
                     }
 
                     var taxAgentContact = await _context.Organizatiocontacts
-                        .Where(x => x.TaxAgentReferenceNumber == taxAgentDetails.TaxAgentReferenceNumber)
+                        .Where(x => x.TaxAgentReferenceNumber == request.MainTaxAgentRefNo)
                         .FirstOrDefaultAsync();
 
-                    // This address text is read before the deletes below remove it, so the
-                    // clean-up log can still record it.
+                    // The main agent's address text, which the merger keeps, for the clean-up log.
                     var retainAddress = string.Empty;
 
                     if (taxAgentContact != null)
@@ -294,9 +293,11 @@ namespace Infrastructure.Persistence.Repositories
 
                     await RunNormalizationCleanUpProcess(sentMainAgentUtin, sentCompareTaxAgentUtin, sentMerchantCode);
 
+                    var mainTaxAgentName = await _context.TaxAgents.Where(x => x.TaxAgentTin == request.MainTaxAgentUtin).Select(x => x.OrganizationName).FirstOrDefaultAsync(cancellationToken);
+
                     // Unlike the three calls above, this routine gets the raw TINs and reference
                     // number, not the quoted literals.
-                    await RunTaxAgentCleanUpProcess(request.MainTaxAgentUtin, request.CompareTaxAgentUtin, compareTaxAgentReferenceNumber, taxAgentDetails.OrganizationName);
+                    await RunTaxAgentCleanUpProcess(request.MainTaxAgentUtin, request.CompareTaxAgentUtin, compareTaxAgentReferenceNumber, mainTaxAgentName);
 
                     var updatePayerCleanUpRecord = new PayerCleanUpRecords
                     {
@@ -308,8 +309,8 @@ namespace Infrastructure.Persistence.Repositories
                         DeletedName = taxAgentDetails.OrganizationName,
                         DeletedReferenceNumber = taxAgentDetails.TaxAgentReferenceNumber,
                         DeletedUtin = taxAgentDetails.TaxAgentTin,
-                        RetainName = taxAgentDetails.OrganizationName,
-                        RetainReferenceNumber = taxAgentDetails.TaxAgentReferenceNumber,
+                        RetainName = mainTaxAgentName,
+                        RetainReferenceNumber = request.MainTaxAgentRefNo,
                     };
 
                     _context.PayerCleanUpRecords.Add(updatePayerCleanUpRecord);
@@ -477,7 +478,7 @@ namespace Infrastructure.Persistence.Repositories
             Response<List<AgentTransactionDto>> response = new Response<List<AgentTransactionDto>>();
 
             DynamicParameters parameters = new DynamicParameters();
-            parameters.Add("TaxAgentReferenceNumber", MainAgentUtin);
+            parameters.Add("TaxAgentUtin", MainAgentUtin);
             parameters.Add("MerchantCode", _appSettings.MerchantCode);
 
             // Returns are grouped by year, so an agent with returns in two years gets two rows.
@@ -486,7 +487,7 @@ namespace Infrastructure.Persistence.Repositories
                         .GetAllAsync<AgentTransactionDto>(
                         "SELECT DISTINCT c.TaxAgentUtin AS AgentUtin, COUNT(c.TaxAgentUtin) AS RecordCount, SUM(a.TaxPayable) AS TotalAmount, a.Year " +
                         "FROM [Paye].[EmployeeAnnualReturns] a INNER JOIN Configuration.Merchant b ON b.MerchantId = a.MerchantId INNER JOIN Registration.TaxAgent c " +
-                        "ON c.TaxAgentReferenceNumber = a.TaxAgentReferenceNumber WHERE a.TaxAgentReferenceNumber = @TaxAgentReferenceNumber AND b.MerchantCode = @MerchantCode " +
+                        "ON c.TaxAgentReferenceNumber = a.TaxAgentReferenceNumber WHERE c.TaxAgentUtin = @TaxAgentUtin AND b.MerchantCode = @MerchantCode " +
                         " GROUP BY c.TaxAgentUtin, a.Year ", parameters, CommandType.Text, _appSettings.TaxSmartSuiteNewConnection);
 
             response.Succeeded = result.Any();
