@@ -860,7 +860,7 @@ namespace Infrastructure.Persistence.Repositories
 
 
             if (param != null && (param.Title != request.CourtesyTitle || param.Surname != request.Surname || param.Othername != request.OtherName
-                || param.LandLine != request.PhoneNumber))
+                || param.MobileLine != request.PhoneNumber))
             {
                 param.Title = request.CourtesyTitle;
                 param.Surname = request.Surname;
