@@ -34,7 +34,7 @@ namespace WebApi.Controllers
             if (response is null || !response.Succeeded)
             {
 
-                var errordata = await DataSourceLoader.LoadAsync(response.Data, loadOptions,
+                var errordata = await DataSourceLoader.LoadAsync(response?.Data, loadOptions,
                                  cancellationToken).ConfigureAwait(false);
 
                 return NotFound(errordata);
@@ -77,7 +77,7 @@ namespace WebApi.Controllers
 
             if (response is null || !response.Succeeded)
             {
-                return NotFound(DataSourceLoader.Load(response.Data, loadOptions));
+                return NotFound(DataSourceLoader.Load(response?.Data, loadOptions));
             }
 
             loadOptions.PrimaryKey = new[] { "PayerUtin" };
@@ -98,7 +98,7 @@ namespace WebApi.Controllers
 
             if (response is null || !response.Succeeded)
             {
-                return NotFound(DataSourceLoader.Load(response.Data, loadOptions));
+                return NotFound(DataSourceLoader.Load(response?.Data, loadOptions));
             }
 
             loadOptions.PrimaryKey = new[] { "PayerUtin" };
@@ -128,7 +128,7 @@ namespace WebApi.Controllers
 
             if (response is null || !response.Succeeded)
             {
-                var errordata = await DataSourceLoader.LoadAsync(response.Data, loadOptions);
+                var errordata = await DataSourceLoader.LoadAsync(response?.Data, loadOptions);
 
                 return NotFound(errordata);
             }
@@ -141,8 +141,10 @@ namespace WebApi.Controllers
         [HttpGet("payerListtest")]
         public IActionResult GetPayerListtestAsync1()
         {
-            var merchantCode = "DALVEVO";
-            var serialisedString = "{ \"UserId\": 10001, \"Username\": \"sampleadmin@mail.example\", \"Fullname\": \"Sample Admin\", \"RevenueOffices\": [2, 3, 4], \"MakerUserId\": null, \"ReferenceNumber\": null, \"IsSelfServiceUser\": false, \"UserType\": 1 }";
+            Request.Headers.TryGetValue("Tss-Merchant", out var headerMerchant);
+
+            var merchantCode = headerMerchant.FirstOrDefault();
+            var serialisedString = HttpContext.Request.Headers["Tss-SerUI"].ToString();
             var serUI = JsonConvert.DeserializeObject<ServiceUserInfo>(serialisedString);
 
             if (merchantCode == null || serUI is null)
@@ -154,7 +156,7 @@ namespace WebApi.Controllers
 
             if (response is null || !response.Succeeded)
             {
-                return NotFound(response.Data);
+                return NotFound(response?.Data);
             }
 
             var records = response.Data.ToList().Take(2);
@@ -180,7 +182,7 @@ namespace WebApi.Controllers
 
             if (response is null || !response.Succeeded)
             {
-                return NotFound(DataSourceLoader.Load(response.Data, loadOptions));
+                return NotFound(DataSourceLoader.Load(response?.Data, loadOptions));
             }
             List<InternalPayersDto.TaxPayerViewModel> list = response.Data.AsEnumerable().ToList();
             var records = list.Take(2);
@@ -209,7 +211,7 @@ namespace WebApi.Controllers
 
             if (response is null || !response.Succeeded)
             {
-                return NotFound(DataSourceLoader.Load(response.Data, loadOptions));
+                return NotFound(DataSourceLoader.Load(response?.Data, loadOptions));
             }
             loadOptions.PrimaryKey = new[] { "TaxAgentReferenceNumber" };
 

@@ -129,23 +129,25 @@ namespace BackEnd.Tests
             var merchant = ApiFactory.Unique("M");
             var inOffice = new Taxpayer { PayerUtin = ApiFactory.Unique("U"), MerchantCode = merchant, RevenueOfficeId = 7 };
             var elsewhere = new Taxpayer { PayerUtin = ApiFactory.Unique("U"), MerchantCode = merchant, RevenueOfficeId = 8 };
-            var fixedMerchant = new Taxpayer { PayerUtin = ApiFactory.Unique("U"), MerchantCode = "DALVEVO", RevenueOfficeId = 2 };
-            await _factory.SeedAsync(inOffice, elsewhere, fixedMerchant);
+            await _factory.SeedAsync(inOffice, elsewhere);
             var client = _factory.CreateClient();
 
             var list = await ApiFactory.ReadJsonAsync(await client.SendAsync(ListRequest("payerList", merchant, 7)));
             var list1 = await ApiFactory.ReadJsonAsync(await client.SendAsync(ListRequest("payerList1", merchant, 7)));
-            var test = await GetAsync("/api/reg/payerListtest");
+            var test = await ApiFactory.ReadJsonAsync(await client.SendAsync(ListRequest("payerListtest", merchant, 7)));
 
             Assert.Equal(new[] { inOffice.PayerUtin }, Texts(list.GetProperty("data"), "PayerUtin"));
             Assert.Equal(new[] { inOffice.PayerUtin }, Texts(list1.GetProperty("data"), "PayerUtin"));
-            Assert.Contains(fixedMerchant.PayerUtin, Texts(test, "PayerUtin"));
+            Assert.Equal(new[] { inOffice.PayerUtin }, Texts(test, "PayerUtin"));
         }
 
-        [Fact]
-        public async Task PayerListWithoutMerchantHeaderIsRefused()
+        [Theory]
+        [InlineData("payerList")]
+        [InlineData("payerListtest")]
+        public async Task PayerListWithoutMerchantHeaderIsRefused(string path)
         {
-            var request = new HttpRequestMessage(HttpMethod.Get, "/api/reg/payerList");
+            await _factory.SeedAsync(new Taxpayer { PayerUtin = ApiFactory.Unique("U"), MerchantCode = "DALVEVO", RevenueOfficeId = 2 });
+            var request = new HttpRequestMessage(HttpMethod.Get, "/api/reg/" + path);
             request.Headers.Add("Tss-SerUI", "{\"RevenueOffices\":[]}");
 
             var response = await _factory.CreateClient().SendAsync(request);

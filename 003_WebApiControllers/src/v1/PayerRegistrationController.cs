@@ -431,7 +431,7 @@ namespace WebApi.Controllers.v1
             {
                 return NotFound(DataSourceLoader.Load(result.Data, loadOptions));
             }
-            loadOptions.PrimaryKey = new[] { "LgaId" };
+            loadOptions.PrimaryKey = new[] { "TownID" };
             return Ok(DataSourceLoader.Load(result.Data, loadOptions));
         }
 
@@ -855,6 +855,7 @@ namespace WebApi.Controllers.v1
                 {
                     return Ok(result);
                 }
+                return BadRequest(result);
             }
             return BadRequest(ModelState);
         }
