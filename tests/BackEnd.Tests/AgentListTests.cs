@@ -65,6 +65,16 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public async Task NoBranchAgentsIsReportedAsNotFound()
+        {
+            var client = _factory.WithWebHostBuilder(b => b.UseSetting("AppSettings:MerchantCode", ApiFactory.Unique("M"))).CreateClient();
+
+            var response = await client.GetAsync(ApiFactory.Api + "get-branch-tax-agents");
+
+            Assert.Equal(HttpStatusCode.NotFound, response.StatusCode);
+        }
+
+        [Fact]
         public async Task InactiveAgentsAreListed()
         {
             var inactive = Agent("MERCHANT001", false, false);

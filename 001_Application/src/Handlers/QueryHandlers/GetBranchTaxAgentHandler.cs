@@ -21,8 +21,7 @@ public class GetBranchTaxAgentHandler :
     public async Task<Response<List<TaxAgentDto>>> Handle(GetBranchTaxAgentQuery request, CancellationToken cancellationToken)
     {
         var response = await _entityManager.GetBranchTaxAgents(request, cancellationToken);
-        // The success flag is always true here, even when the entity manager reported failure; a
-        // null message becomes an empty string.
-        return new Response<List<TaxAgentDto>>(response.Data, true, response.Message ?? "");
+        // The success flag is the entity manager's own; a null message becomes an empty string.
+        return new Response<List<TaxAgentDto>>(response.Data, response.Succeeded, response.Message ?? "");
     }
 }

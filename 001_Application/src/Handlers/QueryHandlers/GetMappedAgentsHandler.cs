@@ -25,9 +25,8 @@ namespace Application.Handlers.QueryHandlers
             CancellationToken cancellationToken)
         {
             var contacts = await _entityManager.GetMappedAgents(request, cancellationToken);
-            // Always reports success, even if the manager's result did not, and an absent message
-            // becomes an empty string.
-            return new Response<List<ViewTaxAgent>>(contacts .Data,true,contacts .Message??"");
+            // Reports the manager's own success flag, and an absent message becomes an empty string.
+            return new Response<List<ViewTaxAgent>>(contacts .Data,contacts .Succeeded,contacts .Message??"");
         }
     }
 }
