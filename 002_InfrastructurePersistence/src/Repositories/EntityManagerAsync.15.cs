@@ -22,7 +22,7 @@ namespace Infrastructure.Persistence.Repositories
         /// <summary>
         /// Returns the tax agents with their contact, address, business, registration and revenue office details.
         /// </summary><param name="merchantCode">Merchant code; the configured merchant code is used when none is given.</param>
-        /// <returns>A response holding the tax agents ordered by creation date.</returns>
+        /// <returns>A response holding one page of the merchant's tax agents ordered by creation date.</returns>
         public async Task<Response<IQueryable<TaxAgentQueryResultDto>>> GetTaxAgentListAsync(string? merchantCode = null, int page = 1, int pageSize = 20, CancellationToken cancellationToken = default)
         {
             Response<IQueryable<TaxAgentQueryResultDto>> response = new();
@@ -46,7 +46,7 @@ namespace Infrastructure.Persistence.Repositories
                 .ToDictionaryAsync(x => x.BusinessTypeId, x => x.Agency, cancellationToken);
 
             // 2. Fetch taxagents and related entities
-            var taxAgents = _context.Set<TaxAgent>()
+            var taxAgents = _context.Set<TaxAgent>().AsEnumerable()
                 .GroupJoin(_context.Set<Organizatiocontact>(),
                     ta => ta.TaxAgentReferenceNumber,   // TaxAgent side of the join key
                     oc => oc.TaxAgentReferenceNumber,   // Organizatiocontact side
@@ -95,11 +95,12 @@ namespace Infrastructure.Persistence.Repositories
                     x => x.ta.ChannelCode,
                     ch => ch.ChannelCode,
                     (x, ch) => new { x.ta, x.oc, x.addr, x.cp, x.bt, x.btc, x.rt, x.lga, x.state, x.country, x.ro, x.bo, ch = ch.FirstOrDefault() })
-                .AsEnumerable()
                 .Select(x => new TaxAgentQueryResultDto
                 {
                     TaxAgentId = x.ta.TaxAgentId,
                     TaxAgentReferenceNumber = x.ta.TaxAgentReferenceNumber ?? "",
+                    MerchantCode = x.ta.MerchantCode,
+                    Datecreated = x.ta.Datecreated,
                     RevenueOfficeCode = x.ro != null ? x.ro.RevenueOfficeCode : null,
                     TaxAgentStatusCode = x.ta.TaxAgentStatusCode?.ToString() ?? "",
                     BusinessTypeName = x.bt?.BusinessTypeName,
@@ -195,15 +196,17 @@ namespace Infrastructure.Persistence.Repositories
                     }
                 })
                 // 3. Apply filtering and ordering
-                .Where(x => x.RevenueOffice == null || x.RevenueOffice.MerchantCode == merchantCode)
+                .Where(x => x.MerchantCode == merchantCode)
                 .OrderBy(x => x.Datecreated)
+                .Skip((page - 1) * pageSize).Take(pageSize)
                 .AsQueryable();
 
-            // Any() runs the whole pipeline. The grouped joins execute as one SQL query, every row
-            // is materialised and projected in memory, and then the merchant filter and OrderBy
-            // run over those rows. OrderBy buffers every row before it yields the first one, so
-            // this single existence check still reads and sorts the full result. Database errors
-            // show up here, not where the query is built.
+            // Any() runs the whole pipeline. Each table is read in full and the grouped joins run
+            // in memory, as EF Core cannot translate a GroupJoin that is not flattened; every row
+            // is projected, and then the merchant filter, OrderBy and the page run over those
+            // rows. OrderBy buffers every row before it yields the first one, so this single
+            // existence check still reads and sorts the full result. Database errors show up
+            // here, not where the query is built.
             response.Succeeded = taxAgents.Any();
             // The message depends only on Succeeded. An empty result still returns a non-null Data
             // that can be enumerated.
@@ -212,9 +215,8 @@ namespace Infrastructure.Persistence.Repositories
             // database query. Each time the caller enumerates it, the SQL and the projection run
             // again, and any further LINQ operators applied to it run in memory. If rows change
             // between that run and the Any() check, the two can disagree. The revenue office join
-            // matches on the agent's own merchant code as well as the office id. A row with no
-            // such office keeps a null RevenueOffice and passes the merchant filter, whatever
-            // merchant it belongs to.
+            // matches on the agent's own merchant code as well as the office id, and the merchant
+            // filter keeps the agents whose own merchant code is the one asked for.
             response.Data = taxAgents;
             return response;
         }

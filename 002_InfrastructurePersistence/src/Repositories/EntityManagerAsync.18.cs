@@ -191,7 +191,7 @@ namespace Infrastructure.Persistence.Repositories
                         BusinessTypeID = businessTypeID,
                         BusinessOwnshipID = businessOwnershipIDs,
                         MerchantCode = _appSettings.MerchantCode,
-                        Email = request.ContactEmail.ToLowerInvariant(),
+                        Email = request.ContactEmail?.ToLowerInvariant(),
                         CreatedBy = $"{platFormCode.ToUpperInvariant()} Thru PDMS Service.",
                         IsPramary = true,
                         AppName = platFormCode,
@@ -241,7 +241,7 @@ namespace Infrastructure.Persistence.Repositories
                     {
                         TaxAgentReferenceNumber = refNo,
                         Phone = request.ContactPhoneNo,
-                        Email = request.ContactEmail.ToLowerInvariant(),
+                        Email = request.ContactEmail?.ToLowerInvariant(),
                         Name = request.ContactName.ToUpperInvariant(),
                         Designation = request.Designation.ToUpperInvariant(),
                     };

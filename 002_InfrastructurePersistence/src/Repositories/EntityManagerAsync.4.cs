@@ -217,17 +217,16 @@ namespace Infrastructure.Persistence.Repositories
             return record;
         }
         /// <summary>
-        /// The join on TaxAgentTypes is an inner join by merchant code. Payers whose
-        /// AgencyMerchantCode has no agent type row are dropped, and a merchant code with several
-        /// agent type rows repeats each payer once per row. All other joins are left joins, so
-        /// their names come back null when the lookup row is missing.
+        /// The join on TaxAgentTypes is an inner join by merchant code and the payer's own type id.
+        /// Payers whose AgencyMerchantCode has no row for their type are dropped. All other joins
+        /// are left joins, so their names come back null when the lookup row is missing.
         /// </summary>
         public async Task<Response<IQueryable<TaxAgentQueryResultDto>>> GetTaxAgentQueryResultsOptimizedAsync(string merchantCode, CancellationToken cancellationToken)
         {
             Response<IQueryable<TaxAgentQueryResultDto>> record = new();
 
             var query = await (from payer in _context.Taxpayers
-                               join taxAgentType in _context.TaxAgentTypes on payer.AgencyMerchantCode equals taxAgentType.MerchantCode
+                               join taxAgentType in _context.TaxAgentTypes on new { MerchantCode = payer.AgencyMerchantCode, TypeId = payer.TaxPayerTypeID } equals new { taxAgentType.MerchantCode, TypeId = taxAgentType.TaxAgentTypeId }
                                join gender in _context.Genders on payer.GenderId equals gender.GenderId into genderGroup
                                from gender in genderGroup.DefaultIfEmpty()
                                join businessType in _context.BusinessTypes on payer.BusinessTypeId equals businessType.BusinessTypeId into businessTypeGroup

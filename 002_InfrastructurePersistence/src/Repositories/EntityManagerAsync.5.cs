@@ -215,21 +215,19 @@ namespace Infrastructure.Persistence.Repositories
                     }
                 }
 
-                // Status and payload come from the first returned row only. The list has one entry
-                // per returned row, each carrying that same first row and the request's UTIN and
-                // merchant code. A null status on that row becomes "-1" / "Record Not Found". With
-                // no rows the result is an empty list, not a not-found entry.
+                // The list has one entry per returned row, each carrying its own row, status and
+                // the request's UTIN and merchant code. A null status on a row becomes "-1" /
+                // "Record Not Found". With no rows the result is an empty list, not a not-found
+                // entry.
                 if (_viewTaxPayer.Count != 0)
                 {
-                    var fgPayers = _viewTaxPayer.ToList();
-                    var fgPayersFirsts = fgPayers.FirstOrDefault();
                     result = _viewTaxPayer.Select(a => new RegResponse<RegistrationPullResponse>
                     {
                         UTIN = request.UTIN,
                         MerchantCode = request.MerchantCode,
-                        StatusCode = fgPayersFirsts.StatusCode != null ? fgPayersFirsts.StatusCode : "-1",
-                        StatusMessage = fgPayersFirsts.StatusMessage != null ? fgPayersFirsts.StatusMessage : "Record Not Found",
-                        ResponseObject = fgPayersFirsts
+                        StatusCode = a.StatusCode != null ? a.StatusCode : "-1",
+                        StatusMessage = a.StatusMessage != null ? a.StatusMessage : "Record Not Found",
+                        ResponseObject = a
                     }).ToList();
                 }
                 return result;
@@ -270,15 +268,16 @@ namespace Infrastructure.Persistence.Repositories
                     cmd.Parameters["@StartRowIndex"].Value = request.requestModel.skip;
                     cmd.Parameters["@RecordCount"].Value = request.requestModel.take;
                     // Each filter takes the first search entry whose SearchField matches exactly,
-                    // case included; later entries with the same field are ignored. The names
-                    // differ from the parameters: "StateID" feeds @State, "LgaId" feeds
-                    // @LocalGovt, "IsActive" feeds @Status.
-                    cmd.Parameters["@TaxAgent"].Value = request.requestModel.search.Where(a => a.SearchField == "TaxAgent").FirstOrDefault().SearchParameter;
-                    cmd.Parameters["@TIN"].Value = request.requestModel.search.Where(a => a.SearchField == "TIN").FirstOrDefault().SearchParameter;
-                    cmd.Parameters["@TARN"].Value = request.requestModel.search.Where(a => a.SearchField == "TARN").FirstOrDefault().SearchParameter;
-                    cmd.Parameters["@State"].Value = request.requestModel.search.Where(a => a.SearchField == "StateID").FirstOrDefault().SearchParameter;
-                    cmd.Parameters["@LocalGovt"].Value = request.requestModel.search.Where(a => a.SearchField == "LgaId").FirstOrDefault().SearchParameter;
-                    cmd.Parameters["@Status"].Value = request.requestModel.search.Where(a => a.SearchField == "IsActive").FirstOrDefault().SearchParameter;
+                    // case included; later entries with the same field are ignored. A field with
+                    // no entry (or no search list) gets a null value, so the procedure's default
+                    // applies. The names differ from the parameters: "StateID" feeds @State,
+                    // "LgaId" feeds @LocalGovt, "IsActive" feeds @Status.
+                    cmd.Parameters["@TaxAgent"].Value = request.requestModel.search?.Where(a => a.SearchField == "TaxAgent").FirstOrDefault()?.SearchParameter;
+                    cmd.Parameters["@TIN"].Value = request.requestModel.search?.Where(a => a.SearchField == "TIN").FirstOrDefault()?.SearchParameter;
+                    cmd.Parameters["@TARN"].Value = request.requestModel.search?.Where(a => a.SearchField == "TARN").FirstOrDefault()?.SearchParameter;
+                    cmd.Parameters["@State"].Value = request.requestModel.search?.Where(a => a.SearchField == "StateID").FirstOrDefault()?.SearchParameter;
+                    cmd.Parameters["@LocalGovt"].Value = request.requestModel.search?.Where(a => a.SearchField == "LgaId").FirstOrDefault()?.SearchParameter;
+                    cmd.Parameters["@Status"].Value = request.requestModel.search?.Where(a => a.SearchField == "IsActive").FirstOrDefault()?.SearchParameter;
                     cmd.CommandTimeout = 0;
                     new SqlDataAdapter { SelectCommand = cmd }.Fill(ds);
 
