@@ -51,6 +51,23 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public async Task TaxAgentListCarriesTheAgentsOwnBusinessType()
+        {
+            var businessClass = new BusinessTypeClass { BusinessClassName = "Trade" };
+            await _factory.SeedAsync(businessClass);
+            BusinessType sibling = new() { BusinessTypeName = "Retail", BusinessClassId = businessClass.BusinessClassId }, own = new() { BusinessTypeName = "Wholesale", BusinessClassId = businessClass.BusinessClassId };
+            await _factory.SeedAsync(sibling, own);
+            var agent = Agent(ApiFactory.Unique("M"), 1);
+            agent.BusinessTypeId = own.BusinessTypeId;
+            await _factory.SeedAsync(agent);
+
+            var row = await ManagerAsync(async m => (await m.GetTaxAgentListAsync(agent.MerchantCode)).Data.Single());
+
+            Assert.Equal(own.BusinessTypeId, row.BusinessType.BusinessTypeId);
+            Assert.Equal("Wholesale", row.BusinessType.BusinessTypeName);
+        }
+
+        [Fact]
         public async Task EachPayerCarriesItsOwnTypeOfCustomer()
         {
             var merchant = ApiFactory.Unique("M");

@@ -157,14 +157,14 @@ namespace Infrastructure.Persistence.Repositories
                         Email = x.cp.Email
                     },
 
-                    BusinessType = x.btc == null ? null : new BusinessTypeDto
+                    BusinessType = x.bt == null ? null : new BusinessTypeDto
                     {
-                        BusinessTypeId = x.btc.BusinessTypeId,
-                        BusinessTypeName = x.btc.BusinessTypeName,
-                        BusinessTypeDescription = x.btc.BusinessTypeDescription,
-                        SbbaApproved = x.btc.ApprovedSbbaBusiness,
-                        SbbaApprovalDate = x.btc.SbbaApprovalDate,
-                        BusinessTypeCategory = x.btc.BusinessTypeCategory,
+                        BusinessTypeId = x.bt.BusinessTypeId,
+                        BusinessTypeName = x.bt.BusinessTypeName,
+                        BusinessTypeDescription = x.bt.BusinessTypeDescription,
+                        SbbaApproved = x.bt.ApprovedSbbaBusiness,
+                        SbbaApprovalDate = x.bt.SbbaApprovalDate,
+                        BusinessTypeCategory = x.bt.BusinessTypeCategory,
                     },
 
                     RegistrationType = x.rt == null ? null : new RegistrationTypeDto

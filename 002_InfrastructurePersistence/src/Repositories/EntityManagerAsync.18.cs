@@ -201,55 +201,63 @@ namespace Infrastructure.Persistence.Repositories
                     };
 
                     TaxAgent taxAgentMapped = _mapper.Map<TaxAgent>(insertTaxAgentVal);
-                    _context.TaxAgents.Add(taxAgentMapped);
-                    // Saved before the children so the reference number can be read back from the
-                    // tracked entity. The organisation contact and contact person rows both point
-                    // at it.
-                    await _context.SaveChangeAsync(cancellationToken);
-
-                    string refNo = taxAgentMapped.TaxAgentReferenceNumber;
-
-                    var addressVal = new RegisterEmployerReturnsDto()
+                    // The agent, its address, organisation contact and contact person are saved in
+                    // one transaction under the context's execution strategy, so a failed later
+                    // save leaves no agent row behind.
+                    await _context.Database.CreateExecutionStrategy().ExecuteAsync(async () =>
                     {
-                        Address1 = request.CompanyAddress.ToUpperInvariant(),
-                        Phone = request.ContactPhoneNo.ToUpperInvariant(),
-                        LgaId = (lgaId == 0 ? Convert.ToInt32(_appSettings.TownId) : lgaId),
-                        RevenueOfficeID = revenueOfficeId,
-                        PostalAddress = request.CompanyAddress,
-                        TownID = townId == null ? Convert.ToInt32(_appSettings.TownId) : townId
-                    };
+                        await _context.BeginTransactionAsync(cancellationToken);
+                        _context.TaxAgents.Add(taxAgentMapped);
+                        // Saved before the children so the reference number can be read back from the
+                        // tracked entity. The organisation contact and contact person rows both point
+                        // at it.
+                        await _context.SaveChangeAsync(cancellationToken);
 
-                    var addNewAddress = _mapper.Map<Address>(addressVal);
-                    _context.Addresss.Add(addNewAddress);
-                    // AddressID is read only after this save, and the organisation contact needs
-                    // it.
-                    await _context.SaveChangeAsync(cancellationToken);
+                        string refNo = taxAgentMapped.TaxAgentReferenceNumber;
 
-                    int addressID = addNewAddress.AddressID;
+                        var addressVal = new RegisterEmployerReturnsDto()
+                        {
+                            Address1 = request.CompanyAddress.ToUpperInvariant(),
+                            Phone = request.ContactPhoneNo.ToUpperInvariant(),
+                            LgaId = (lgaId == 0 ? Convert.ToInt32(_appSettings.TownId) : lgaId),
+                            RevenueOfficeID = revenueOfficeId,
+                            PostalAddress = request.CompanyAddress,
+                            TownID = townId == null ? Convert.ToInt32(_appSettings.TownId) : townId
+                        };
 
-                    var organizationContact = new RegisterEmployerReturnsDto()
-                    {
-                        AddressID = addressID,
-                        TaxAgentReferenceNumber = refNo
-                    };
+                        var addNewAddress = _mapper.Map<Address>(addressVal);
+                        _context.Addresss.Add(addNewAddress);
+                        // AddressID is read only after this save, and the organisation contact needs
+                        // it.
+                        await _context.SaveChangeAsync(cancellationToken);
 
-                    var insertOrganizationContact = _mapper.Map<Organizatiocontact>(organizationContact);
-                    _context.Organizatiocontacts.Add(insertOrganizationContact);
-                    await _context.SaveChangeAsync(cancellationToken);
+                        int addressID = addNewAddress.AddressID;
 
-                    var contactPerson = new RegisterEmployerReturnsDto()
-                    {
-                        TaxAgentReferenceNumber = refNo,
-                        Phone = request.ContactPhoneNo,
-                        Email = request.ContactEmail?.ToLowerInvariant(),
-                        Name = request.ContactName.ToUpperInvariant(),
-                        Designation = request.Designation.ToUpperInvariant(),
-                    };
+                        var organizationContact = new RegisterEmployerReturnsDto()
+                        {
+                            AddressID = addressID,
+                            TaxAgentReferenceNumber = refNo
+                        };
 
-                    var insertContactPerson = _mapper.Map<ContactPerson>(contactPerson);
-                    _context.ContactPersons.Add(insertContactPerson);
+                        var insertOrganizationContact = _mapper.Map<Organizatiocontact>(organizationContact);
+                        _context.Organizatiocontacts.Add(insertOrganizationContact);
+                        await _context.SaveChangeAsync(cancellationToken);
 
-                    await _context.SaveChangeAsync(cancellationToken);
+                        var contactPerson = new RegisterEmployerReturnsDto()
+                        {
+                            TaxAgentReferenceNumber = refNo,
+                            Phone = request.ContactPhoneNo,
+                            Email = request.ContactEmail?.ToLowerInvariant(),
+                            Name = request.ContactName.ToUpperInvariant(),
+                            Designation = request.Designation.ToUpperInvariant(),
+                        };
+
+                        var insertContactPerson = _mapper.Map<ContactPerson>(contactPerson);
+                        _context.ContactPersons.Add(insertContactPerson);
+
+                        await _context.SaveChangeAsync(cancellationToken);
+                        await _context.CommitTransactionAsync(cancellationToken);
+                    });
 
                     // On success this carries the generated UTIN. When PayerId was supplied
                     // nothing was generated, so the message is empty.
@@ -267,6 +275,7 @@ namespace Infrastructure.Persistence.Repositories
             }
             catch (DbUpdateConcurrencyException ex)
             {
+                await _context.RollbackTransactionAsync(CancellationToken.None);
                 // Returns the text from Output, or an empty string when it returns null.
                 string error = ex.Output();
                 response.StatusId = -1;
@@ -275,6 +284,7 @@ namespace Infrastructure.Persistence.Repositories
             }
             catch (Exception ex)
             {
+                await _context.RollbackTransactionAsync(CancellationToken.None);
                 ex.Output();
                 response.StatusId = -1;
                 // Only the inner exception's message is returned. An exception without an inner

@@ -349,13 +349,13 @@ namespace Infrastructure.Persistence.Repositories
                     cmd.Parameters["@Merchantcode"].Value = request.MerchantCode;
                     cmd.Parameters["@StartRowIndex"].Value = request.requestModel.skip;
                     cmd.Parameters["@RecordCount"].Value = request.requestModel.take;
-                    cmd.Parameters["@Surname"].Value = request.requestModel.search.Where(a => a.SearchField == "Surname").FirstOrDefault().SearchParameter;
-                    cmd.Parameters["@FirstName"].Value = request.requestModel.search.Where(a => a.SearchField == "FirstName").FirstOrDefault().SearchParameter;
+                    cmd.Parameters["@Surname"].Value = request.requestModel.search?.Where(a => a.SearchField == "Surname").FirstOrDefault()?.SearchParameter;
+                    cmd.Parameters["@FirstName"].Value = request.requestModel.search?.Where(a => a.SearchField == "FirstName").FirstOrDefault()?.SearchParameter;
                     // The client's "PayerUTIN" search field is sent as @TIN.
-                    cmd.Parameters["@TIN"].Value = request.requestModel.search.Where(a => a.SearchField == "PayerUTIN").FirstOrDefault().SearchParameter;
-                    cmd.Parameters["@State"].Value = request.requestModel.search.Where(a => a.SearchField == "StateID").FirstOrDefault().SearchParameter;
-                    cmd.Parameters["@LocalGovt"].Value = request.requestModel.search.Where(a => a.SearchField == "LgaId").FirstOrDefault().SearchParameter;
-                    cmd.Parameters["@Status"].Value = request.requestModel.search.Where(a => a.SearchField == "IsActive").FirstOrDefault().SearchParameter;
+                    cmd.Parameters["@TIN"].Value = request.requestModel.search?.Where(a => a.SearchField == "PayerUTIN").FirstOrDefault()?.SearchParameter;
+                    cmd.Parameters["@State"].Value = request.requestModel.search?.Where(a => a.SearchField == "StateID").FirstOrDefault()?.SearchParameter;
+                    cmd.Parameters["@LocalGovt"].Value = request.requestModel.search?.Where(a => a.SearchField == "LgaId").FirstOrDefault()?.SearchParameter;
+                    cmd.Parameters["@Status"].Value = request.requestModel.search?.Where(a => a.SearchField == "IsActive").FirstOrDefault()?.SearchParameter;
                     cmd.CommandTimeout = 0;
                     new SqlDataAdapter { SelectCommand = cmd }.Fill(ds);
 
