@@ -65,7 +65,7 @@ namespace Infrastructure.Persistence.Repositories
                         return response;
                     }
                     int tryCount = 0;
-                    if (_context.TaxAgents.Any(x => x.TaxAgentTin == recievedGeneratedUtin) && tryCount <= 3)
+                    while (_context.TaxAgents.Any(x => x.TaxAgentTin == recievedGeneratedUtin) && tryCount <= 3)
                     {
                         tryCount++;
                         if (tryCount > 3)
@@ -87,7 +87,7 @@ namespace Infrastructure.Persistence.Repositories
                 if (_context.TaxAgents.Any(x => x.TaxAgentTin == agentTin))
                 {
                     response.StatusId = -1;
-                    response.StatusMessage = $"Sorry, this UTIN {request.PayerId} already exist. Kindly contact the administrator";
+                    response.StatusMessage = $"Sorry, this UTIN {agentTin} already exist. Kindly contact the administrator";
                     return response;
                 }
                 // On failure the board's own response is returned unchanged, so the caller sees
@@ -219,7 +219,7 @@ namespace Infrastructure.Persistence.Repositories
                         {
                             Address1 = request.CompanyAddress.ToUpperInvariant(),
                             Phone = request.ContactPhoneNo.ToUpperInvariant(),
-                            LgaId = (lgaId == 0 ? Convert.ToInt32(_appSettings.TownId) : lgaId),
+                            LgaId = (lgaId == 0 ? Convert.ToInt32(_appSettings.LgaId) : lgaId),
                             RevenueOfficeID = revenueOfficeId,
                             PostalAddress = request.CompanyAddress,
                             TownID = townId == null ? Convert.ToInt32(_appSettings.TownId) : townId
