@@ -60,7 +60,7 @@ namespace Application.Interfaces
         Task<Response<UpdateAllPayerResponse>> UpdateAllTaxAgentRecordDownloaded(UpdateAllTaxAgentRecordDownloadedCommand request, CancellationToken cancellationToken);
         Task<Response<UpdateAllPayerResponse>> UpdateAllTaxPayerRecordDownloaded(UpdateAllTaxPayerRecordDownloadedCommand request, CancellationToken cancellationToken);
         Task<Response<TaxAgentResponse>> GetAllTaxAgentForExternalPartyAsync(GetAllTaxAgentForExternalPartyQuery request, CancellationToken cancellationToken);
-        Task<Response<TaxPayerResponse>> GetAllTaxPayerForForExternalPartyAsync(GetAllTaxPayerForExternalPartyQuery request, CancellationToken cancellationToken);
+        Task<Response<TaxPayerResponse>> GetAllTaxPayerForExternalPartyAsync(GetAllTaxPayerForExternalPartyQuery request, CancellationToken cancellationToken);
         Task<Response<List<TaxAgentDto>>> GetAllTaxAgents(PagedRequest request, CancellationToken cancellationToken);
         Response<IQueryable<TaxAllAgentDto>> GetAllTaxAgents(GetAllTaxAgentQuery request, CancellationToken cancellationToken);
         Task<Response<TaxAgentCountDto>> GetTaxAgentsByTaxAgentTin(GetTaxAgentByTaxAgentTINQuery request, CancellationToken cancellationToken);

@@ -444,7 +444,7 @@ namespace Infrastructure.Persistence.Repositories
         /// mapping, the same "All" and 0 defaults for null filters, and the same rows-then-count
         /// read order.
         /// </summary>
-        public async Task<Response<TaxPayerResponse>> GetAllTaxPayerForForExternalPartyAsync(GetAllTaxPayerForExternalPartyQuery request, CancellationToken cancellationToken)
+        public async Task<Response<TaxPayerResponse>> GetAllTaxPayerForExternalPartyAsync(GetAllTaxPayerForExternalPartyQuery request, CancellationToken cancellationToken)
         {
             var response = new Application.Response<TaxPayerResponse>();
             var responseDetail = new TaxPayerResponse();

@@ -20,8 +20,7 @@ public class GetAllTaxPayerForExternalPartyHandler :
 
     public async Task<Response<TaxPayerResponse>> Handle(GetAllTaxPayerForExternalPartyQuery request, CancellationToken cancellationToken)
     {
-        // The entity manager method name repeats "For" and must be called as spelled.
-        var response = await _entityManager.GetAllTaxPayerForForExternalPartyAsync(request, cancellationToken);
+        var response = await _entityManager.GetAllTaxPayerForExternalPartyAsync(request, cancellationToken);
         // On failure data is forced to null; on both paths a null message becomes an empty string
         // so the reply always carries a message.
         if (!response.Succeeded)

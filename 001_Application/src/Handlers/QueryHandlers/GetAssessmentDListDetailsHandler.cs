@@ -6,7 +6,7 @@ using Application.Wrappers;
 namespace Application.Handlers.QueryHandlers;
 
 /// <summary>
-/// Handles GetAssessmentListDetailsQuery; the class name differs from the file name. Data, flag and
+/// Handles GetAssessmentListDetailsQuery. Data, flag and
 /// message from the entity manager are rewrapped unchanged, so failures and null messages pass
 /// through.
 /// </summary>

@@ -6,7 +6,7 @@ using Application.Wrappers;
 namespace Application.Handlers.QueryHandlers;
 
 /// <summary>
-/// Handles GetCountryListQuery; the class name differs from the file name.
+/// Handles GetCountryListQuery.
 /// </summary>
 public class GetCountryListyHandler :
     IHandlerWrapper<GetCountryListQuery, List<CountryDto>>

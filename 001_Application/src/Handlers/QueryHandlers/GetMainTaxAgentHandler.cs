@@ -21,8 +21,7 @@ public class GetMainTaxAgentHandler :
     public async Task<Response<List<TaxAgentDto>>> Handle(GetTaxAgentQuery request, CancellationToken cancellationToken)
     {
         var response = await _entityManager.GetAllTaxAgents(request, cancellationToken);
-        // Data, success flag and message pass through unchanged, unlike the branch handler, which
-        // always reports success.
+        // Data, success flag and message pass through unchanged.
         return new Response<List<TaxAgentDto>>(response.Data, response.Succeeded, response.Message);
     }
 }

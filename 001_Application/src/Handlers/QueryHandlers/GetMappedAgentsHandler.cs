@@ -24,9 +24,9 @@ namespace Application.Handlers.QueryHandlers
         public async Task<Response<List<ViewTaxAgent>>> Handle(GetMappedAgentQuery request,
             CancellationToken cancellationToken)
         {
-            var contacts = await _entityManager.GetMappedAgents(request, cancellationToken);
+            var response = await _entityManager.GetMappedAgents(request, cancellationToken);
             // Reports the manager's own success flag, and an absent message becomes an empty string.
-            return new Response<List<ViewTaxAgent>>(contacts .Data,contacts .Succeeded,contacts .Message??"");
+            return new Response<List<ViewTaxAgent>>(response .Data,response .Succeeded,response .Message??"");
         }
     }
 }

@@ -25,9 +25,9 @@ namespace Application.Handlers.QueryHandlers
         {
             // The cancellation token is not passed on, so this lookup cannot be cancelled from
             // here.
-            var getStateList = await _entityManager.GetMappedPayerRecordsAsync(request);
+            var response = await _entityManager.GetMappedPayerRecordsAsync(request);
             
-                return new Response<List<MappedPayerRecordDto>>(getStateList.Data, getStateList.Succeeded, getStateList.Message);
+                return new Response<List<MappedPayerRecordDto>>(response.Data, response.Succeeded, response.Message);
         }
     }
 }

@@ -23,10 +23,10 @@ namespace Application.Handlers.QueryHandlers
         }
         public async Task<Response<List<AgentTransactionDto>>> Handle(GetNormalizationSummaryQuery request, CancellationToken cancellationToken)
         {
-            var getAgentStatistics = await _entityManager.GetNormalizationSummaryDetailsAsync(request, cancellationToken);
+            var response = await _entityManager.GetNormalizationSummaryDetailsAsync(request, cancellationToken);
             // Data, success flag and message pass through as the manager set them; the message may
             // be null here.
-            return new Response<List<AgentTransactionDto>>(getAgentStatistics .Data,getAgentStatistics.Succeeded,getAgentStatistics.Message);
+            return new Response<List<AgentTransactionDto>>(response .Data,response.Succeeded,response.Message);
         }
     }
 }

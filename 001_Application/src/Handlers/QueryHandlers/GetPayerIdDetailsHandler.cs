@@ -27,16 +27,16 @@ namespace Application.Handlers.QueryHandlers
         public async Task<Response<PayerInfoDto>> Handle(GetPayerIdDetailsQuery request, CancellationToken cancellationToken)
         {
             
-            var  verifyPayerId = await _entityManager.GetPayerIdDetailsAsync(request.PayerId);
+            var  payerDetails = await _entityManager.GetPayerIdDetailsAsync(request.PayerId);
 
             // A null result means no payer matched; the response then carries null data and a
             // failed flag.
-            if (verifyPayerId is null)
-                return new Response<PayerInfoDto>(verifyPayerId, false, $"Payer Details Not Found For : {request.PayerId}");
+            if (payerDetails is null)
+                return new Response<PayerInfoDto>(payerDetails, false, $"Payer Details Not Found For : {request.PayerId}");
 
             // The message names the requested identifier in both outcomes, so callers can tell
             // which lookup it was.
-            return new Response<PayerInfoDto>(verifyPayerId, true, $"Payer Details Found For : {request.PayerId}");
+            return new Response<PayerInfoDto>(payerDetails, true, $"Payer Details Found For : {request.PayerId}");
           
         }
     }

@@ -27,11 +27,11 @@ namespace Application.Handlers.QueryHandlers
         {
             // Pending records come back as temporary taxpayer entries, not as registered
             // taxpayers.
-            var getTaxAgentLists = await _entityManager.GetPendingTaxPayerAsync(request, cancellationToken);
+            var response = await _entityManager.GetPendingTaxPayerAsync(request, cancellationToken);
             
             // Success flag and message come straight from the manager, so an empty list may still
             // count as success.
-            return new Response<List<TaxPayerTemp>>(getTaxAgentLists .Data,getTaxAgentLists.Succeeded,getTaxAgentLists.Message);
+            return new Response<List<TaxPayerTemp>>(response .Data,response.Succeeded,response.Message);
         }
         
         

@@ -26,14 +26,14 @@ namespace Application.Handlers.QueryHandlers
         public async Task<Response<List<ViewTaxPayerDto>>> Handle(GetRegisteredStaffQuery request,
             CancellationToken cancellationToken)
         {
-            var getTaxAgentLists = await _entityManager.GetRegisterStaff(request.TaxAgentUtin);
+            var registeredStaff = await _entityManager.GetRegisterStaff(request.TaxAgentUtin);
 
             // Success means at least one staff record was found; an empty list is reported as
             // failure with no message.
             return new Response<List<ViewTaxPayerDto>>
             {
-                Data = getTaxAgentLists,
-                Succeeded = getTaxAgentLists.Any()
+                Data = registeredStaff,
+                Succeeded = registeredStaff.Any()
             };
         }
     }

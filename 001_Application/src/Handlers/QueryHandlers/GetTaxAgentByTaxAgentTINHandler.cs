@@ -26,8 +26,7 @@ namespace Application.Handlers.QueryHandlers
         public async Task<Response<TaxAgentCountDto>> Handle(GetTaxAgentByTaxAgentTINQuery request, CancellationToken cancellationToken)
         {
             // The manager already builds the full response, so it is returned without change.
-            var taxAgentList =await _entityManager.GetTaxAgentsByTaxAgentTin(request, cancellationToken);
-           return taxAgentList;
+            return await _entityManager.GetTaxAgentsByTaxAgentTin(request, cancellationToken);
         }
     }
 }

@@ -25,9 +25,7 @@ namespace Application.Handlers.QueryHandlers
             CancellationToken cancellationToken)
         {
             // The result is a query, not a list, so it may run when the caller enumerates it.
-            var getTaxAgentLists = await _entityManager.GetAllTaxAgentFromRegistrationAsync(request, cancellationToken);
-            
-            return getTaxAgentLists;
+            return await _entityManager.GetAllTaxAgentFromRegistrationAsync(request, cancellationToken);
         }
     }
 }

@@ -28,9 +28,7 @@ namespace Application.Handlers.QueryHandlers
         {
             // The manager's response, including its success flag and message, is returned without
             // change.
-            var getTaxAgentLists = await _entityManager.GetAllTaxAgentRegistrationAsync(request, cancellationToken);
-            
-            return getTaxAgentLists;
+            return await _entityManager.GetAllTaxAgentRegistrationAsync(request, cancellationToken);
         }
     }
 }

@@ -21,8 +21,7 @@ namespace Application.Handlers.QueryHandlers
         public async Task<Response<string>> Handle(GetTaxPayerSTINQuery request, CancellationToken cancellationToken)
         {
             // The manager builds the whole response, which is returned unchanged.
-            var getTaxpayerStin = await _entityManager.GetTaxPayerSTINAsync(request.Email, cancellationToken);
-            return getTaxpayerStin;
+            return await _entityManager.GetTaxPayerSTINAsync(request.Email, cancellationToken);
         }
     }
 }

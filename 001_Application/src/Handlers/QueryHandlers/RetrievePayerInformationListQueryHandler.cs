@@ -28,9 +28,7 @@ namespace Application.Handlers.QueryHandlers
         {
             // The manager already returns a complete response, so no mapping or message handling
             // happens here.
-            var result = await _entityManager.RetrievePayerInformationListAsync(request, cancellationToken);
-
-            return result;
+            return await _entityManager.RetrievePayerInformationListAsync(request, cancellationToken);
         }
     }
 }

@@ -23,8 +23,7 @@ namespace Application.Handlers.QueryHandlers
         {
             // The cancellation token is not passed on; the manager's status response is returned
             // unchanged.
-            var validStin = await _entityManager.ValidateSTINAsync(request.STIN);
-            return validStin;
+            return await _entityManager.ValidateSTINAsync(request.STIN);
         }
     }
 }

@@ -22,8 +22,7 @@ namespace Application.Handlers.QueryHandlers
         public async Task<Response<bool>> Handle(ValidateSTINQuery request, CancellationToken cancellationToken)
         {
             // The manager builds the response; this handler neither adds nor changes its message.
-            var validStin = await _entityManager.ValidateSTIN(request.STIN);
-            return validStin;
+            return await _entityManager.ValidateSTIN(request.STIN);
         }
     }
 }
