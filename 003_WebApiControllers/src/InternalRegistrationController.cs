@@ -139,7 +139,7 @@ namespace WebApi.Controllers
         }
 
         [HttpGet("payerListtest")]
-        public IActionResult GetPayerListtestAsync1()
+        public IActionResult GetPayerListTest()
         {
             Request.Headers.TryGetValue("Tss-Merchant", out var headerMerchant);
 
@@ -161,7 +161,7 @@ namespace WebApi.Controllers
 
             var records = response.Data.ToList().Take(2);
 
-            return Ok(records); ;
+            return Ok(records);
         }
 
         [HttpGet("payerList1")]
@@ -224,18 +224,16 @@ namespace WebApi.Controllers
         {
             var serialisedString = SessionNullChecker.ObjectToString(HttpContext.Request.Headers["registerPayerUtin"]);
             var employerUtin = JsonConvert.DeserializeObject<string>(serialisedString);
-            var payerutin = employerUtin;
-            var serialisedString1 = SessionNullChecker.ObjectToString(HttpContext.Request.Headers["registerTaxAgentRefNo"]);
-            var taxAgentRefNo = JsonConvert.DeserializeObject<string>(serialisedString1);
-            var registerTaxAgentRefNo = taxAgentRefNo;
+            var serialisedTaxAgentRefNo = SessionNullChecker.ObjectToString(HttpContext.Request.Headers["registerTaxAgentRefNo"]);
+            var taxAgentRefNo = JsonConvert.DeserializeObject<string>(serialisedTaxAgentRefNo);
 
-            MessageClass messages = await _entityManager.GetEmployeeDetailsForCompanyExit(payerutin);
+            MessageClass messages = await _entityManager.GetEmployeeDetailsForCompanyExit(employerUtin);
             return Ok(messages);
 
         }
 
         [HttpPost("fetchAgentMultiple")]
-        public IActionResult FetchMultipleAgentInformationAsync1(List<Fetchinfo> request)
+        public IActionResult FetchMultipleAgentInformation(List<Fetchinfo> request)
         {
             if (request is null)
             {

@@ -23,16 +23,14 @@ namespace WebApi.Controllers.v1
                 return BadRequest("Request cant be null.");
             }
 
-            var taxpayutin = await IEntityManager.GeneratePayerUtinAsync(payerType, merchantCode);
+            var utin = await IEntityManager.GeneratePayerUtinAsync(payerType, merchantCode);
 
-            if (taxpayutin is null)
+            if (utin is null)
             {
                 return NotFound();
             }
 
-            var taxpayerutin = new PayerUtin { Utin = taxpayutin};
-
-            return Ok(taxpayerutin);
+            return Ok(new PayerUtin { Utin = utin});
         }
 
     }

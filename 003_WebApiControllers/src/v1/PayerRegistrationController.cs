@@ -652,7 +652,7 @@ namespace WebApi.Controllers.v1
             var result = await Sender.Send(new GetTaxAgentQuery());
             if (result == null || !result.Succeeded)
             {
-                return Ok(DataSourceLoader.Load(result.Data, loadOptions)); ;
+                return Ok(DataSourceLoader.Load(result.Data, loadOptions));
             }
             loadOptions.PrimaryKey = new[] { "TaxAgentUtin" };
             return Ok(DataSourceLoader.Load(result.Data, loadOptions));
@@ -1020,7 +1020,7 @@ namespace WebApi.Controllers.v1
 
         [HttpGet]
         [Route("self-get-registered-staff")]
-        public async Task<IActionResult> GetRegisteredStagg(DataSourceLoadOptions loadOptions, string taxAgentUtin)
+        public async Task<IActionResult> GetRegisteredStaff(DataSourceLoadOptions loadOptions, string taxAgentUtin)
         {
             if (string.IsNullOrWhiteSpace(taxAgentUtin))
                 return BadRequest("Tax Agent UTIN is required.");
