@@ -25,9 +25,9 @@ namespace Infrastructure.Persistence
             }
             else
             {
-                var applicationOptions = configuration.GetConnectionString("DefaultConnection");
+                var connectionString = configuration.GetConnectionString("DefaultConnection");
                 services.AddDbContext<ApplicationDbContext>(options =>
-                    options.UseSqlServer(applicationOptions, builder =>
+                    options.UseSqlServer(connectionString, builder =>
                         builder.EnableRetryOnFailure()), ServiceLifetime.Scoped, ServiceLifetime.Scoped);
             }
            

@@ -333,7 +333,7 @@ namespace Infrastructure.Persistence.Contexts
         /// Returns a new file key (32 lowercase hex characters) that no stored or pending File row
         /// uses as FileId or as a file-name prefix.
         /// </summary>
-        public string GetPkv3()
+        public string GetFilePk()
         {
             return NewKey(k => FilesRepository.Local.Any(o => o.FileId == k || (o.FileName != null && o.FileName.StartsWith(k)))
                 || FilesRepository.AsNoTracking().Any(o => o.FileId == k || o.FileName.StartsWith(k)));

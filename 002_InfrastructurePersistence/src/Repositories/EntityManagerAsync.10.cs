@@ -307,8 +307,7 @@ namespace Infrastructure.Persistence.Repositories
         /// </summary>
         public async Task<Response<StinValidationStatusDto>> ValidateSTINAsync(string Stin)
         {
-            var taxPayresult = await _context.Taxpayers.FirstOrDefaultAsync(x => x.PayerUtin == Stin);
-            var taxpayer = taxPayresult;
+            var taxpayer = await _context.Taxpayers.FirstOrDefaultAsync(x => x.PayerUtin == Stin);
             if (taxpayer != null)
             {
                 // Only the first telephone row and its PhoneNo1 are checked.
@@ -328,8 +327,7 @@ namespace Infrastructure.Persistence.Repositories
                     Message = "STIN found"
                 };
             }
-            var taxAgentresult = await _context.TaxAgents.FirstOrDefaultAsync(x => x.TaxAgentTin == Stin);
-            var taxAgent = taxAgentresult;
+            var taxAgent = await _context.TaxAgents.FirstOrDefaultAsync(x => x.TaxAgentTin == Stin);
             if (taxAgent != null)
             {
                 var resultInfo = new StinValidationStatusDto
@@ -363,7 +361,7 @@ namespace Infrastructure.Persistence.Repositories
             try
             {
                 // Construct the full URL for the API call to retrieve all high-networth payers
-                var baseUrl = $"{_appSettings.TaxSmartServiceBaseURL}";
+                var baseUrl = _appSettings.TaxSmartServiceBaseURL;
                 var endpoint = "assessment/allHighNetworthPayers";
 
                 // The merchant code goes in the Tss-Merchant header, not in the query string.

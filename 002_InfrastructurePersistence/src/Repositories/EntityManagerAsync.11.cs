@@ -76,7 +76,7 @@ namespace Infrastructure.Persistence.Repositories
                         StateId = existData.StateId,
                         LgaId = existData.LgaId,
                         Address1 = existData.Address1,
-                        RevenueOfficeID = existData.RevenueOfficeId ?? null
+                        RevenueOfficeID = existData.RevenueOfficeId
 
 
                     };
@@ -777,16 +777,14 @@ namespace Infrastructure.Persistence.Repositories
 
                
 
-                    var param = currTaxAgent;
-
-                    _context.TaxAgents.Add(param);
+                    _context.TaxAgents.Add(currTaxAgent);
 
                     await _context.SaveChangesAsync();
 
-                    if (param.TaxAgentId > 0)
+                    if (currTaxAgent.TaxAgentId > 0)
                     {
-                        address.PayerUtin = param.FinalUtin;
-                        address.TaxAgentId = param.TaxAgentId;
+                        address.PayerUtin = currTaxAgent.FinalUtin;
+                        address.TaxAgentId = currTaxAgent.TaxAgentId;
                         address.Address1 = existData.Address1;
 
                         _context.Addresss.Add(address);
@@ -856,20 +854,19 @@ namespace Infrastructure.Persistence.Repositories
 
         public async Task<Response<int>> UpdateIndividualPayer(PayerUpdateCommand request, CancellationToken cancellationToken)
         {
-            var param = await _context.TaxAgents.Where(x => x.FinalUtin.Equals(request.UTIN)).FirstOrDefaultAsync();
+            var taxAgent = await _context.TaxAgents.Where(x => x.FinalUtin.Equals(request.UTIN)).FirstOrDefaultAsync();
 
 
-            if (param != null && (param.Title != request.CourtesyTitle || param.Surname != request.Surname || param.Othername != request.OtherName
-                || param.MobileLine != request.PhoneNumber))
+            if (taxAgent != null && (taxAgent.Title != request.CourtesyTitle || taxAgent.Surname != request.Surname || taxAgent.Othername != request.OtherName
+                || taxAgent.MobileLine != request.PhoneNumber))
             {
-                param.Title = request.CourtesyTitle;
-                param.Surname = request.Surname;
-                param.Othername = request.OtherName;
-                param.MobileLine = request.PhoneNumber;
+                taxAgent.Title = request.CourtesyTitle;
+                taxAgent.Surname = request.Surname;
+                taxAgent.Othername = request.OtherName;
+                taxAgent.MobileLine = request.PhoneNumber;
 
-                _context.TaxAgents.Update(param);
-                var sdssa = await _context.SaveChangesAsync();
-                int valid = sdssa;
+                _context.TaxAgents.Update(taxAgent);
+                int valid = await _context.SaveChangesAsync();
 
                 if (valid >= 0)
                 {
@@ -888,32 +885,30 @@ namespace Infrastructure.Persistence.Repositories
 
         public async Task<Response<int>> UpdateAgent(AgentUpdateCommand request, CancellationToken cancellationToken)
         {
-            var param = await _context.TaxAgents.Where(x => x.TaxAgentTin == request.TIN).SingleOrDefaultAsync();
+            var taxAgent = await _context.TaxAgents.Where(x => x.TaxAgentTin == request.TIN).SingleOrDefaultAsync();
 
-            var param1 = await _context.Addresss.Where(x => x.PayerUtin == request.FinalUTIN && x.RevenueOfficeID != null).FirstOrDefaultAsync();
+            var revenueOfficeAddress = await _context.Addresss.Where(x => x.PayerUtin == request.FinalUTIN && x.RevenueOfficeID != null).FirstOrDefaultAsync();
 
-            var param2 = await _context.Addresss.Where(x => x.PayerUtin == request.FinalUTIN && x.LgaId != null).FirstOrDefaultAsync();
+            var lgaAddress = await _context.Addresss.Where(x => x.PayerUtin == request.FinalUTIN && x.LgaId != null).FirstOrDefaultAsync();
 
-            if (param == null || param1 == null || param2 == null)
+            if (taxAgent == null || revenueOfficeAddress == null || lgaAddress == null)
                 return await Response<int>.FailAsync("Agent or its address not found for TIN " + request.TIN);
 
-            if (param.OrganizationName != request.OrganizationName || param.LandLine != request.LandLine || param.Email != request.AgentEmail ||
-                param.Director1 != request.Director1 || param.Director2 != request.Director2 || param1.RevenueOfficeID != request.RevenueOfficeID)
+            if (taxAgent.OrganizationName != request.OrganizationName || taxAgent.LandLine != request.LandLine || taxAgent.Email != request.AgentEmail ||
+                taxAgent.Director1 != request.Director1 || taxAgent.Director2 != request.Director2 || revenueOfficeAddress.RevenueOfficeID != request.RevenueOfficeID)
             {
-                param.OrganizationName = request.OrganizationName;
-                param.LandLine = request.LandLine;
-                param.Email = request.AgentEmail;
-                param.Director1 = request.Director1;
-                param.Director2 = request.Director2;
-                param1.RevenueOfficeID = request.RevenueOfficeID;
-                param2.LgaId = request.LgaId;
+                taxAgent.OrganizationName = request.OrganizationName;
+                taxAgent.LandLine = request.LandLine;
+                taxAgent.Email = request.AgentEmail;
+                taxAgent.Director1 = request.Director1;
+                taxAgent.Director2 = request.Director2;
+                revenueOfficeAddress.RevenueOfficeID = request.RevenueOfficeID;
+                lgaAddress.LgaId = request.LgaId;
 
-                _context.TaxAgents.Update(param);
-                _context.Addresss.Update(param1);
-                _context.Addresss.Update(param2);
-                var sdssa = await _context.SaveChangesAsync();
-
-                int valid = sdssa;
+                _context.TaxAgents.Update(taxAgent);
+                _context.Addresss.Update(revenueOfficeAddress);
+                _context.Addresss.Update(lgaAddress);
+                int valid = await _context.SaveChangesAsync();
 
                 if (valid >= 0)
                 {
@@ -1156,17 +1151,17 @@ namespace Infrastructure.Persistence.Repositories
         //Http GET REGISTERED COMPANY BULK PAYERS
         public async Task<Response<List<RegResponse<RegistrationPullResponseAgent>>>> CallInternalRegGetOrgPullBulkAgentAccounts(Fetchinfo request)
         {
-            int deddefaultIntValue = SessionNullChecker.IntCheckNull(0);
+            int defaultIntValue = SessionNullChecker.IntCheckNull(0);
             DateTime? regDate = new DateTime(1900, 1, 1);
             List<RegResponse<RegistrationPullResponseAgent>> regPayersResponses = new List<RegResponse<RegistrationPullResponseAgent>>();
 
             string rlStoredprocedure = string.Format("EXEC {0}", "sp_picktaxagentsaccounts @merchantcode");
-            var actionsLogSaveResult = await _dapper.GetAllAsync<RegistrationPullResponseAgent>(rlStoredprocedure, new { merchantcode = request.MerchantCode });
+            var taxAgentAccounts = await _dapper.GetAllAsync<RegistrationPullResponseAgent>(rlStoredprocedure, new { merchantcode = request.MerchantCode });
 
 
-            if (actionsLogSaveResult != null)
+            if (taxAgentAccounts != null)
             {
-                foreach (var item in actionsLogSaveResult)
+                foreach (var item in taxAgentAccounts)
                 {
                     var singleRecord = new RegistrationPullResponseAgent()
                     {
@@ -1181,10 +1176,10 @@ namespace Infrastructure.Persistence.Repositories
                         MobileLine = SessionNullChecker.ObjectToString(item.MobileLine),
                         Email = SessionNullChecker.ObjectToString(item.Email),
                         Datecreated = Convert.ToDateTime(SessionNullChecker.ObjectToString(item.Datecreated)),
-                        BusinessOwnshipID = !string.IsNullOrWhiteSpace(SessionNullChecker.ObjectToString(item.BusinessOwnshipID)) ? Convert.ToInt32(SessionNullChecker.ObjectToString(item.BusinessOwnshipID)) : deddefaultIntValue,
+                        BusinessOwnshipID = !string.IsNullOrWhiteSpace(SessionNullChecker.ObjectToString(item.BusinessOwnshipID)) ? Convert.ToInt32(SessionNullChecker.ObjectToString(item.BusinessOwnshipID)) : defaultIntValue,
                         BusinessOwnshipName = SessionNullChecker.ObjectToString(item.BusinessOwnshipName),
                         BusinessTypeName = SessionNullChecker.ObjectToString(item.BusinessTypeName),
-                        BusinessTypeID = !string.IsNullOrWhiteSpace(SessionNullChecker.ObjectToString(item.BusinessTypeID)) ? Convert.ToInt32(SessionNullChecker.ObjectToString(item.BusinessTypeID)) : deddefaultIntValue,
+                        BusinessTypeID = !string.IsNullOrWhiteSpace(SessionNullChecker.ObjectToString(item.BusinessTypeID)) ? Convert.ToInt32(SessionNullChecker.ObjectToString(item.BusinessTypeID)) : defaultIntValue,
                         BusinessClassId = SessionNullChecker.ObjectToString(item.BusinessClassId),
                         BusinessClassName = SessionNullChecker.ObjectToString(item.BusinessClassName),
                         Name = SessionNullChecker.ObjectToString(item.Name),
@@ -1195,7 +1190,7 @@ namespace Infrastructure.Persistence.Repositories
                         Address1 = SessionNullChecker.ObjectToString(item.Address1),
                         Address2 = SessionNullChecker.ObjectToString(item.Address2),
                         City = SessionNullChecker.ObjectToString(item.City),
-                        LgaID = !string.IsNullOrWhiteSpace(SessionNullChecker.ObjectToString(item.LgaID)) ? Convert.ToInt32(SessionNullChecker.ObjectToString(item.LgaID)) : deddefaultIntValue,
+                        LgaID = !string.IsNullOrWhiteSpace(SessionNullChecker.ObjectToString(item.LgaID)) ? Convert.ToInt32(SessionNullChecker.ObjectToString(item.LgaID)) : defaultIntValue,
                         LgaName = SessionNullChecker.ObjectToString(item.LgaName),
                         StateName = SessionNullChecker.ObjectToString(item.StateName),
                         StateCode = SessionNullChecker.ObjectToString(item.StateCode),
@@ -1205,7 +1200,7 @@ namespace Infrastructure.Persistence.Repositories
                         ChannelCode = SessionNullChecker.ObjectToString(item.ChannelCode),
                         ChannelName = SessionNullChecker.ObjectToString(item.ChannelName),
                         BranchName = SessionNullChecker.ObjectToString(item.BranchName),
-                        RevenueOfficeID = !string.IsNullOrWhiteSpace(SessionNullChecker.ObjectToString(item.RevenueOfficeID)) ? Convert.ToInt32(SessionNullChecker.ObjectToString(item.RevenueOfficeID)) : deddefaultIntValue,
+                        RevenueOfficeID = !string.IsNullOrWhiteSpace(SessionNullChecker.ObjectToString(item.RevenueOfficeID)) ? Convert.ToInt32(SessionNullChecker.ObjectToString(item.RevenueOfficeID)) : defaultIntValue,
                         RevenueOfficeName = SessionNullChecker.ObjectToString(item.RevenueOfficeName)
                     };
 
@@ -1229,14 +1224,14 @@ namespace Infrastructure.Persistence.Repositories
         //Http GET REGISTERED TAXPAYERS
         public async Task<Response<List<RegResponse<RegistrationPullResponsePayes>>>> InternalRegApiGetMerchantActivePayersForTodayAsync(Datesregapi request)
         {
-            int deddefaultIntValue = SessionNullChecker.IntCheckNull(0);
+            int defaultIntValue = SessionNullChecker.IntCheckNull(0);
             DateTime? regDate = new DateTime(1900, 1, 1);
             List<RegResponse<RegistrationPullResponsePayes>> regPayersResponses = new List<RegResponse<RegistrationPullResponsePayes>>();
 
             string yesterday = Convert.ToDateTime(request.Yesterday).ToString("MM/dd/yyyy");
             string tomorrow = Convert.ToDateTime(request.Tomorrow).AddDays(1).ToString("MM/dd/yyyy");
 
-            var singleRecord = await _context.TaxpayerTemp
+            var registrations = await _context.TaxpayerTemp
                                         .Where(x => x.CreatedOn >= Convert.ToDateTime(yesterday)
                                                     && x.CreatedOn < Convert.ToDateTime(tomorrow))
                                         .Select(x => new RegistrationPullResponsePayes()
@@ -1254,16 +1249,16 @@ namespace Infrastructure.Persistence.Repositories
                                         }).ToListAsync();
 
 
-            if (singleRecord != null && singleRecord.Count > 0)
+            if (registrations != null && registrations.Count > 0)
             {
-                foreach(var single in singleRecord)
+                foreach(var single in registrations)
                 {
                     regPayersResponses.Add(new RegResponse<RegistrationPullResponsePayes>()
                     {
                         UTIN = request.UTIN,
                         MerchantCode = request.MerchantCode,
-                        StatusCode = singleRecord != null ? "00" : "01",
-                        StatusMessage = singleRecord != null ? "Record Found" : "Record Not Found",
+                        StatusCode = registrations != null ? "00" : "01",
+                        StatusMessage = registrations != null ? "Record Found" : "Record Not Found",
                         ResponseObject = single
                     });
                 }

@@ -58,8 +58,6 @@ namespace Infrastructure.Persistence.Repositories
 
                     if (selectResult.Count != 0)
                     {
-                        var firstResponse = selectResult.FirstOrDefault();
-
                         // Each row from the procedure becomes one response marked as succeeded,
                         // carrying the code and office values normalised above. The bank account
                         // and bank name fields are filled from the row's employee bank columns.
@@ -159,21 +157,21 @@ namespace Infrastructure.Persistence.Repositories
             var parameters = new DynamicParameters();
             parameters.Add("MerchantCode", merchantCode);
 
-            var taxPayers = await _dapper.GetAllAsync<TaxAgents>(query, parameters, CommandType.Text, _appSettings.DefaultConnection).ConfigureAwait(false);
+            var taxAgents = await _dapper.GetAllAsync<TaxAgents>(query, parameters, CommandType.Text, _appSettings.DefaultConnection).ConfigureAwait(false);
 
             // An empty result is reported as not succeeded. Data still holds the empty list rather
             // than null.
-            if (taxPayers.Count == 0)
+            if (taxAgents.Count == 0)
             {
                 data.Succeeded = false;
                 data.Message = "Record not found.";
-                data.Data = taxPayers;
+                data.Data = taxAgents;
             }
             else
             {
                 data.Succeeded = true;
                 data.Message = "Record found.";
-                data.Data = taxPayers;
+                data.Data = taxAgents;
             }
             return data;
         }
@@ -204,20 +202,20 @@ namespace Infrastructure.Persistence.Repositories
             parameters.Add("MerchantCode", merchantCode);
             parameters.Add("RevenueOffices", revenueOffices);
 
-            var taxPayers = await _dapper.GetAllAsync<TaxAgentViewModel>(query.ToString(), parameters, CommandType.Text, _appSettings.DefaultConnection).ConfigureAwait(false);
+            var taxAgents = await _dapper.GetAllAsync<TaxAgentViewModel>(query.ToString(), parameters, CommandType.Text, _appSettings.DefaultConnection).ConfigureAwait(false);
             // As with the unfiltered listing, no rows gives Succeeded = false with an empty list
             // in Data.
-            if (!taxPayers.Any())
+            if (!taxAgents.Any())
             {
                 data.Succeeded = false;
                 data.Message = "Record not found.";
-                data.Data = taxPayers;
+                data.Data = taxAgents;
             }
             else
             {
                 data.Succeeded = true;
                 data.Message = "Record found.";
-                data.Data = taxPayers;
+                data.Data = taxAgents;
             }
             return data;
         }

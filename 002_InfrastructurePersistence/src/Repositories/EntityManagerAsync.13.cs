@@ -114,26 +114,26 @@ namespace Infrastructure.Persistence.Repositories
                              })
                               .AsQueryable();
                 // The whole joined result is loaded in one query, with no paging applied.
-                var recordss = await record.ToListAsync(cancellationToken).ConfigureAwait(false);
-                response.Succeeded = recordss.Any();
-                response.Message = recordss.Any() ? "Record Retrieved Successfully" : "No Record Found!";
+                var records = await record.ToListAsync(cancellationToken).ConfigureAwait(false);
+                response.Succeeded = records.Any();
+                response.Message = records.Any() ? "Record Retrieved Successfully" : "No Record Found!";
                 // Sorting happens in memory after loading, so the order is by reference number and
                 // does not depend on the database. Rows for the same agent stay adjacent but are
                 // not grouped.
-                response.Data = recordss.OrderBy(x => x.TaxAgentReferenceNumber).ToList();
+                response.Data = records.OrderBy(x => x.TaxAgentReferenceNumber).ToList();
                 return response;
 
             }
           // A top-level parent is flagged IsParent and has no ParentTaxAgentTin. Both conditions
           // are required, so a parent that has its own parent is excluded.
-          var record4=   _context.TaxAgents.AsQueryable().Where(x=>x.IsParent==true
+          var topLevelParentsQuery=   _context.TaxAgents.AsQueryable().Where(x=>x.IsParent==true
             &&x.ParentTaxAgentTin ==null  
             && x.MerchantCode==_appSettings.MerchantCode);
                
-            var recordxx = await record4.ToListAsync(cancellationToken);
+            var topLevelParents = await topLevelParentsQuery.ToListAsync(cancellationToken);
                 // This path reads only the agents table, so any related details depend entirely on
                 // the mapping profile.
-                var mapped = _mapper.Map<List<TaxAgentDto>>(recordxx);
+                var mapped = _mapper.Map<List<TaxAgentDto>>(topLevelParents);
                 // Succeeded is false for an empty list, and Data still holds that empty list
                 // rather than null.
                 response.Succeeded = mapped.Any();

@@ -30,7 +30,7 @@ namespace Infrastructure.Persistence.Repositories
             return new Response<ViewTaxPayerDto>(taxPayer);
         }
 
-        #region Tax Agent Commission
+        #region Tax Agent Profiles
         /// <summary>
         /// Lists the profiles that share a tax agent's identifier number. The lookup keys on
         /// taxAgentUtin.

@@ -101,7 +101,7 @@ namespace Infrastructure.Persistence.Repositories
 
                 string? platFormCode = request.PlatFormCode;
                 // Every agent created here is marked as a third-party registration.
-                string regTypeCode = Convert.ToString(RegistrationTypeCode.ThirtdPartyRegistration);
+                string regTypeCode = RegistrationTypeCode.ThirtdPartyRegistration;
                 int? revenueOfficeId = null;
                 int? businessOwnershipIDs = null;
                 int? businessTypeID = null;

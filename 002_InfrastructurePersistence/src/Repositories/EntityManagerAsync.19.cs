@@ -34,12 +34,8 @@ namespace Infrastructure.Persistence.Repositories
         /// </summary>
         public async Task<List<SearchPayerResponseDto>> ValidateFenrotorTinWithAgentAsync(ValidateFenrotorTinDto request, CancellationToken cancellationToken)
         {
-            var searchPayer = new List<SearchPayerResponseDto>();
-            // The empty list created above is replaced by the lookup result, which is returned
-            // unchanged.
-            searchPayer = await GetPayerDetailsWithAgentAsync(request.FENROTOR!,
+            return await GetPayerDetailsWithAgentAsync(request.FENROTOR!,
                                                                     request.AgentCode!);
-            return searchPayer;
         }
 
         /// <summary>

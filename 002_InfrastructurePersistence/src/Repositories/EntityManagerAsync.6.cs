@@ -74,7 +74,7 @@ public partial class EntityManagerAsync : IEntityManager
         // All three SELECT statements go to the server as one batch with the single @payerIdentity
         // parameter. The reader is disposed at the end of this block, before the connection is
         // disposed on return.
-        using (var multi = await connection.QueryMultipleAsync(sql, new cn<string>(payerIdentity)).ConfigureAwait(false))
+        using (var multi = await connection.QueryMultipleAsync(sql, new PayerIdentityParameter<string>(payerIdentity)).ConfigureAwait(false))
         {
             // Each ReadAsync takes the next result set, so these three reads must stay in the same
             // order as the three SELECT statements in the batch. If either side is reordered,
@@ -245,7 +245,7 @@ public partial class EntityManagerAsync : IEntityManager
 
         // Same batch pattern as above. The reader must be disposed before the connection, and this
         // block nested inside the method-scoped using ensures that.
-        using (var multi = await connection.QueryMultipleAsync(sql, new cn<string>(payerIdentity)).ConfigureAwait(false))
+        using (var multi = await connection.QueryMultipleAsync(sql, new PayerIdentityParameter<string>(payerIdentity)).ConfigureAwait(false))
         {
             // Read in SELECT order: individuals, organisations, then ad-hoc registrations.
             var individualPayer = await multi.ReadAsync<PayerInfoDto>();
@@ -313,7 +313,7 @@ public partial class EntityManagerAsync : IEntityManager
 
         // All three statements share @payerIdentity, so the one e-mail value is compared in every
         // table.
-        using (var multi = await connection.QueryMultipleAsync(sql, new cn<string>(payerIdentity)).ConfigureAwait(false))
+        using (var multi = await connection.QueryMultipleAsync(sql, new PayerIdentityParameter<string>(payerIdentity)).ConfigureAwait(false))
         {
             // Read in SELECT order: individuals, organisations, then ad-hoc registrations.
             var individualPayer = await multi.ReadAsync<PayerInfoDto>();
@@ -455,7 +455,7 @@ public partial class EntityManagerAsync : IEntityManager
 
         var result = new List<PayerInfoDto>();
 
-        using (var multi = await connection.QueryMultipleAsync(sql, new cn<string>(payerIdentity)).ConfigureAwait(false))
+        using (var multi = await connection.QueryMultipleAsync(sql, new PayerIdentityParameter<string>(payerIdentity)).ConfigureAwait(false))
         {
             // Read in SELECT order: individuals, organisations, then ad-hoc registrations.
             var individualPayer = await multi.ReadAsync<PayerInfoDto>();

@@ -607,7 +607,7 @@ namespace Infrastructure.Persistence.Repositories
                     Domain.Entities.File file = await _context.FilesRepository.Where(x => x.RefNo == request.DocumentRefNumber).FirstOrDefaultAsync(cancellationToken);
 
                     file!.RefNo = request.TaxAgentTin;
-                    file.FileName = _context.GetPkv3() + file.FileName;
+                    file.FileName = _context.GetFilePk() + file.FileName;
                     _context.FilesRepository.Update(file);
                     // This save runs by itself before the registration records are added, so the
                     // file's new RefNo and prefixed name stay committed even when the later
@@ -626,7 +626,7 @@ namespace Infrastructure.Persistence.Repositories
                         DateCreated = DateTime.Now,
                         RefNo = request.TaxAgentTin,
                         IsActive = true,
-                        FileId = _context.GetPkv3(),
+                        FileId = _context.GetFilePk(),
                         Ext = file.Ext,
                         FileName = file.FileName,
                     };

@@ -3,9 +3,9 @@ namespace Infrastructure.Shared.DapperHelper
     /// <summary>
     /// Dapper parameter object for queries that take one @payerIdentity value.
     /// </summary>
-    public class cn<T>
+    public class PayerIdentityParameter<T>
     {
-        public cn(T payerIdentity)
+        public PayerIdentityParameter(T payerIdentity)
         {
             this.payerIdentity = payerIdentity;
         }
