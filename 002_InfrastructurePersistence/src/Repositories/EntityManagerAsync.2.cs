@@ -149,7 +149,7 @@ namespace Infrastructure.Persistence.Repositories
 
                 if (string.IsNullOrEmpty(regTypeCode))
                 {
-                    regTypeCode = Convert.ToString(RegistrationTypeCode.AdHoc);
+                    regTypeCode = RegistrationTypeCode.AdHoc;
                 }
                 else
                 {
@@ -381,8 +381,8 @@ namespace Infrastructure.Persistence.Repositories
             }
             catch (Exception ex)
             {
-                var errNo = ExceptionExtensions.Output(ex);
-                _logger.LogError(errNo, "failed");
+                var errorLog = ExceptionExtensions.Output(ex);
+                _logger.LogError(errorLog, "failed");
 
                 messageClass.StatusId = -1;
                 messageClass.StatusMessage = ex.Message;
@@ -457,7 +457,7 @@ namespace Infrastructure.Persistence.Repositories
 
         public async Task<Response<RegistrationResponseDto>> ApproveIndividualPayerRegistrationAsync(ApproveTaxPayerRegistrationCommand request, CancellationToken cancellationToken)
         {
-            Response<RegistrationResponseDto> bc = new Response<RegistrationResponseDto>();
+            Response<RegistrationResponseDto> response = new Response<RegistrationResponseDto>();
 
             var executionStrategy = _context.Database.CreateExecutionStrategy();
             await executionStrategy.ExecuteAsync(async () =>
@@ -467,7 +467,7 @@ namespace Infrastructure.Persistence.Repositories
             Where(x => x.EmailAddress.Trim() == request.ContactEmail.Trim()).FirstOrDefaultAsync(cancellationToken);
                 if (pendingTaxPayer is null)
                 {
-                    bc.Message = "Record not found for provided email address " + request.ContactEmail + ".";
+                    response.Message = "Record not found for provided email address " + request.ContactEmail + ".";
                 }
                 else
                 {
@@ -495,9 +495,9 @@ namespace Infrastructure.Persistence.Repositories
                                     Message = tinValidationResponse.Message
                                 };
 
-                                bc.Message = validateIndResponseResult.Message;
+                                response.Message = validateIndResponseResult.Message;
 
-                                bc.Succeeded = tinValidationResponse.Succeeded;
+                                response.Succeeded = tinValidationResponse.Succeeded;
 
                                 return;
                             }
@@ -521,8 +521,8 @@ namespace Infrastructure.Persistence.Repositories
                                 }
                                 else
                                 {
-                                    bc.Succeeded = validateResult.Succeeded;
-                                    bc.Message = validateResult.Message;
+                                    response.Succeeded = validateResult.Succeeded;
+                                    response.Message = validateResult.Message;
 
                                     return;
                                 }
@@ -599,25 +599,25 @@ namespace Infrastructure.Persistence.Repositories
                                 }
                             }
 
-                            bc.Data = new RegistrationResponseDto() { STIN = request.PayerUtin.Trim(), Name = taxPayer.FirstName };
+                            response.Data = new RegistrationResponseDto() { STIN = request.PayerUtin.Trim(), Name = taxPayer.FirstName };
 
-                            bc.Message = "Registration was approved and created successfully.";
+                            response.Message = "Registration was approved and created successfully.";
 
-                            bc.Succeeded = true;
+                            response.Succeeded = true;
                         }
                         else
                         {
-                            bc.Message = "Employee Id or FenrotorTin already exist in Database.";
+                            response.Message = "Employee Id or FenrotorTin already exist in Database.";
                         }
                     }
                     else
                     {
-                        bc.Message = "Duplicate! a tax id already exist in Database for this Tax payer";
+                        response.Message = "Duplicate! a tax id already exist in Database for this Tax payer";
                     }
                 }
             });
 
-            return bc;
+            return response;
 
         }
 
@@ -644,7 +644,7 @@ namespace Infrastructure.Persistence.Repositories
 
         public async Task<Response<string>> DisApproveIndividualPayerRegistrationAsync(DisApproveTaxPayerRegistrationCommand request, CancellationToken cancellationToken)
         {
-            Response<string> bc = new Response<string>();
+            Response<string> response = new Response<string>();
 
             var executionStrategy = _context.Database.CreateExecutionStrategy();
             await executionStrategy.ExecuteAsync(async () =>
@@ -657,24 +657,24 @@ namespace Infrastructure.Persistence.Repositories
 
                     if (pendingTaxPayer is null)
                     {
-                        bc.Message = "Record not found for provided email address " + request.ContactEmail + ".";
+                        response.Message = "Record not found for provided email address " + request.ContactEmail + ".";
                         return;
                     }
 
                     _context.TaxpayerTemp.Remove(pendingTaxPayer);
                     await _context.SaveChangesAsync();
 
-                    bc.Data = pendingTaxPayer.FirstName;
-                    bc.Message = "Registration was disapproved successfully.";
-                    bc.Succeeded = true;
+                    response.Data = pendingTaxPayer.FirstName;
+                    response.Message = "Registration was disapproved successfully.";
+                    response.Succeeded = true;
 
                     return;
                 }
                 catch (Exception e)
                 {
                     ExceptionExtensions.Output(e);
-                    bc.Succeeded = false;
-                    bc.Message = e.InnerException?.Message ?? "";
+                    response.Succeeded = false;
+                    response.Message = e.InnerException?.Message ?? "";
 
                     return;
                 }
@@ -684,13 +684,13 @@ namespace Infrastructure.Persistence.Repositories
                 }
             });
 
-            return bc;
+            return response;
         }
      
         public async Task<Response<RegistrationResponseDto>> CreateIndividualPayerRegistrationAsyncNEW(CreateIndividualPayerCommand request, CancellationToken cancellationToken)
         {
 
-            Response<RegistrationResponseDto> bc = new Response<RegistrationResponseDto>();
+            Response<RegistrationResponseDto> response = new Response<RegistrationResponseDto>();
 
             var executionStrategy = _context.Database.CreateExecutionStrategy();
             await executionStrategy.ExecuteAsync(async () =>
@@ -700,7 +700,7 @@ namespace Infrastructure.Persistence.Repositories
             Where(x => x.EmailAddress.Trim() == request.ContactEmail.Trim()).FirstOrDefaultAsync(cancellationToken);
                 if (pendingTaxPayer is null)
                 {
-                    bc.Message = "Record not found for provided email address " + request.ContactEmail + ".";
+                    response.Message = "Record not found for provided email address " + request.ContactEmail + ".";
                 }
                 else
                 {
@@ -792,31 +792,31 @@ namespace Infrastructure.Persistence.Repositories
                                 }
                             }
 
-                            bc.Data = new RegistrationResponseDto() { STIN = request.PayerUtin.Trim(), Name = taxPayer.FirstName };
+                            response.Data = new RegistrationResponseDto() { STIN = request.PayerUtin.Trim(), Name = taxPayer.FirstName };
 
-                            bc.Message = "Registration was approved and created successfully.";
+                            response.Message = "Registration was approved and created successfully.";
 
-                            bc.Succeeded = true;
+                            response.Succeeded = true;
                         }
                         else
                         {
-                            bc.Message = "Employee Id or FenrotorTin already exist in Database.";
+                            response.Message = "Employee Id or FenrotorTin already exist in Database.";
                         }
                     }
                     else
                     {
-                        bc.Message = "Duplicate! a tax id already exist in Database for this Tax payer";
+                        response.Message = "Duplicate! a tax id already exist in Database for this Tax payer";
                     }
                 }
             });
 
-            return bc;
+            return response;
 
         }
 
         public async Task<Response<string>> CreateIndividualPayerRegistrationAsync(CreateIndividualPayerCommand request, CancellationToken cancellationToken)
         {
-            Response<string> bc = new Response<string>();
+            Response<string> response = new Response<string>();
 
             var executionStrategy = _context.Database.CreateExecutionStrategy();
             await executionStrategy.ExecuteAsync(async () =>
@@ -829,7 +829,7 @@ namespace Infrastructure.Persistence.Repositories
 
                     if (pendingTaxPayer is null)
                     {
-                        bc.Message = "Record not found for provided email address " + request.ContactEmail + ".";
+                        response.Message = "Record not found for provided email address " + request.ContactEmail + ".";
                         return;
                     }
 
@@ -917,17 +917,17 @@ namespace Infrastructure.Persistence.Repositories
                     _context.TaxpayerTemp.Remove(pendingTaxPayer);
                     await _context.SaveChangesAsync();
 
-                    bc.Data = request.PayerUtin.Trim();
-                    bc.Message = "Registration was approved and created successfully.";
-                    bc.Succeeded = true;
+                    response.Data = request.PayerUtin.Trim();
+                    response.Message = "Registration was approved and created successfully.";
+                    response.Succeeded = true;
 
                     return;
                 }
                 catch (Exception e)
                 {
                     ExceptionExtensions.Output(e);
-                    bc.Succeeded = false;
-                    bc.Message = e.InnerException?.Message ?? "";
+                    response.Succeeded = false;
+                    response.Message = e.InnerException?.Message ?? "";
 
                     return;
                 }
@@ -937,12 +937,12 @@ namespace Infrastructure.Persistence.Repositories
                 }
             });
 
-            return bc;
+            return response;
         }
 
         public async Task<Response<string>> UpdateTaxPayerTaxIDAsync(UpdateTaxPayerTinCommand request, CancellationToken cancellationToken)
         {
-            Response<string> bc = new Response<string>();
+            Response<string> response = new Response<string>();
 
             var executionStrategy = _context.Database.CreateExecutionStrategy();
             await executionStrategy.ExecuteAsync(async () =>
@@ -954,8 +954,8 @@ namespace Infrastructure.Persistence.Repositories
                     var verifiedOtpStatus = await _otpService.VerifyOtpAsync(request.Email, request.Otp);
                     if (!verifiedOtpStatus)
                     {
-                        bc.Succeeded = false;
-                        bc.Message = "Invalid otp provided.";
+                        response.Succeeded = false;
+                        response.Message = "Invalid otp provided.";
 
                         return;
                     }
@@ -965,16 +965,16 @@ namespace Infrastructure.Persistence.Repositories
 
                     if (taxPayerResult is null)
                     {
-                        bc.Succeeded = false;
-                        bc.Message = "Unknown request, kindly try again later with a valid STin.";
+                        response.Succeeded = false;
+                        response.Message = "Unknown request, kindly try again later with a valid STin.";
 
                         return;
                     }
 
                     if (taxPayerResult.FENROTORTin != null && taxPayerResult.FENROTORTin == request.FENROTORTin.Trim())
                     {
-                        bc.Succeeded = false;
-                        bc.Message = "Tax ID " + request.FENROTORTin + " is already Updated. Thank you.";
+                        response.Succeeded = false;
+                        response.Message = "Tax ID " + request.FENROTORTin + " is already Updated. Thank you.";
 
                         return;
                     }
@@ -999,8 +999,8 @@ namespace Infrastructure.Persistence.Repositories
                         }
                         else
                         {
-                            bc.Succeeded = validateResult.Succeeded;
-                            bc.Message = validateResult.Message;
+                            response.Succeeded = validateResult.Succeeded;
+                            response.Message = validateResult.Message;
                             return;
                         }
 
@@ -1031,16 +1031,16 @@ namespace Infrastructure.Persistence.Repositories
                         await _context.SaveChangesAsync(cancellationToken);
                     }
 
-                    bc.Succeeded = true;
-                    bc.Message = "Tax ID updated successfully.";
+                    response.Succeeded = true;
+                    response.Message = "Tax ID updated successfully.";
 
                     return;
                 }
                 catch (Exception e)
                 {
                     ExceptionExtensions.Output(e);
-                    bc.Succeeded = false;
-                    bc.Message = e.InnerException?.Message ?? "";
+                    response.Succeeded = false;
+                    response.Message = e.InnerException?.Message ?? "";
 
                     return;
                 }
@@ -1050,25 +1050,25 @@ namespace Infrastructure.Persistence.Repositories
                 }
             });
 
-            return bc;
+            return response;
         }
 
         public async Task<Response<List<TaxPayerTemp>>> GetPendingTaxPayerAsync(GetPendingTaxPayerRegistrationQuery request, CancellationToken cancellationToken)
         {
-            Response<List<TaxPayerTemp>> bc = new Response<List<TaxPayerTemp>>();
+            Response<List<TaxPayerTemp>> response = new Response<List<TaxPayerTemp>>();
 
 
             var result = await _context.TaxpayerTemp
             .ToListAsync(cancellationToken);
 
-            bc.Data = result;
-            bc.Succeeded = result.Any();
-            return bc;
+            response.Data = result;
+            response.Succeeded = result.Any();
+            return response;
         }
 
         public async Task<Response<string>> GetTaxPayerSTINAsync(string email, CancellationToken cancellationToken)
         {
-            Response<string> bc = new Response<string>();
+            Response<string> response = new Response<string>();
 
             var taxPayer = await _context.Taxpayers
                     .Where(x => x.Email == email)
@@ -1076,8 +1076,8 @@ namespace Infrastructure.Persistence.Repositories
 
             if (taxPayer is null)
             {
-                bc.Message = "We could not find record for the provided email, kindly visit any Tax agent office to retreive your STIN.";
-                return bc;
+                response.Message = "We could not find record for the provided email, kindly visit any Tax agent office to retreive your STIN.";
+                return response;
             }
             var yourTaxID = @"<h2> State Tax ID </h2>
                         <p> 
@@ -1091,14 +1091,14 @@ namespace Infrastructure.Persistence.Repositories
             MessageDto messageDto = new(new[] { email.Trim() }, "State Tax ID", yourTaxID, null);
             await _emailService.SendEmailAsync(messageDto);
 
-            bc.Succeeded = true;
-            bc.Message = "STIN sent to your email address, kindly check your mail.";
-            return bc;
+            response.Succeeded = true;
+            response.Message = "STIN sent to your email address, kindly check your mail.";
+            return response;
         }
 
         public async Task<Response<TaxPayerCheckResponse>> GetTaxPayerDetailsAsync(string email, string phoneNo, CancellationToken cancellationToken)
         {
-            Response<TaxPayerCheckResponse> bc = new Response<TaxPayerCheckResponse>();
+            Response<TaxPayerCheckResponse> response = new Response<TaxPayerCheckResponse>();
             var taxPayer = await _context.Taxpayers
                             .Where(x => x.Email == email && _context.Telephones.Any(t => t.TaxPayerReferenceNumber == x.TaxPayerReferenceNumber
                                 && (t.PhoneNo1 == phoneNo || t.PhoneNo2 == phoneNo || t.PhoneNo3 == phoneNo)))
@@ -1115,10 +1115,10 @@ namespace Infrastructure.Persistence.Repositories
                         STIN = taxPayer.PayerUtin
                     }
                 };
-                bc.Succeeded = true;
-                bc.Data = taxPayerCheckResponse;
+                response.Succeeded = true;
+                response.Data = taxPayerCheckResponse;
             }
-            return bc;
+            return response;
         }
     }
 }

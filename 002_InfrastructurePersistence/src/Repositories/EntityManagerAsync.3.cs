@@ -59,8 +59,7 @@ public partial class EntityManagerAsync : IEntityManager
                     }
 
                     generatedSTIN = await GeneratePayerUtinAsync(Convert.ToInt32(PayerType.Personal));
-                    var recievedGeneratedSTIN = generatedSTIN;
-                    if (string.IsNullOrEmpty(recievedGeneratedSTIN))
+                    if (string.IsNullOrEmpty(generatedSTIN))
                     {
                         response.StatusId = -1;
                         response.StatusMessage = "We are sorry! something went wrong at our end, unable to issue PayerUtin. Kindly contact support.";
@@ -68,9 +67,8 @@ public partial class EntityManagerAsync : IEntityManager
                     }
 
                     generatedSTIN = await GeneratePayerUtinAsync(Convert.ToInt32(PayerType.Personal));
-                    recievedGeneratedSTIN = generatedSTIN;
 
-                    while (string.IsNullOrEmpty(recievedGeneratedSTIN) || await _context.AdhocRegs.AnyAsync(x => x.STIN == recievedGeneratedSTIN))
+                    while (string.IsNullOrEmpty(generatedSTIN) || await _context.AdhocRegs.AnyAsync(x => x.STIN == generatedSTIN))
                     {
                         trialCount++;
                         if (trialCount > 3)
@@ -82,17 +80,12 @@ public partial class EntityManagerAsync : IEntityManager
 
                         //Generate again
                         generatedSTIN = await GeneratePayerUtinAsync(Convert.ToInt32(PayerType.Personal));
-                        recievedGeneratedSTIN = generatedSTIN;
                     }
 
                     trialCount = 0;
                     string appname = request.PlatFormCode;
                     appname = string.IsNullOrEmpty(appname) ? "PDMS" : request.PlatFormCode;
 
-                    if (string.IsNullOrEmpty(string.Empty))
-                    {
-                        SessionNullChecker.ObjectToString(Guid.NewGuid()).Replace("-", "").ToLowerInvariant();
-                    }
                     var registerEmployerDto = new RegisterEmployerDto
                     {
                         Surname = request.Surname,
@@ -112,7 +105,7 @@ public partial class EntityManagerAsync : IEntityManager
                         YearOfBirth = SessionNullChecker.ObjectToString(request.YearOfBirth),
                         TypeId = 4,
                         Salution = SessionNullChecker.ObjectToString(request.Title),
-                        STIN = recievedGeneratedSTIN
+                        STIN = generatedSTIN
                     };
 
                     AdhocReg registerEmployer = _mapper.Map<AdhocReg>(registerEmployerDto);
@@ -121,10 +114,8 @@ public partial class EntityManagerAsync : IEntityManager
 
                     if (await _context.SaveChangeAsync(cancellationToken) > 0)
                     {
-                        string? genSTIN = registerEmployer.STIN;
-
                         response.StatusId = 1;
-                        response.StatusMessage = genSTIN ?? "";
+                        response.StatusMessage = registerEmployer.STIN ?? "";
                         return response;
                     }
 
@@ -172,8 +163,7 @@ public partial class EntityManagerAsync : IEntityManager
                 }
 
                 generatedSTIN = await GeneratePayerUtinAsync(Convert.ToInt32(PayerType.Others));
-                var recievedGeneratedSTIN = generatedSTIN;
-                if (string.IsNullOrEmpty(recievedGeneratedSTIN))
+                if (string.IsNullOrEmpty(generatedSTIN))
                 {
                     response.StatusId = -1;
                     response.StatusMessage = "We are sorry! something went wrong at our end, unable to issue PayerUtin. Kindly contact support.";
@@ -181,9 +171,8 @@ public partial class EntityManagerAsync : IEntityManager
                 }
 
                 generatedSTIN = await GeneratePayerUtinAsync(Convert.ToInt32(PayerType.Others));
-                recievedGeneratedSTIN = generatedSTIN;
 
-                while (string.IsNullOrEmpty(recievedGeneratedSTIN) || _context.AdhocRegs.Any(x => x.STIN == recievedGeneratedSTIN))
+                while (string.IsNullOrEmpty(generatedSTIN) || _context.AdhocRegs.Any(x => x.STIN == generatedSTIN))
                 {
                     trialCount++;
                     if (trialCount > 3)
@@ -195,17 +184,12 @@ public partial class EntityManagerAsync : IEntityManager
 
                     //Generate again
                     generatedSTIN = await GeneratePayerUtinAsync(Convert.ToInt32(PayerType.Others));
-                    recievedGeneratedSTIN = generatedSTIN;
                 }
 
                 trialCount = 0;
                 string appname = request.PlatFormCode;
                 appname = string.IsNullOrEmpty(appname) ? "PDMS" : request.PlatFormCode;
 
-                if (string.IsNullOrEmpty(string.Empty))
-                {
-                    SessionNullChecker.ObjectToString(Guid.NewGuid()).Replace("-", "").ToLowerInvariant();
-                }
 
                 var registerEmployerDto = new OthersPayerDto
                 {
@@ -221,7 +205,7 @@ public partial class EntityManagerAsync : IEntityManager
                     DateCreated = DateTime.Now,
                     AppName = appname,
                     Salution = SessionNullChecker.ObjectToString(request.Title),
-                    STIN = recievedGeneratedSTIN
+                    STIN = generatedSTIN
                 };
 
                 AdhocReg registerEmployer = _mapper.Map<AdhocReg>(registerEmployerDto);
@@ -230,10 +214,8 @@ public partial class EntityManagerAsync : IEntityManager
 
                 if (await _context.SaveChangeAsync(cancellationToken) > 0)
                 {
-                    string? genSTIN = registerEmployer.STIN;
-
                     response.StatusId = 1;
-                    response.StatusMessage = genSTIN ?? "";
+                    response.StatusMessage = registerEmployer.STIN ?? "";
                     return response;
                 }
 

@@ -35,40 +35,40 @@ namespace Infrastructure.Persistence.Repositories
         /// </summary>
         public async Task<Response<List<BusinessTypeDto>>> GetBusinessTypeListsAsync(GetBusinessTypeListsQuery request, CancellationToken cancellationToken)
         {
-            List<BusinessTypeDto> tempvars = new();
-            Response<List<BusinessTypeDto>> temporaryVariable = new();
+            List<BusinessTypeDto> businessTypes = new();
+            Response<List<BusinessTypeDto>> record = new();
             List<BusinessType> businesstypeList = await _context.BusinessTypes.ToListAsync(cancellationToken).ConfigureAwait(false);
             if (!businesstypeList.Any())
             {
-                temporaryVariable.Succeeded = false;
-                temporaryVariable.Message = "Record not found.";
-                temporaryVariable.Data = tempvars;
-                return temporaryVariable;
+                record.Succeeded = false;
+                record.Message = "Record not found.";
+                record.Data = businessTypes;
+                return record;
             }
             // Mapping runs only when rows exist, so the not-found path never touches the mapper.
-            tempvars = _mapper.Map<List<BusinessTypeDto>>(businesstypeList);
-            temporaryVariable.Succeeded = true;
-            temporaryVariable.Message = "Record found.";
-            temporaryVariable.Data = tempvars;
-            return temporaryVariable;
+            businessTypes = _mapper.Map<List<BusinessTypeDto>>(businesstypeList);
+            record.Succeeded = true;
+            record.Message = "Record found.";
+            record.Data = businessTypes;
+            return record;
         }
         public async Task<Response<List<BusinessOwnshipDto>>> GetBusinessOwnerShipListsAsync(CancellationToken cancellationToken)
         {
-            List<BusinessOwnshipDto> tempvars = new();
-            Response<List<BusinessOwnshipDto>> temporaryVariable = new();
+            List<BusinessOwnshipDto> businessOwnships = new();
+            Response<List<BusinessOwnshipDto>> record = new();
             List<BusinessOwnship> businessOwnshipList = await _context.BusinessOwnships.ToListAsync(cancellationToken).ConfigureAwait(false);
             if (!businessOwnshipList.Any())
             {
-                temporaryVariable.Succeeded = false;
-                temporaryVariable.Message = "Record not found.";
-                temporaryVariable.Data = tempvars;
-                return temporaryVariable;
+                record.Succeeded = false;
+                record.Message = "Record not found.";
+                record.Data = businessOwnships;
+                return record;
             }
-            tempvars = _mapper.Map<List<BusinessOwnshipDto>>(businessOwnshipList);
-            temporaryVariable.Succeeded = true;
-            temporaryVariable.Message = "Record found.";
-            temporaryVariable.Data = tempvars;
-            return temporaryVariable;
+            businessOwnships = _mapper.Map<List<BusinessOwnshipDto>>(businessOwnshipList);
+            record.Succeeded = true;
+            record.Message = "Record found.";
+            record.Data = businessOwnships;
+            return record;
         }
         /// <summary>
         /// Filters by the configured merchant code rather than by a parameter. Every row is stamped
@@ -638,10 +638,8 @@ namespace Infrastructure.Persistence.Repositories
         /// </summary>
         public List<RegResponse<FetchAgent>> FetchMultipleAgentInformation(List<Fetchinfo> request)
         {
-            List<RegResponse<FetchAgent>> response = new();
             List<FetchAgent> agents = new();
             DataSet results = new();
-            DateTime? regDate = default;
             int? defaultIntValue = default;
 
             DataTable tableVariable = CollectionHelper.ConvertToDataTable(request);
@@ -769,7 +767,6 @@ namespace Infrastructure.Persistence.Repositories
         public async Task<List<RegResponse<RegistrationPullResponseAgent>>> FetchAgentInformationAsync(Fetchinfo request)
         {
             DataSet results = new();
-            DateTime? regDate = default;
             int? defaultIntValue = default;
             using (IDbConnection connection = _dapper.GetDbconnection(_appSettings.DefaultConnection))
             {

@@ -145,7 +145,7 @@ namespace Infrastructure.Persistence.Repositories
 
             using (IDbConnection dbConnection = _dapper.GetDbconnection(_appSettings.DefaultConnection))
             {
-                using (SqlConnection connection = new SqlConnection(dbConnection.ConnectionString.ToString()))
+                using (SqlConnection connection = new SqlConnection(dbConnection.ConnectionString))
                 {
                     connection.Open();
                     SqlCommand cmd = new SqlCommand("fetchInfoUtin", connection)
@@ -237,12 +237,12 @@ namespace Infrastructure.Persistence.Repositories
 
         public async Task<Response<TaxAgentResponse>> GetAllTaxAgentForPDMSAsync(GetAllTaxAgentForPDMSQuery request, CancellationToken cancellationToken)
         {
-            List<TaxAgentList> _viewTaxPayer = new();
+            List<TaxAgentList> taxAgents = new();
 
             using (IDbConnection dbConnection = _dapper.GetDbconnection(_appSettings.DefaultConnection))
             {
                 DataSet ds = new DataSet();
-                using (SqlConnection connection = new SqlConnection(dbConnection.ConnectionString.ToString()))
+                using (SqlConnection connection = new SqlConnection(dbConnection.ConnectionString))
                 {
                     connection.Open();
                     SqlCommand cmd = new SqlCommand("SearchTaxAgentDB", connection) { CommandType = System.Data.CommandType.StoredProcedure };
@@ -288,7 +288,7 @@ namespace Infrastructure.Persistence.Repositories
                 // returned and table 0 is not read.
                 if (ds.Tables[1].Rows.Count > 0)
                 {
-                    _viewTaxPayer = ds.Tables[1].AsEnumerable().Select(row => new TaxAgentList
+                    taxAgents = ds.Tables[1].AsEnumerable().Select(row => new TaxAgentList
                     {
                         TaxAgent = row["TaxAgent"].ObjectToString(),
                         TIN = row["TIN"].ObjectToString(),
@@ -303,18 +303,18 @@ namespace Infrastructure.Persistence.Repositories
                     // only when the page in table 1 has rows, so it is independent of skip/take.
                     int totalCount = Convert.ToInt32(ds.Tables[0].Rows[0][0]);
 
-                    TaxAgentResponse viewTaxPayer = new TaxAgentResponse()
+                    TaxAgentResponse taxAgentResponse = new TaxAgentResponse()
                     {
-                        result = _viewTaxPayer.ToList<TaxAgentResult>(),
+                        result = taxAgents.ToList<TaxAgentResult>(),
                         TotalCount = totalCount
                     };
 
-                    return new Response<TaxAgentResponse>(viewTaxPayer);
+                    return new Response<TaxAgentResponse>(taxAgentResponse);
                 }
                 else
                 {
-                    TaxAgentResponse viewTaxPayer = new TaxAgentResponse();
-                    return new Response<TaxAgentResponse>(viewTaxPayer);
+                    TaxAgentResponse taxAgentResponse = new TaxAgentResponse();
+                    return new Response<TaxAgentResponse>(taxAgentResponse);
                 }
             }
         }
@@ -328,7 +328,7 @@ namespace Infrastructure.Persistence.Repositories
             using (IDbConnection dbConnection = _dapper.GetDbconnection(_appSettings.DefaultConnection))
             {
                 DataSet ds = new DataSet();
-                using (SqlConnection connection = new SqlConnection(dbConnection.ConnectionString.ToString()))
+                using (SqlConnection connection = new SqlConnection(dbConnection.ConnectionString))
                 {
                     connection.Open();
                     SqlCommand cmd = new SqlCommand("SearchTaxpayerDB", connection) { CommandType = System.Data.CommandType.StoredProcedure };
@@ -522,7 +522,7 @@ namespace Infrastructure.Persistence.Repositories
                 DataSet ds = new DataSet();
                 int? defaultIntValue = default;
 
-                using (SqlConnection connection = new SqlConnection(dbConnection.ConnectionString.ToString()))
+                using (SqlConnection connection = new SqlConnection(dbConnection.ConnectionString))
                 {
                     connection.Open();
                     SqlCommand cmd = new SqlCommand("ReturnPayerDetailsByUtinOnly", connection) { CommandType = System.Data.CommandType.StoredProcedure };

@@ -253,10 +253,10 @@ namespace Infrastructure.Persistence.Repositories
                     {
                         // When several unflagged rows share a TIN, only the first one is flagged.
                         // The others remain false and will be picked up by a later call.
-                        var IsDownloadedUpdate = checkAgentTin.FirstOrDefault();
-                        if (IsDownloadedUpdate != null && IsDownloadedUpdate.IsDownloadedToPdms == false)
+                        var taxAgent = checkAgentTin.FirstOrDefault();
+                        if (taxAgent != null && taxAgent.IsDownloadedToPdms == false)
                         {
-                            IsDownloadedUpdate.IsDownloadedToPdms = true;
+                            taxAgent.IsDownloadedToPdms = true;
                             // A result of zero affected rows is reported as a failure for this
                             // item only, and the loop carries on with the next item.
                             if (await _context.SaveChangeAsync(cancellationToken) > 0)
@@ -335,10 +335,10 @@ namespace Infrastructure.Persistence.Repositories
                     }
                     else
                     {
-                        var IsDownloadedUpdate = checkPayerTin.FirstOrDefault();
-                        if (IsDownloadedUpdate != null && IsDownloadedUpdate.IsDownloadedToPDMS == false)
+                        var taxPayer = checkPayerTin.FirstOrDefault();
+                        if (taxPayer != null && taxPayer.IsDownloadedToPDMS == false)
                         {
-                            IsDownloadedUpdate.IsDownloadedToPDMS = true;
+                            taxPayer.IsDownloadedToPDMS = true;
                             if (await _context.SaveChangeAsync(cancellationToken) > 0)
                             {
                                 response.Succeeded = true;
@@ -502,14 +502,14 @@ namespace Infrastructure.Persistence.Repositories
             // Query the database for tax agents
             var taxAgents = await _context.TaxAgents.Where(x => x.IsParent == true && x.ParentTaxAgentTin == null && x.TaxAgentTin != null)
                                             .ToListAsync(cancellationToken);
-            var taxAgentMapper = _mapper.Map<List<TaxAgentDto>>(taxAgents);
+            var taxAgentDtos = _mapper.Map<List<TaxAgentDto>>(taxAgents);
 
 
             // An empty result sets Succeeded to false, but Data still holds the empty list rather
             // than null.
-            response.Succeeded = taxAgentMapper.Any();
-            response.Message = taxAgentMapper.Any() ? "Record Retrieved Successfully" : "No Record Found!";
-            response.Data = taxAgentMapper;
+            response.Succeeded = taxAgentDtos.Any();
+            response.Message = taxAgentDtos.Any() ? "Record Retrieved Successfully" : "No Record Found!";
+            response.Data = taxAgentDtos;
 
             return response;
         }
@@ -579,10 +579,10 @@ namespace Infrastructure.Persistence.Repositories
             var currentYear = DateTime.Now.Year;
 
             var response = new Response<List<TaxAgentRegistrationRequestDto>>();
-            var tasks = await _context.TaxAgentRegistrationRequests.Where(x => x.TaxAgentTin == request.TaxAgentTIN
+            var registrationRequests = await _context.TaxAgentRegistrationRequests.Where(x => x.TaxAgentTin == request.TaxAgentTIN
                                                         && x.WorkFlowRiskRegisterId == request.WorkFlowRiskRegisterId && x.DateCreated.Year == currentYear
                                                         && (x.Status == "APPROVED" || x.Status == "PENDING")).ToListAsync(cancellationToken);
-            var taxAgentDto = _mapper.Map<List<TaxAgentRegistrationRequestDto>>(tasks);
+            var taxAgentDto = _mapper.Map<List<TaxAgentRegistrationRequestDto>>(registrationRequests);
             response.Data = taxAgentDto;
             response.Succeeded = true;
             response.Message = "Tax Agent Returned Successfully";
@@ -595,11 +595,11 @@ namespace Infrastructure.Persistence.Repositories
         public async Task<Response<IQueryable<ViewTaxAgentDto>>> GetAllTaxAgentFromRegistrationAsync(GetTaxAgentFromRegistrationQuery request, CancellationToken cancellationToken)
         {
             var status = "APPROVED";
-            var tasks = _context.TaxAgentRegistrationRequests.Where(x => x.Status == status).AsQueryable();
+            var registrationRequests = _context.TaxAgentRegistrationRequests.Where(x => x.Status == status).AsQueryable();
 
             var response = new Response<IQueryable<ViewTaxAgentDto>>();
 
-            response.Data = _mapper.Map<List<ViewTaxAgentDto>>(tasks).AsQueryable();
+            response.Data = _mapper.Map<List<ViewTaxAgentDto>>(registrationRequests).AsQueryable();
             response.Succeeded = true;
             response.Message = "Tax Agent Retreived Successfully.";
             return response;
@@ -640,11 +640,11 @@ namespace Infrastructure.Persistence.Repositories
 
             // Query the database for tax agents
             var taxAgents = await _context.TaxAgents.Where(x => x.IsParent == false && x.ParentTaxAgentTin == null && x.MerchantCode == _appSettings.MerchantCode).ToListAsync(cancellationToken);
-            var taxAgentMapper = _mapper.Map<List<TaxAgentDto>>(taxAgents);
+            var taxAgentDtos = _mapper.Map<List<TaxAgentDto>>(taxAgents);
 
-            response.Succeeded = taxAgentMapper.Any();
-            response.Message = taxAgentMapper.Any() ? "Record Retrieved Successfully" : "No Record Found!";
-            response.Data = taxAgentMapper;
+            response.Succeeded = taxAgentDtos.Any();
+            response.Message = taxAgentDtos.Any() ? "Record Retrieved Successfully" : "No Record Found!";
+            response.Data = taxAgentDtos;
 
             return response;
         }

@@ -212,9 +212,9 @@ namespace Infrastructure.Persistence.Repositories
 
                     // This check only skips the bulk update when no taxpayers point at the compare
                     // agent's reference number.
-                    var taxpayers = _context.Taxpayers.Any(x => x.TaxAgentReferenceNumber == compareTaxAgentReferenceNumber);
+                    var hasTaxpayers = _context.Taxpayers.Any(x => x.TaxAgentReferenceNumber == compareTaxAgentReferenceNumber);
 
-                    if (taxpayers)
+                    if (hasTaxpayers)
                     {
                         DynamicParameters updateParameters = new DynamicParameters();
                         updateParameters.Add("MainTaxAgentRefNo", request.MainTaxAgentRefNo);

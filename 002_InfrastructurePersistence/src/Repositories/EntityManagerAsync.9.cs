@@ -73,10 +73,10 @@ namespace Infrastructure.Persistence.Repositories
             var dbparams = new DynamicParameters();
             dbparams.Add("@MainAgentUtin", mainAgentUtin, DbType.String);
             dbparams.Add("@MerchantCode", _appSettings.MerchantCode, DbType.String);
-            var normalizationSummaryDetails = await _dapper.GetAllAsync<NormalizationDTO>(query, dbparams, commandType: CommandType.Text, _appSettings.PaymentNormalisationsConnection);
-            response.Succeeded = normalizationSummaryDetails.Any();
-            response.Data = normalizationSummaryDetails;
-            response.Message = normalizationSummaryDetails.Any() ? "Record retrieved" : "No record found!";
+            var normalizationDetails = await _dapper.GetAllAsync<NormalizationDTO>(query, dbparams, commandType: CommandType.Text, _appSettings.PaymentNormalisationsConnection);
+            response.Succeeded = normalizationDetails.Any();
+            response.Data = normalizationDetails;
+            response.Message = normalizationDetails.Any() ? "Record retrieved" : "No record found!";
             return response;
         }
 
@@ -421,10 +421,9 @@ namespace Infrastructure.Persistence.Repositories
 
         public async Task<List<ViewTaxPayerDto>> GetRegisterStaff(string taxAgentUtin)
         {
-            var agentUtin = taxAgentUtin;
             // Staff are every TaxpayerMergers row for the agent. Rows without a FENROTOR are skipped,
             // so the result can be shorter than the row count.
-            var registeredStaff = await _context.TaxpayerMergers.Where(_ => _.TaxAgentUtin == agentUtin).ToListAsync();
+            var registeredStaff = await _context.TaxpayerMergers.Where(_ => _.TaxAgentUtin == taxAgentUtin).ToListAsync();
             var staffDto = new List<ViewTaxPayerDto>();
             if (registeredStaff.Any())
             {
@@ -537,7 +536,7 @@ namespace Infrastructure.Persistence.Repositories
                await _dapper.ExecuteAsync("[RegModification].[UpdateSelfServicePayerInfo]", dbparams, commandType: CommandType.StoredProcedure,_appSettings.DefaultConnection);
 
                 messageData = dbparams.Get<string>("@ErrMsg"); ;
-                var returnMessage = dbparams.Get<int>("@ErrId");
+                var errorId = dbparams.Get<int>("@ErrId");
 
                 if (!string.IsNullOrEmpty(messageData))
                 {
@@ -575,8 +574,7 @@ namespace Infrastructure.Persistence.Repositories
 
             // Returns the affected-row count that Dapper reports. This is -1 if the procedure
             // suppresses row counts.
-            var result = await _dapper.ExecuteAsync("[Registration].[InsertIntoTaxAgentCleanUpDetailsAudit]", dbparams, commandType: CommandType.StoredProcedure, _appSettings.DefaultConnection);
-            return result;
+            return await _dapper.ExecuteAsync("[Registration].[InsertIntoTaxAgentCleanUpDetailsAudit]", dbparams, commandType: CommandType.StoredProcedure, _appSettings.DefaultConnection);
         }
         private async Task<int> InsertIntoPeriodicNormalizationRequestDetailsAudit(PeriodicNormalizationRequestDetailsDto data)
         {
@@ -598,8 +596,7 @@ namespace Infrastructure.Persistence.Repositories
 
             // This audit insert goes to the normalisation database, while the tax-agent clean-up
             // audit goes to the default connection.
-            var result = await _dapper.ExecuteAsync("[Normalisation].[InsertIntoPeriodicNormalizationRequestDetailsAudit]", dbparams, commandType: CommandType.StoredProcedure, _appSettings.PaymentNormalisationsConnection);
-            return result;
+            return await _dapper.ExecuteAsync("[Normalisation].[InsertIntoPeriodicNormalizationRequestDetailsAudit]", dbparams, commandType: CommandType.StoredProcedure, _appSettings.PaymentNormalisationsConnection);
         }
         private async Task<int> RunTaxAgentTaxSmartCleanUpProcess(string mainTaxAgentUTin, string compareTaxAgentUtin)
         {
@@ -613,8 +610,7 @@ namespace Infrastructure.Persistence.Repositories
 
                 // Runs against TaxSmartSuiteNewConnection. Any exception is rethrown to the caller
                 // unchanged.
-                var result = await _dapper.ExecuteAsync("[dbo].[TaxAgentCleanUpProcess]", dbparams, commandType: CommandType.StoredProcedure, _appSettings.TaxSmartSuiteNewConnection);
-                return result;
+                return await _dapper.ExecuteAsync("[dbo].[TaxAgentCleanUpProcess]", dbparams, commandType: CommandType.StoredProcedure, _appSettings.TaxSmartSuiteNewConnection);
             }
             catch (Exception)
             {
@@ -629,12 +625,12 @@ namespace Infrastructure.Persistence.Repositories
         /// </summary>
         private async Task<List<SearchPayerResponseDto>> ValidateWithTaxPayerName(ValidateFenrotorTinDto request, List<SearchPayerResponseDto> searchPayer)
         {
-            string inputString = request.FirstName.Trim();
-            string inputLname = request.LastName.Trim();
-            string payerName = $"{inputString} {inputLname}";
+            string firstName = request.FirstName.Trim();
+            string lastName = request.LastName.Trim();
+            string payerName = $"{firstName} {lastName}";
 
             if (!string.IsNullOrWhiteSpace(request.OtherName))
-                payerName = $"{inputString} {request.OtherName.Trim()} {inputLname}";
+                payerName = $"{firstName} {request.OtherName.Trim()} {lastName}";
 
 
             var uri = $"Individual/GroupFENROTORVerificationIndividualRecord/";

@@ -67,7 +67,7 @@ namespace Infrastructure.Persistence.Repositories
             _otpService = otpService;
             _emailService = emailService;
         }       
-        #region a
+        #region Payer lookup and corporate registration
 
         /// <summary>
         /// Reports whether the id is registered as an individual, an organisation or an ad hoc
@@ -90,8 +90,7 @@ namespace Infrastructure.Persistence.Repositories
 
             // Any non-empty value counts as found. Null or empty means the id is in none of the
             // three tables.
-            bool rr = !string.IsNullOrEmpty(res);
-            return rr;
+            return !string.IsNullOrEmpty(res);
         }
 
         /// <summary>
@@ -578,7 +577,7 @@ namespace Infrastructure.Persistence.Repositories
                 individualTaxpayerForAccess.OtherName = request.OtherName;
                 individualTaxpayerForAccess.IsProfessional = true;
 
-                ContactPerson borti = new ContactPerson
+                ContactPerson contactPerson = new ContactPerson
                 {
                     Name = individualTaxpayerForAccess.OrganizationName,
                     MobileNo = individualTaxpayerForAccess.MobileLine,
@@ -588,16 +587,16 @@ namespace Infrastructure.Persistence.Repositories
                     
                 };
 
-                borti.RegistrationTypeCode = FromEnum(request.RegistrationType);
+                contactPerson.RegistrationTypeCode = GetRegTypeCode(request.RegistrationType);
                 
-                borti.TaxPayerReferenceNumber = _iDbContext.GetTaxPayerPk();
+                contactPerson.TaxPayerReferenceNumber = _iDbContext.GetTaxPayerPk();
                 
-                borti.IsProfessional = true;
+                contactPerson.IsProfessional = true;
                 
-                organzationTaxpayer.ContactPersons = new List<ContactPerson> { borti };
+                organzationTaxpayer.ContactPersons = new List<ContactPerson> { contactPerson };
 
                 // Apply required setting
-                await ApplyRequiredRegFiles(organzationTaxpayer, dbContext: _context, taxOfficeSuggestedAlgorithmBasedCode: request.RevenueOfficeId ?? 0, lgaId: request.LgaId, fenroTorTaxpayerNumber: legacyRefNo);
+                await ApplyRequiredRegSettings(organzationTaxpayer, dbContext: _context, taxOfficeSuggestedAlgorithmBasedCode: request.RevenueOfficeId ?? 0, lgaId: request.LgaId, fenroTorTaxpayerNumber: legacyRefNo);
 
                 //if registration is IndRetailerWithNoTIN type then transfer the cac doc
                 //and create a cac doc copy for super tax agent registration, under the agent tin.
@@ -761,7 +760,7 @@ namespace Infrastructure.Persistence.Repositories
         /// Returns the RegTypeCode of the registration type the value names (by RegType or by the
         /// code itself), or null when no registration type matches.
         /// </summary>
-        private string FromEnum(string registrationType)
+        private string GetRegTypeCode(string registrationType)
         {
             if (string.IsNullOrWhiteSpace(registrationType))
             {
@@ -781,7 +780,7 @@ namespace Infrastructure.Persistence.Repositories
         /// addresses in the LGA are filed under, otherwise the configured default), the merchant
         /// code, the FENROTOR number, the creation date and the active flag.
         /// </summary>
-        private async Task ApplyRequiredRegFiles(TaxAgent taxAgent, ApplicationDbContext dbContext, int taxOfficeSuggestedAlgorithmBasedCode, int? lgaId, string fenroTorTaxpayerNumber)
+        private async Task ApplyRequiredRegSettings(TaxAgent taxAgent, ApplicationDbContext dbContext, int taxOfficeSuggestedAlgorithmBasedCode, int? lgaId, string fenroTorTaxpayerNumber)
         {
             RevenueOffice revenueOffice = null;
             if (taxOfficeSuggestedAlgorithmBasedCode > 0)
